@@ -1,0 +1,20 @@
+using System.Runtime.Serialization;
+
+
+namespace GalbeNex.SecurePerimeter.Models.OAuth
+{
+    /// <summary>
+    /// Separate from Models.Oauth.Scope, which differs only by letter case in the namespace. This
+    /// one holds the user name only.
+    /// </summary>
+    [DataContract]
+    public class Scope
+    {
+        /// <summary>
+        /// User Name that is being used for generating 
+        /// OAuth Token.
+        /// </summary>
+        [DataMember(Name = "user")]
+        public string User { get; set; }
+    }
+}
