@@ -11,6 +11,7 @@ using System.Linq;
 using System.Net;
 using System.Runtime.Serialization.Json;
 using System.Text;
+using System.Web;
 using Microsoft.Win32;
 
 namespace AddinInstallerOverrideClass
