@@ -189,13 +189,13 @@ namespace GalbeNex
                                                 {
                                                     if (ralsatix_mid_prop != null)
                                                     {
-                                                        Marshal.ReleaseComObject(ralsatix_mid_prop);
+                                                        ComObjects.Release(ralsatix_mid_prop);
                                                         ralsatix_mid_prop = null;
                                                     }
 
                                                     if (userProps != null)
                                                     {
-                                                        Marshal.ReleaseComObject(userProps);
+                                                        ComObjects.Release(userProps);
                                                         userProps = null;
                                                     }
                                                 }
@@ -302,13 +302,13 @@ namespace GalbeNex
                                         {
                                             if (ralsatix_mid_prop != null)
                                             {
-                                                Marshal.ReleaseComObject(ralsatix_mid_prop);
+                                                ComObjects.Release(ralsatix_mid_prop);
                                                 ralsatix_mid_prop = null;
                                             }
 
                                             if (userProps != null)
                                             {
-                                                Marshal.ReleaseComObject(userProps);
+                                                ComObjects.Release(userProps);
                                                 userProps = null;
                                             }
                                         }
@@ -327,7 +327,7 @@ namespace GalbeNex
                     // the item after the delete.
                     if (apptItem != null)
                     {
-                        Marshal.ReleaseComObject(apptItem);
+                        ComObjects.Release(apptItem);
                         apptItem = null;
                     }
                 }
@@ -553,17 +553,17 @@ namespace GalbeNex
                                         }
                                         if (u_prop != null)
                                         {
-                                            Marshal.ReleaseComObject(u_prop);
+                                            ComObjects.Release(u_prop);
                                             u_prop = null;
                                         }
                                         if (uprops != null)
                                         {
-                                            Marshal.ReleaseComObject(uprops);
+                                            ComObjects.Release(uprops);
                                             uprops = null;
                                         }
                                         if (ralsatix_mod_content != null)
                                         {
-                                            Marshal.ReleaseComObject(ralsatix_mod_content);
+                                            ComObjects.Release(ralsatix_mod_content);
                                             ralsatix_mod_content = null;
                                         }
                                     }
@@ -783,7 +783,7 @@ namespace GalbeNex
                                     {
                                         apptAccess = true;
                                     }
-                                    Marshal.ReleaseComObject(se);
+                                    ComObjects.Release(se);
                                     se = null;
                                 }
                                 if (!apptAccess) //If has access do not go into the else branch
@@ -816,7 +816,7 @@ namespace GalbeNex
                                             if (prop != null)
                                             {
                                                 oldSettings = DataSerializer.Deserialize<SecurePerimeter.Models.UserAdvanceMeetingSettings>(prop.Value);
-                                                Marshal.ReleaseComObject(prop);
+                                                ComObjects.Release(prop);
                                                 prop = null;
                                             }
 
@@ -942,12 +942,12 @@ namespace GalbeNex
                             // released here. Only the id property and the collection are.
                             if (ralsatix_mid_prop != null)
                             {
-                                Marshal.ReleaseComObject(ralsatix_mid_prop);
+                                ComObjects.Release(ralsatix_mid_prop);
                                 ralsatix_mid_prop = null;
                             }
                             if (userProps != null)
                             {
-                                Marshal.ReleaseComObject(userProps);
+                                ComObjects.Release(userProps);
                                 userProps = null;
                             }
                             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
@@ -984,7 +984,7 @@ namespace GalbeNex
 
             if (pa != null)
             {
-                Marshal.ReleaseComObject(pa);
+                ComObjects.Release(pa);
                 pa = null;
             }
 
@@ -1092,7 +1092,7 @@ namespace GalbeNex
             {
                 if (docContent != null)
                 {
-                    Marshal.ReleaseComObject(docContent);
+                    ComObjects.Release(docContent);
                     docContent = null;
                 }
             }
@@ -1124,7 +1124,7 @@ namespace GalbeNex
             {
                 if (rng != null)
                 {
-                    Marshal.ReleaseComObject(rng);
+                    ComObjects.Release(rng);
                     rng = null;
                 }
             }
@@ -1259,13 +1259,13 @@ namespace GalbeNex
             {
                 if (fmtRange != null)
                 {
-                    Marshal.ReleaseComObject(fmtRange);
+                    ComObjects.Release(fmtRange);
                     fmtRange = null;
                 }
 
                 if (docRange != null)
                 {
-                    Marshal.ReleaseComObject(docRange);
+                    ComObjects.Release(docRange);
                     docRange = null;
                 }
             }

@@ -171,7 +171,7 @@ namespace GalbeNex
                     // The owner entry belongs to this method and is released here. Callers never
                     // see it.
                     delegated = !(DoesCurrentUserOwnFolder(owner));
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(owner);
+                    ComObjects.Release(owner);
                     owner = null;
                 }
             }
@@ -193,7 +193,7 @@ namespace GalbeNex
                 if (owner != null)
                 {
                     delegated = !(DoesCurrentUserOwnFolder(owner));
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(owner);
+                    ComObjects.Release(owner);
                     owner = null;
                 }
             }
@@ -640,7 +640,7 @@ namespace GalbeNex
                     if (fol != null)
                     {
                         folder = GetDelegatedFolderInfo(fol);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(fol);
+                        ComObjects.Release(fol);
                         fol = null;
                     }
                 }
@@ -684,7 +684,7 @@ namespace GalbeNex
                             alias = GetExchangeSMTPAliases(owner);
                             String primarySMTPAddress = GetExchangePrimarySMTPFromAddressEntry(owner);
                             folder.PrimarySMTPAddress = primarySMTPAddress;
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(owner);
+                            ComObjects.Release(owner);
                             owner = null;
                         }
                     }
@@ -695,7 +695,7 @@ namespace GalbeNex
                         {
                             alias = GetGoogleAppsSyncStoreOwner(store);
                             folder.PrimarySMTPAddress = alias;
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                            ComObjects.Release(store);
                             store = null;
                         }
                     }
@@ -734,7 +734,7 @@ namespace GalbeNex
                                     folder.PrimarySMTPAddress = "";
                                     alias = "";
                                 }
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(r);
+                                ComObjects.Release(r);
                                 r = null;
                             }
                         }
@@ -770,7 +770,7 @@ namespace GalbeNex
                     if (fol != null)
                     {
                         storeOwner = GetStoreOwner(fol);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(fol);
+                        ComObjects.Release(fol);
                         fol = null;
                     }
                 }
@@ -798,7 +798,7 @@ namespace GalbeNex
                     if (store != null)
                     {
                         storeOwner = GetExchangeStoreOwner(store);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                        ComObjects.Release(store);
                         store = null;
                     }
                 }
@@ -813,7 +813,7 @@ namespace GalbeNex
                     if (store != null)
                     {
                         storeOwner = GetGoogleAppsSyncStoreOwner(store);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                        ComObjects.Release(store);
                         store = null;
                     }
                 }
@@ -846,7 +846,7 @@ namespace GalbeNex
                     if (fol != null)
                     {
                         aeRet = GetStoreOwnerAsAddressEntry(fol);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(fol);
+                        ComObjects.Release(fol);
                         fol = null;
                     }
                 }
@@ -876,7 +876,7 @@ namespace GalbeNex
                     if (store != null)
                     {
                         aeRet = GetExchangeStoreOwnerAsAddressEntry(store);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                        ComObjects.Release(store);
                         store = null;
                     }
                 }
@@ -892,7 +892,7 @@ namespace GalbeNex
                         {
                             aeRet = r.AddressEntry;
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(r);
+                        ComObjects.Release(r);
                         r = null;
                     }
                 }
@@ -902,7 +902,7 @@ namespace GalbeNex
                     if (store != null)
                     {
                         aeRet = GetGoogleAppsSyncStoreOwnerAsAddressEntry(store);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                        ComObjects.Release(store);
                         store = null;
                     }
                 }
@@ -925,7 +925,7 @@ namespace GalbeNex
                         {
                             aeRet = GetPSTFileOwnerAsAddressEntry(GetDelegatedFolderInfo(fol));
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                        ComObjects.Release(store);
                         store = null;
                     }
                     else
@@ -987,7 +987,7 @@ namespace GalbeNex
                         aliases = (String[])pa.GetProperty(PR_EMS_AB_PROXY_ADDRESSES);
                     }
                     catch (System.Exception e) { _logger.Error(e.Message, e); aliases = null; }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                    ComObjects.Release(pa);
                     pa = null;
                 }
             }
@@ -1021,10 +1021,10 @@ namespace GalbeNex
                         {
                             ownsFolder = true;
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(crAdd);
+                        ComObjects.Release(crAdd);
                         crAdd = null;
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(cr);
+                    ComObjects.Release(cr);
                     cr = null;
                 }
             }
@@ -1141,7 +1141,7 @@ namespace GalbeNex
                         }
                     }
                     catch (System.Exception ex) { _logger.Error(ex.Message, ex); }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                    ComObjects.Release(pa);
                     pa = null;
                 }
             }
@@ -1173,7 +1173,7 @@ namespace GalbeNex
                         }
                     }
                     catch (System.Exception ex) { _logger.Error(ex.Message, ex); }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                    ComObjects.Release(pa);
                     pa = null;
                 }
             }
@@ -1204,7 +1204,7 @@ namespace GalbeNex
                         }
                     }
                     catch (System.Exception ex) { _logger.Error(ex.Message, ex); }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                    ComObjects.Release(pa);
                     pa = null;
                 }
             }
@@ -1247,14 +1247,14 @@ namespace GalbeNex
                             if (eu != null)
                             {
                                 storeOwner = eu.PrimarySmtpAddress;
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(eu);
+                                ComObjects.Release(eu);
                                 eu = null;
                             }
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(ae);
+                        ComObjects.Release(ae);
                         ae = null;
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(cr);
+                    ComObjects.Release(cr);
                     cr = null;
                 }
             }
@@ -1303,14 +1303,14 @@ namespace GalbeNex
                                 if (eu != null)
                                 {
                                     storeOwner = eu.PrimarySmtpAddress;
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(eu);
+                                    ComObjects.Release(eu);
                                     eu = null;
                                 }
                             }
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(ae);
+                            ComObjects.Release(ae);
                             ae = null;
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(cr);
+                        ComObjects.Release(cr);
                         cr = null;
                     }
                 }
@@ -1346,10 +1346,10 @@ namespace GalbeNex
                             if (store != null)
                             {
                                 exOwner = GetMailboxSMTPFromStoreID(store);
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                                ComObjects.Release(store);
                                 store = null;
                             }
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(fol);
+                            ComObjects.Release(fol);
                             fol = null;
                         }
                     }
@@ -1400,12 +1400,12 @@ namespace GalbeNex
                         {
                             _logger.Error(se.Message, se);
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                        ComObjects.Release(pa);
                         pa = null;
                     }
                     // Releases the caller's store object. Every caller shown here releases the
                     // same store again afterwards.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                    ComObjects.Release(store);
                     store = null;
                 }
             }
@@ -1432,10 +1432,10 @@ namespace GalbeNex
                         if (store != null)
                         {
                             gSyncOwner = GetGoogleAppsSyncStoreOwner(store);
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                            ComObjects.Release(store);
                             store = null;
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(fol);
+                        ComObjects.Release(fol);
                         fol = null;
                     }
                 }
@@ -1464,7 +1464,7 @@ namespace GalbeNex
                     {
                         retVal = cr.AddressEntry;
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(cr);
+                    ComObjects.Release(cr);
                     cr = null;
                 }
             }
@@ -1499,7 +1499,7 @@ namespace GalbeNex
                             {
                                 retVal = r.AddressEntry;
                             }
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(r);
+                            ComObjects.Release(r);
                             r = null;
                         }
                     }
@@ -1540,10 +1540,10 @@ namespace GalbeNex
                             if (store != null)
                             {
                                 exOwner = GetMailboxOwnerAsAddressEntry(store);
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                                ComObjects.Release(store);
                                 store = null;
                             }
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(fol);
+                            ComObjects.Release(fol);
                             fol = null;
                         }
                     }
@@ -1598,7 +1598,7 @@ namespace GalbeNex
                         {
                             exOwner = r.AddressEntry;
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(r);
+                        ComObjects.Release(r);
                         r = null;
                     }
                 }
@@ -1633,7 +1633,7 @@ namespace GalbeNex
                                 {
                                     gSyncOwner = r.AddressEntry;
                                 }
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(r);
+                                ComObjects.Release(r);
                                 r = null;
                             }
                         }
@@ -1641,11 +1641,11 @@ namespace GalbeNex
                         {
                             _logger.Error(se.Message, se);
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                        ComObjects.Release(pa);
                         pa = null;
                     }
                     // Same as above: the caller's store is released here and again by the caller.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                    ComObjects.Release(store);
                     store = null;
                 }
             }
@@ -1672,10 +1672,10 @@ namespace GalbeNex
                         if (store != null)
                         {
                             gSyncOwner = GetGoogleAppsSyncStoreOwnerAsAddressEntry(store);
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                            ComObjects.Release(store);
                             store = null;
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(fol);
+                        ComObjects.Release(fol);
                         fol = null;
                     }
                 }
@@ -1700,7 +1700,7 @@ namespace GalbeNex
                     if (pa != null)
                     {
                         retVal = MDBProviderToString(pa);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                        ComObjects.Release(pa);
                         pa = null;
                     }
                 }
@@ -1727,7 +1727,7 @@ namespace GalbeNex
                     if (pa != null)
                     {
                         retVal = MDBProviderToString(pa);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                        ComObjects.Release(pa);
                         pa = null;
                     }
                 }
@@ -1753,7 +1753,7 @@ namespace GalbeNex
                     if (pa != null)
                     {
                         retVal = MDBProviderToString(pa);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                        ComObjects.Release(pa);
                         pa = null;
                     }
                 }
@@ -1808,7 +1808,7 @@ namespace GalbeNex
                     {
                         _logger.Error(se.Message, se);
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                    ComObjects.Release(store);
                     store = null;
                 }
                 else
@@ -1846,7 +1846,7 @@ namespace GalbeNex
                     folderProvider.ProviderGuid = GOOGLE_APPS_SYNC_PROVIDER;
                     folderProvider.ProviderID = PROVIDER_GOOGLE_APPS_SYNC_ID;
                     folderProvider.ProviderName = PROVIDER_GOOGLE_APPS_SYNC_NAME;
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                    ComObjects.Release(store);
                     store = null;
                 }
             }
@@ -1928,7 +1928,7 @@ namespace GalbeNex
                             {
                                 _logger.Error(se.Message, se);
                             }
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                            ComObjects.Release(pa);
                             pa = null;
                         }
                     }
@@ -1952,7 +1952,7 @@ namespace GalbeNex
                             folderProvider.ProviderName = PROVIDER_PST_NAME;
                         }
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(si);
+                    ComObjects.Release(si);
                     si = null;
                 }
                 else
@@ -2008,7 +2008,7 @@ namespace GalbeNex
                         }
                     }
                     catch (System.Exception ex) { _logger.Error(ex.Message, ex); }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                    ComObjects.Release(pa);
                     pa = null;
                 }
             }
@@ -2060,7 +2060,7 @@ namespace GalbeNex
                     {
                         returnValue = true;
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
+                    ComObjects.Release(store);
                     store = null;
                 }
             }
@@ -2082,7 +2082,7 @@ namespace GalbeNex
                 if ((cr != null) && (cr.Resolved))
                 {
                     smtp = cr.AddressEntry;
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(cr);
+                    ComObjects.Release(cr);
                     cr = null;
                 }
             }
@@ -2114,10 +2114,10 @@ namespace GalbeNex
                         {
                             storeOwner = r.AddressEntry;
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(r);
+                        ComObjects.Release(r);
                         r = null;
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                    ComObjects.Release(pa);
                     pa = null;
                 }
             }
@@ -2145,13 +2145,13 @@ namespace GalbeNex
                         if (eu != null)
                         {
                             sPrimarySMTPAddress = eu.PrimarySmtpAddress;
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(eu);
+                            ComObjects.Release(eu);
                             eu = null;
                         }
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(ae);
+                        ComObjects.Release(ae);
                         ae = null;
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(cr);
+                    ComObjects.Release(cr);
                     cr = null;
                 }
             }
@@ -2176,7 +2176,7 @@ namespace GalbeNex
                     if (eu != null)
                     {
                         sPrimarySMTPAddress = eu.PrimarySmtpAddress;
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(eu);
+                        ComObjects.Release(eu);
                         eu = null;
                     }
                 }
@@ -2199,7 +2199,7 @@ namespace GalbeNex
                 if (pa != null)
                 {
                     smtpAddress = GetSMTPFromEX(GetMailboxDNFromStoreID(pa));
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                    ComObjects.Release(pa);
                     pa = null;
                 }
             }
@@ -2221,7 +2221,7 @@ namespace GalbeNex
                 if (pa != null)
                 {
                     smtpAddress = GetSMTPFromEX(GetMailboxDNFromStoreID(pa));
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pa);
+                    ComObjects.Release(pa);
                     pa = null;
                 }
             }
@@ -2254,16 +2254,16 @@ namespace GalbeNex
                                 if (eu != null)
                                 {
                                     smtpAddress = eu.PrimarySmtpAddress;
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(eu);
+                                    ComObjects.Release(eu);
                                     eu = null;
                                 }
                             }
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(o);
+                            ComObjects.Release(o);
                             o = null;
                         }
                     }
 
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(r);
+                    ComObjects.Release(r);
                     r = null;
                 }
             }

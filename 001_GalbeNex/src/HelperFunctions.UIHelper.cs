@@ -69,7 +69,7 @@ namespace GalbeNex
             // its reference after this method returns.
             if (apptItem != null)
             {
-              Marshal.ReleaseComObject(apptItem);
+              ComObjects.Release(apptItem);
               apptItem = null;
             }
           }
@@ -179,17 +179,17 @@ namespace GalbeNex
             // including exceptions, so Outlook does not keep the references alive.
             if (pmMeetNow != null)
             {
-              Marshal.ReleaseComObject(pmMeetNow);
+              ComObjects.Release(pmMeetNow);
               pmMeetNow = null;
             }
             if (idProp != null)
             {
-              Marshal.ReleaseComObject(idProp);
+              ComObjects.Release(idProp);
               idProp = null;
             }
             if (userProperties != null)
             {
-              Marshal.ReleaseComObject(userProperties);
+              ComObjects.Release(userProperties);
               userProperties = null;
             }
           }
@@ -271,17 +271,17 @@ namespace GalbeNex
           {
             if (pmMeetNow != null)
             {
-              Marshal.ReleaseComObject(pmMeetNow);
+              ComObjects.Release(pmMeetNow);
               pmMeetNow = null;
             }
             if (idProp != null)
             {
-              Marshal.ReleaseComObject(idProp);
+              ComObjects.Release(idProp);
               idProp = null;
             }
             if (userProperties != null)
             {
-              Marshal.ReleaseComObject(userProperties);
+              ComObjects.Release(userProperties);
               userProperties = null;
             }
           }

@@ -157,7 +157,7 @@ namespace GalbeNex
                             // back-end removal or Delete call happens here and the flag stays
                             // false, so the client's default delete still removes the item.
                             isAppointmentRALSATIXPending = pa.GetProperty("http://schemas.microsoft.com/mapi/id/{00062002-0000-0000-C000-000000000046}/8229000B");
-                            Marshal.ReleaseComObject(pa);
+                            ComObjects.Release(pa);
                             pa = null;
                         }
 

@@ -147,17 +147,17 @@ namespace GalbeNex
                 //Release the toRange, toBM and UpBM  objects
                 if (toRange != null)
                 {
-                    Marshal.ReleaseComObject(toRange);
+                    ComObjects.Release(toRange);
                     toRange = null;
                 }
                 if (toBM != null)
                 {
-                    Marshal.ReleaseComObject(toBM);
+                    ComObjects.Release(toBM);
                     toBM = null;
                 }
                 if (UpBm != null)
                 {
-                    Marshal.ReleaseComObject(UpBm);
+                    ComObjects.Release(UpBm);
                     UpBm = null;
                 }
             }
@@ -211,17 +211,17 @@ namespace GalbeNex
             // it. The caller's reference is unusable after this call.
             if (apptItem != null)
             {
-                Marshal.ReleaseComObject(apptItem);
+                ComObjects.Release(apptItem);
                 apptItem = null;
             }
             if (toRange != null)
             {
-                Marshal.ReleaseComObject(toRange);
+                ComObjects.Release(toRange);
                 toRange = null;
             }
             if (range != null)
             {
-                Marshal.ReleaseComObject(range);
+                ComObjects.Release(range);
                 range = null;
             }
         }
@@ -260,7 +260,7 @@ namespace GalbeNex
             // The appointment is released, so the caller must not use apptItem afterwards.
             if (apptItem != null)
             {
-                Marshal.ReleaseComObject(apptItem);
+                ComObjects.Release(apptItem);
                 apptItem = null;
             }
         }
@@ -298,7 +298,7 @@ namespace GalbeNex
 
                 if (apptItem != null)
                 {
-                    Marshal.ReleaseComObject(apptItem);
+                    ComObjects.Release(apptItem);
                     apptItem = null;
                 }
             }
@@ -937,7 +937,7 @@ namespace GalbeNex
                                         Globals.eventData[21] = rcp.ToString(); //Recurrence Pattern - Index 22
                                     // This runs even when rcp is null. It sits outside the null
                                     // check.
-                                    Marshal.ReleaseComObject(rcp);
+                                    ComObjects.Release(rcp);
                                     rcp = null;
                                 }
                                 var oAtts = apptItem.Attachments;
@@ -946,7 +946,7 @@ namespace GalbeNex
                                     Globals.eventData[22] = "true"; //Is Attachment - Index 23
                                     // Attachments is released only when it holds items. An empty
                                     // collection is left to the garbage collector.
-                                    Marshal.ReleaseComObject(oAtts);
+                                    ComObjects.Release(oAtts);
                                     oAtts = null;
                                 }
                                 else

@@ -122,7 +122,7 @@ namespace GalbeNex
                                     // This writes a bool here, while other paths write the string
                                     // form of a bool.
                                     pmTagProp.Value = Convert.ToBoolean(false);
-                                    Marshal.ReleaseComObject(pmTagProp);
+                                    ComObjects.Release(pmTagProp);
                                     pmTagProp = null;
                                 }
                                 isMeetingTypeChanged = true;
@@ -142,17 +142,17 @@ namespace GalbeNex
 
                     if (pmTag != null)
                     {
-                        Marshal.ReleaseComObject(pmTag);
+                        ComObjects.Release(pmTag);
                         pmTag = null;
                     }
                     if (advncMtngOptProp != null)
                     {
-                        Marshal.ReleaseComObject(advncMtngOptProp);
+                        ComObjects.Release(advncMtngOptProp);
                         advncMtngOptProp = null;
                     }
                     if (meetingId != null)
                     {
-                        Marshal.ReleaseComObject(meetingId);
+                        ComObjects.Release(meetingId);
                         meetingId = null;
                     }
 
@@ -223,7 +223,7 @@ namespace GalbeNex
                                     }
                                     if (inspector != null)
                                     {
-                                        Marshal.ReleaseComObject(inspector);
+                                        ComObjects.Release(inspector);
                                         inspector = null;
                                     }
                                 }
@@ -270,7 +270,7 @@ namespace GalbeNex
                                     _logger.ErrorFormat("Problem in saving delegator meeting advnaced options. Status:{0}", httpCode);
                                     Show(Resources.launch_error, Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 }
-                                Marshal.ReleaseComObject(_advncMtngOptProp);
+                                ComObjects.Release(_advncMtngOptProp);
                                 _advncMtngOptProp = null;
                             }
                         }
@@ -280,7 +280,7 @@ namespace GalbeNex
                 // exception is thrown, the item itself is still released in finally.
                 if (userProperties != null)
                 {
-                    Marshal.ReleaseComObject(userProperties);
+                    ComObjects.Release(userProperties);
                     userProperties = null;
                 }
             }
@@ -295,7 +295,7 @@ namespace GalbeNex
                 StopSpinner();
                 if (apptItem != null)
                 {
-                    Marshal.ReleaseComObject(apptItem);
+                    ComObjects.Release(apptItem);
                     apptItem = null;
                 }
             }

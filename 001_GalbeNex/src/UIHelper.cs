@@ -70,7 +70,7 @@ namespace GalbeNex
                     // exception is thrown.
                     if (apptItem != null)
                     {
-                        Marshal.ReleaseComObject(apptItem);
+                        ComObjects.Release(apptItem);
                         apptItem = null;
                     }
                 }

@@ -98,19 +98,19 @@ namespace GalbeNex.MeetingRequestHandler
                 //clean up
                 if (oAE != null)
                 {
-                    Marshal.ReleaseComObject(oAE);
+                    ComObjects.Release(oAE);
                     oAE = null;
                 }
 
                 if (oRecip != null)
                 {
-                    Marshal.ReleaseComObject(oRecip);
+                    ComObjects.Release(oRecip);
                     oRecip = null;
                 }
 
                 if (oRecips != null)
                 {
-                    Marshal.ReleaseComObject(oRecips);
+                    ComObjects.Release(oRecips);
                     oRecips = null;
                 }
                 _logger.InfoFormat("Meeting Data - Name:{0}, TZ:{1}, Start:{2}, End:{3}, OccurenceCount:{4}"
@@ -205,7 +205,7 @@ namespace GalbeNex.MeetingRequestHandler
                     //clean up
                     if (recurPatt != null)
                     {
-                        Marshal.ReleaseComObject(recurPatt);
+                        ComObjects.Release(recurPatt);
                         recurPatt = null;
                     }
                 }
@@ -302,7 +302,7 @@ namespace GalbeNex.MeetingRequestHandler
                     if (eventId != null)
                     {
                         eventId.Value = Convert.ToString(delegateMeeting.Id);
-                        Marshal.ReleaseComObject(eventId);
+                        ComObjects.Release(eventId);
                         eventId = null;
                     }
 
@@ -328,7 +328,7 @@ namespace GalbeNex.MeetingRequestHandler
                         {
                             apptItem.Save();
                         }
-                        Marshal.ReleaseComObject(meetingIDPropMeeting);
+                        ComObjects.Release(meetingIDPropMeeting);
                         meetingIDPropMeeting = null;
                     }
 
@@ -336,7 +336,7 @@ namespace GalbeNex.MeetingRequestHandler
                     if (meetingVersion != null)
                     {
                         meetingVersion.Value = Globals.APPOINTMENT_VERSION;
-                        Marshal.ReleaseComObject(meetingVersion);
+                        ComObjects.Release(meetingVersion);
                         meetingVersion = null;
                     }
 
@@ -351,7 +351,7 @@ namespace GalbeNex.MeetingRequestHandler
                 //cleanup
                 if (userProperties != null)
                 {
-                    Marshal.ReleaseComObject(userProperties);
+                    ComObjects.Release(userProperties);
                     userProperties = null;
                 }
             }
@@ -416,7 +416,7 @@ namespace GalbeNex.MeetingRequestHandler
                     if (eventId != null)
                     {
                         eventId.Value = Convert.ToString(delegateMeeting.Id);
-                        Marshal.ReleaseComObject(eventId);
+                        ComObjects.Release(eventId);
                         eventId = null;
                     }
 
@@ -435,7 +435,7 @@ namespace GalbeNex.MeetingRequestHandler
                         {
                             apptItem.Save();
                         }
-                        Marshal.ReleaseComObject(meetingIDPropMeeting);
+                        ComObjects.Release(meetingIDPropMeeting);
                         meetingIDPropMeeting = null;
                     }
 
@@ -443,7 +443,7 @@ namespace GalbeNex.MeetingRequestHandler
                     if (meetingVersion != null)
                     {
                         meetingVersion.Value = Globals.APPOINTMENT_VERSION;
-                        Marshal.ReleaseComObject(meetingVersion);
+                        ComObjects.Release(meetingVersion);
                         meetingVersion = null;
                     }
                 }
@@ -455,7 +455,7 @@ namespace GalbeNex.MeetingRequestHandler
                 //cleanup
                 if (userProperties != null)
                 {
-                    Marshal.ReleaseComObject(userProperties);
+                    ComObjects.Release(userProperties);
                     userProperties = null;
                 }
             }
@@ -488,7 +488,7 @@ namespace GalbeNex.MeetingRequestHandler
                     if (customPropMeetingVersion != null)
                     {
                         customPropMeetingVersion.Value = Globals.APPOINTMENT_VERSION;
-                        Marshal.ReleaseComObject(customPropMeetingVersion);
+                        ComObjects.Release(customPropMeetingVersion);
                         customPropMeetingVersion = null;
                     }
                 }
@@ -496,7 +496,7 @@ namespace GalbeNex.MeetingRequestHandler
                 //cleanup
                 if (props != null)
                 {
-                    Marshal.ReleaseComObject(props);
+                    ComObjects.Release(props);
                     props = null;
                 }
             }
@@ -532,7 +532,7 @@ namespace GalbeNex.MeetingRequestHandler
                     if (propp_tag != null)
                     {
                         scheduledMeeting = Convert.ToBoolean(propp_tag.Value);
-                        Marshal.ReleaseComObject(propp_tag);
+                        ComObjects.Release(propp_tag);
                         propp_tag = null;
                     }
                     else
@@ -558,7 +558,7 @@ namespace GalbeNex.MeetingRequestHandler
                                 status = data.StatusCode;
                             }
 
-                            Marshal.ReleaseComObject(eventIdPersonal);
+                            ComObjects.Release(eventIdPersonal);
                             eventIdPersonal = null;
                         }
                         else
@@ -580,7 +580,7 @@ namespace GalbeNex.MeetingRequestHandler
                                 status = data.StatusCode;
                             }
 
-                            Marshal.ReleaseComObject(eventId);
+                            ComObjects.Release(eventId);
                             eventId = null;
                         }
                         else
@@ -634,7 +634,7 @@ namespace GalbeNex.MeetingRequestHandler
                         if (propp_tag != null)
                         {
                             scheduledMeeting = Convert.ToBoolean(propp_tag.Value);
-                            Marshal.ReleaseComObject(propp_tag);
+                            ComObjects.Release(propp_tag);
                             propp_tag = null;
                         }
 
@@ -647,7 +647,7 @@ namespace GalbeNex.MeetingRequestHandler
                             status = request.GetMailContentDelegatorPersonalMeeting(ref participantContent, ref moderatorContent, false);
                         }
 
-                        Marshal.ReleaseComObject(props);
+                        ComObjects.Release(props);
                         props = null;
                     }
                     else
@@ -748,7 +748,7 @@ namespace GalbeNex.MeetingRequestHandler
                         if (userPropContentModerator != null)
                         {
                             userPropContentModerator.Value = moderatorContent;
-                            Marshal.ReleaseComObject(userPropContentModerator);
+                            ComObjects.Release(userPropContentModerator);
                             userPropContentModerator = null;
                         }
                     }
@@ -774,7 +774,7 @@ namespace GalbeNex.MeetingRequestHandler
                             {
                                 apptItem.Save();
                             }
-                            Marshal.ReleaseComObject(customPropAdvncMtngOptions);
+                            ComObjects.Release(customPropAdvncMtngOptions);
                             customPropAdvncMtngOptions = null;
                         }
                         else
@@ -787,14 +787,14 @@ namespace GalbeNex.MeetingRequestHandler
                                 {
                                     apptItem.Save();
                                 }
-                                Marshal.ReleaseComObject(customPropAdvOptions);
+                                ComObjects.Release(customPropAdvOptions);
                                 customPropAdvOptions = null;
                             }
                         }
                     }
 
                     //cleanup
-                    Marshal.ReleaseComObject(userProperties);
+                    ComObjects.Release(userProperties);
                     userProperties = null;
                 }
                 else
@@ -811,13 +811,13 @@ namespace GalbeNex.MeetingRequestHandler
             {
                 if (oInspector != null)
                 {
-                    Marshal.ReleaseComObject(oInspector);
+                    ComObjects.Release(oInspector);
                     oInspector = null;
                 }
 
                 if (oWDoc != null)
                 {
-                    Marshal.ReleaseComObject(oWDoc);
+                    ComObjects.Release(oWDoc);
                     oWDoc = null;
                 }
             }

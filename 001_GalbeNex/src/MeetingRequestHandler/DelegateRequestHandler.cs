@@ -243,7 +243,7 @@ namespace GalbeNex.MeetingRequestHandler
                                 ApptItem.Save();
                             }
 
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(UserPropRALSATIXAdvncMtngOpt);
+                            ComObjects.Release(UserPropRALSATIXAdvncMtngOpt);
                             UserPropRALSATIXAdvncMtngOpt = null;
                         }
 
@@ -264,19 +264,19 @@ namespace GalbeNex.MeetingRequestHandler
                                 ApptItem.Save();
                             }
 
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(UserPropBJNpmtag);
+                            ComObjects.Release(UserPropBJNpmtag);
                             UserPropBJNpmtag = null;
                         }
 
                         // This reads the id property after it was written above, so the log shows
                         // the value stored on the item.
                         _logger.InfoFormat("Meeting created. RALSATIX Meeting ID: {0}", UserPropRALSATIXMid.Value);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(UserPropRALSATIXMid);
+                        ComObjects.Release(UserPropRALSATIXMid);
                         UserPropRALSATIXMid = null;
 
                         // The collection is released last, after every property taken from it has
                         // been released.
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(UserProps);
+                        ComObjects.Release(UserProps);
                         UserProps = null;
 
                         StatusCode = 200;
@@ -352,7 +352,7 @@ namespace GalbeNex.MeetingRequestHandler
                             // item is saved after the options are written, before the personal
                             // tag.
                             ApptItem.Save();
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(UserPropRALSATIXAdvncMtngOpt);
+                            ComObjects.Release(UserPropRALSATIXAdvncMtngOpt);
                             UserPropRALSATIXAdvncMtngOpt = null;
                         }
 
@@ -363,16 +363,16 @@ namespace GalbeNex.MeetingRequestHandler
                             // The tag is always true on this path. No save follows it here, so it
                             // persists only if the item is saved later.
                             UserPropBJNpmtag.Value = Convert.ToString(true);
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(UserPropBJNpmtag);
+                            ComObjects.Release(UserPropBJNpmtag);
                             UserPropBJNpmtag = null;
                         }
 
 
                         _logger.InfoFormat("Meeting created. RALSATIX Meeting ID: {0}", UserPropRALSATIXMid.Value);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(UserPropRALSATIXMid);
+                        ComObjects.Release(UserPropRALSATIXMid);
                         UserPropRALSATIXMid = null;
 
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(UserProps);
+                        ComObjects.Release(UserProps);
                         UserProps = null;
                         // As in MeetingCreateRequest, a 201 is reported as 200.
                         StatusCode = 200;
@@ -415,7 +415,7 @@ namespace GalbeNex.MeetingRequestHandler
                     // DelegateScheduledMeeting starts with. The update is still sent.
                     scheduleMeeting.Id = (string)UserPropDelegateMid.Value;
                     _logger.InfoFormat("Meeting ID: {0}", scheduleMeeting.Id);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(UserPropDelegateMid);
+                    ComObjects.Release(UserPropDelegateMid);
                     UserPropDelegateMid = null;
                 }
 
@@ -459,7 +459,7 @@ namespace GalbeNex.MeetingRequestHandler
                         scheduleMeeting.DelegatorMeetingAdvancedOptions.ShowAllAttendeesInMeetingInvite = advancedOptions.ShowAllAttendeesInMeetingInvite;
                         scheduleMeeting.DelegatorMeetingAdvancedOptions.VideoBestFit = advancedOptions.VideoBestFit;
 
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(UserPropDelegateAdvOpt);
+                        ComObjects.Release(UserPropDelegateAdvOpt);
                         UserPropDelegateAdvOpt = null;
                     }
                 }
@@ -468,7 +468,7 @@ namespace GalbeNex.MeetingRequestHandler
                 // itself, not this reference.
                 if (UserProps != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(UserProps);
+                    ComObjects.Release(UserProps);
                     UserProps = null;
                 }
 

@@ -145,17 +145,17 @@ namespace GalbeNex.MeetingRequestHandler
                 // passes' references are left for the runtime to collect.
                 if (addrEntry != null)
                 {
-                    Marshal.ReleaseComObject(addrEntry);
+                    ComObjects.Release(addrEntry);
                     addrEntry = null;
                 }
                 if (recip != null)
                 {
-                    Marshal.ReleaseComObject(recip);
+                    ComObjects.Release(recip);
                     recip = null;
                 }
                 if (recips != null)
                 {
-                    Marshal.ReleaseComObject(recips);
+                    ComObjects.Release(recips);
                     recips = null;
                 }
 
@@ -208,7 +208,7 @@ namespace GalbeNex.MeetingRequestHandler
                                 // Convert.ToBoolean throws FormatException on other text, and the
                                 // outer catch turns that into HTTP_BAD_REQUEST_CODE.
                                 bPersonalMeeting = Convert.ToBoolean(flagPersonalMeeting.Value);
-                                Marshal.ReleaseComObject(flagPersonalMeeting);
+                                ComObjects.Release(flagPersonalMeeting);
                                 flagPersonalMeeting = null;
                             }
 
@@ -222,7 +222,7 @@ namespace GalbeNex.MeetingRequestHandler
                                     // exception ends up as HTTP_BAD_REQUEST_CODE in the outer
                                     // catch.
                                     retrievedMeeting = Globals.MeetingScheduler.GetScheduledMeeting(long.Parse(meetingId));
-                                    Marshal.ReleaseComObject(meetingID);
+                                    ComObjects.Release(meetingID);
                                     meetingID = null;
                                 }
                                 else
@@ -253,7 +253,7 @@ namespace GalbeNex.MeetingRequestHandler
 
                             if (props != null)
                             {
-                                Marshal.ReleaseComObject(props);
+                                ComObjects.Release(props);
                                 props = null;
                             }
                         }
@@ -361,7 +361,7 @@ namespace GalbeNex.MeetingRequestHandler
 
                     if (flagPersonalMeeting != null)
                     {
-                        Marshal.ReleaseComObject(flagPersonalMeeting);
+                        ComObjects.Release(flagPersonalMeeting);
                         flagPersonalMeeting = null;
                     }
                 }
@@ -373,13 +373,13 @@ namespace GalbeNex.MeetingRequestHandler
 
                 if (advancOption != null)
                 {
-                    Marshal.ReleaseComObject(advancOption);
+                    ComObjects.Release(advancOption);
                     advancOption = null;
                 }
 
                 if (props != null)
                 {
-                    Marshal.ReleaseComObject(props);
+                    ComObjects.Release(props);
                     props = null;
                 }
             }
@@ -435,13 +435,13 @@ namespace GalbeNex.MeetingRequestHandler
 
                 if (personalFlag != null)
                 {
-                    Marshal.ReleaseComObject(personalFlag);
+                    ComObjects.Release(personalFlag);
                     personalFlag = null;
                 }
 
                 if (props != null)
                 {
-                    Marshal.ReleaseComObject(props);
+                    ComObjects.Release(props);
                     props = null;
                 }
             }
@@ -544,7 +544,7 @@ namespace GalbeNex.MeetingRequestHandler
 
                     if (patt != null)
                     {
-                        Marshal.ReleaseComObject(patt);
+                        ComObjects.Release(patt);
                         patt = null;
                     }
 
@@ -620,13 +620,13 @@ namespace GalbeNex.MeetingRequestHandler
                 }
                 if (advancOption != null)
                 {
-                    Marshal.ReleaseComObject(advancOption);
+                    ComObjects.Release(advancOption);
                     advancOption = null;
                 }
 
                 if (props != null)
                 {
-                    Marshal.ReleaseComObject(props);
+                    ComObjects.Release(props);
                     props = null;
                 }
             }
@@ -853,14 +853,14 @@ namespace GalbeNex.MeetingRequestHandler
                     if (meetingVersion != null)
                     {
                         meetingVersion.Value = Globals.APPOINTMENT_VERSION;
-                        Marshal.ReleaseComObject(meetingVersion);
+                        ComObjects.Release(meetingVersion);
                         meetingVersion = null;
                     }
                 }
 
                 if (props != null)
                 {
-                    Marshal.ReleaseComObject(props);
+                    ComObjects.Release(props);
                     props = null;
                 }
             }
@@ -935,14 +935,14 @@ namespace GalbeNex.MeetingRequestHandler
                     if (meetingVersion != null)
                     {
                         meetingVersion.Value = Globals.APPOINTMENT_VERSION;
-                        Marshal.ReleaseComObject(meetingVersion);
+                        ComObjects.Release(meetingVersion);
                         meetingVersion = null;
                     }
                 }
 
                 if (props != null)
                 {
-                    Marshal.ReleaseComObject(props);
+                    ComObjects.Release(props);
                     props = null;
                 }
             }
@@ -974,14 +974,14 @@ namespace GalbeNex.MeetingRequestHandler
                     if (meetingVersion != null)
                     {
                         meetingVersion.Value = Globals.APPOINTMENT_VERSION;
-                        Marshal.ReleaseComObject(meetingVersion);
+                        ComObjects.Release(meetingVersion);
                         meetingVersion = null;
                     }
                 }
 
                 if (props != null)
                 {
-                    Marshal.ReleaseComObject(props);
+                    ComObjects.Release(props);
                     props = null;
                 }  
             }
@@ -1018,7 +1018,7 @@ namespace GalbeNex.MeetingRequestHandler
                     if (flagPersonalMeeting != null)
                     {
                         bPersonalMeeting = Convert.ToBoolean(flagPersonalMeeting.Value);
-                        Marshal.ReleaseComObject(flagPersonalMeeting);
+                        ComObjects.Release(flagPersonalMeeting);
                         flagPersonalMeeting = null;
                     }
 
@@ -1031,7 +1031,7 @@ namespace GalbeNex.MeetingRequestHandler
                             // long.Parse throws on a non-numeric ID, and the catch turns that into
                             // HTTP_BAD_REQUEST_CODE.
                             retrievedMeeting = composer.RestApi( Globals.RALSATIX_REST_SERVICE_URL).GetScheduledMeeting(long.Parse(meetingId));
-                            Marshal.ReleaseComObject(meetingID);
+                            ComObjects.Release(meetingID);
                             meetingID = null;
                         }
                         else
@@ -1091,7 +1091,7 @@ namespace GalbeNex.MeetingRequestHandler
                     {
                         meetingId = meetingID.Value;
                         responseCode = request.GetMailContent(long.Parse(meetingId), ref participantCode, false);
-                        Marshal.ReleaseComObject(meetingID);
+                        ComObjects.Release(meetingID);
                         meetingID = null;
                     }
                     else
@@ -1135,7 +1135,7 @@ namespace GalbeNex.MeetingRequestHandler
                     {
                         meetingId = meetingID.Value;
                         responseCode = request.GetMailContent(long.Parse(meetingId), ref moderatorContent, true);
-                        Marshal.ReleaseComObject(meetingID);
+                        ComObjects.Release(meetingID);
                         meetingID = null;
                     }
                     else
@@ -1223,11 +1223,11 @@ namespace GalbeNex.MeetingRequestHandler
                         if (contentTag != null)
                         {
                             contentTag.Value = moderatorContent;
-                            Marshal.ReleaseComObject(contentTag);
+                            ComObjects.Release(contentTag);
                             contentTag = null;
                         }
                     }
-                    Marshal.ReleaseComObject(props);
+                    ComObjects.Release(props);
                     props = null;
                 }
                 else
@@ -1266,7 +1266,7 @@ namespace GalbeNex.MeetingRequestHandler
                     {
                         meetingId = meetingID.Value;
                         responseCode = request.GetMailContent(long.Parse(meetingId), ref moderatorContent, false);
-                        Marshal.ReleaseComObject(meetingID);
+                        ComObjects.Release(meetingID);
                         meetingID = null;
                     }
                     else
@@ -1342,11 +1342,11 @@ namespace GalbeNex.MeetingRequestHandler
                         if (contentTag != null)
                         {
                             contentTag.Value = moderatorContent;
-                            Marshal.ReleaseComObject(contentTag);
+                            ComObjects.Release(contentTag);
                             contentTag = null;
                         }
                     }
-                    Marshal.ReleaseComObject(props);
+                    ComObjects.Release(props);
                     props = null;
                 }
                 else

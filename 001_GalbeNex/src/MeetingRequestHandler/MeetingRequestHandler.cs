@@ -217,7 +217,7 @@ namespace GalbeNex.MeetingRequestHandler
                                 // Each COM object taken from Outlook is released as soon as it is
                                 // no longer needed, so the add-in does not hold references to the
                                 // item's properties.
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(mtngIdProp);
+                                ComObjects.Release(mtngIdProp);
                                 mtngIdProp = null;
                             }
 
@@ -233,10 +233,10 @@ namespace GalbeNex.MeetingRequestHandler
                                 else
                                     pmTagProp.Value = Convert.ToString(false);
 
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(pmTagProp);
+                                ComObjects.Release(pmTagProp);
                                 pmTagProp = null;
                             }
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(userProperties);
+                            ComObjects.Release(userProperties);
                             userProperties = null;
                         }
                         res = 200;
@@ -303,7 +303,7 @@ namespace GalbeNex.MeetingRequestHandler
                             {
                                 mtngIdProp.Value = meetingData.Id;
                                 _logger.InfoFormat("Meeting created <{0}>", mtngIdProp.Value);
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(mtngIdProp);
+                                ComObjects.Release(mtngIdProp);
                                 mtngIdProp = null;
                             }
 
@@ -316,10 +316,10 @@ namespace GalbeNex.MeetingRequestHandler
                                 else
                                     pmTagProp.Value = Convert.ToString(false);
 
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(pmTagProp);
+                                ComObjects.Release(pmTagProp);
                                 pmTagProp = null;
                             }
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(userProperties);
+                            ComObjects.Release(userProperties);
                             userProperties = null;
                         }
                         res = 200;
@@ -366,7 +366,7 @@ namespace GalbeNex.MeetingRequestHandler
                 if (ralsatixMid != null)
                 {
                     meetingData.Id = (string)ralsatixMid.Value;
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(ralsatixMid);
+                    ComObjects.Release(ralsatixMid);
                     ralsatixMid = null;
                 }
                 bool pmTag = false;
@@ -376,7 +376,7 @@ namespace GalbeNex.MeetingRequestHandler
                 if (ralsatixPm != null)
                 {
                     pmTag = (bool)Convert.ToBoolean(ralsatixPm.Value);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(ralsatixPm);
+                    ComObjects.Release(ralsatixPm);
                     ralsatixPm = null;
                 }
 
@@ -427,7 +427,7 @@ namespace GalbeNex.MeetingRequestHandler
                                             }
                                         }
 
-                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(ralsatixAdvanceSetting);
+                                        ComObjects.Release(ralsatixAdvanceSetting);
                                         ralsatixAdvanceSetting = null;
                                     }
                                     else
@@ -506,7 +506,7 @@ namespace GalbeNex.MeetingRequestHandler
                 // userProperties is not released here.
                 if (userProperties != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(userProperties);
+                    ComObjects.Release(userProperties);
                     userProperties = null;
                 }
             }

@@ -46,7 +46,7 @@ namespace GalbeNex.Wrappers
                 {
                     // FinalReleaseComObject drops every runtime callable wrapper count, so
                     // Inspector must not be used after this point.
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(Inspector);
+                    ComObjects.FinalRelease(Inspector);
                     Inspector = null;
                 }
 
@@ -232,7 +232,7 @@ namespace GalbeNex.Wrappers
                                         ownerName = ownerAddress.Name;
                                         // Name is read before the release because the address
                                         // entry cannot be used afterwards.
-                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(ownerAddress);
+                                        ComObjects.Release(ownerAddress);
                                         ownerAddress = null;
                                     }
                                     else
@@ -268,14 +268,14 @@ namespace GalbeNex.Wrappers
                         }
                         // The released folder and item are only released on the success path. An
                         // exception skips these lines.
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(currFolder);
+                        ComObjects.Release(currFolder);
                         currFolder = null;
                     }
                     else
                     {
                         _logger.Error("Current calendar folder is null.");
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(currItem);
+                    ComObjects.Release(currItem);
                     currItem = null;
                 }
             }
