@@ -931,7 +931,7 @@ namespace GalbeNex
 
                                 if (apptItem.IsRecurring)
                                 {
-                                    RecurrencePattern rcp = null;
+                                    Microsoft.Office.Interop.Outlook.RecurrencePattern rcp = null;
                                     rcp = apptItem.GetRecurrencePattern();
                                     if (rcp != null)
                                         Globals.eventData[21] = rcp.ToString(); //Recurrence Pattern - Index 22

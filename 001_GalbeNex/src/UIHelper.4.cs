@@ -26,7 +26,7 @@ namespace GalbeNex
                 int status = 200;
                 UserProperties userProperties = apptItem.UserProperties;
                 ShowSpinner();
-                UserProperty advncMtngOptProp = userProperties.Find(Resources.identifier_RALSATIX_AdvncMtngOpt, Type.Missing);
+                UserProperty advncMtngOptProp = userProperties.Find(Properties.Resources.identifier_RALSATIX_AdvncMtngOpt, Type.Missing);
                 if (advncMtngOptProp != null)
                 {
                     DelegatorAdvancedOptions options = JsonDataHelper.Deserialize<DelegatorAdvancedOptions>(advncMtngOptProp.Value);
@@ -51,20 +51,20 @@ namespace GalbeNex
                     bool isOldMeetingPersonalMeeting = false;
                     // A missing tag is read as "was a scheduled meeting". The tag is only created
                     // when switching to personal, so that later saves can detect the type.
-                    pmTag = userProperties.Find(Resources.identifier_pm_tag, Type.Missing);
+                    pmTag = userProperties.Find(Properties.Resources.identifier_pm_tag, Type.Missing);
                     if (pmTag != null)
                     {
                         isOldMeetingPersonalMeeting = Convert.ToBoolean(pmTag.Value);
                     }
                     else if (personalMeeting)
                     {
-                        pmTag = userProperties.Add(Resources.identifier_pm_tag, OlUserPropertyType.olYesNo, false, Type.Missing);
+                        pmTag = userProperties.Add(Properties.Resources.identifier_pm_tag, OlUserPropertyType.olYesNo, false, Type.Missing);
                         if (pmTag != null)
                         {
                             pmTag.Value = Convert.ToString(true);
                         }
                     }
-                    meetingId = userProperties.Find(Resources.identifier_RALSATIX_Mid, Type.Missing);
+                    meetingId = userProperties.Find(Properties.Resources.identifier_RALSATIX_Mid, Type.Missing);
                     // A switch is only handled when a meeting id exists and the meeting was not
                     // already personal with personal requested. Without an id nothing is deleted
                     // or created, and status stays 200.
@@ -116,7 +116,7 @@ namespace GalbeNex
                                 {
                                     _logger.InfoFormat("Failed to delete delegator personal meeting instance - {0}", long.Parse(meetingId.Value));
                                 }
-                                UserProperty pmTagProp = userProperties.Find(Resources.identifier_pm_tag, Type.Missing);
+                                UserProperty pmTagProp = userProperties.Find(Properties.Resources.identifier_pm_tag, Type.Missing);
                                 if (pmTagProp != null)
                                 {
                                     // This writes a bool here, while other paths write the string
@@ -161,11 +161,11 @@ namespace GalbeNex
                     // message.
                     if (status == 200)
                     {
-                        Show(Resources.saved_user_adv_settings, Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                        Show(Properties.Resources.saved_user_adv_settings, Properties.Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     }
                     else
                     {
-                        Show(string.Format(Resources.failed_save_user_adv_settings, status.ToString()), Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        Show(string.Format(Properties.Resources.failed_save_user_adv_settings, status.ToString()), Properties.Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     }
 
                     if (status == 200)
@@ -206,8 +206,8 @@ namespace GalbeNex
                                 {
                                     // Both contents are stored on the item before the body is
                                     // refreshed, so the body and the stored properties match.
-                                    AddUserProperty(ref apptItem, Resources.identifier_RALSATIX_moderator_content, id);
-                                    AddUserProperty(ref apptItem, Resources.identifier_RALSATIX_participant_content, participant);
+                                    AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_moderator_content, id);
+                                    AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_participant_content, participant);
                                     _logger.Info("Refreshing the Appointment Item body.");
                                     RefreshRALSATIXContent(ref apptItem, id, participant);
                                     inspector = apptItem.GetInspector;
@@ -230,13 +230,13 @@ namespace GalbeNex
                                 else
                                 {
                                     _logger.ErrorFormat("Problem in retrieving Meeting ICS. Status:{0}", httpCode);
-                                    Show(Resources.launch_error, Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                    Show(Properties.Resources.launch_error, Properties.Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 }
                             }
                         }
                         else if (isAdvancedSettingsModified)
                         {
-                            UserProperty _advncMtngOptProp = userProperties.Find(Resources.identifier_RALSATIX_AdvncMtngOpt, Type.Missing);
+                            UserProperty _advncMtngOptProp = userProperties.Find(Properties.Resources.identifier_RALSATIX_AdvncMtngOpt, Type.Missing);
                             if (_advncMtngOptProp != null)
                             {
                                 DelegatorAdvancedOptions _previousOptions = JsonDataHelper.Deserialize<DelegatorAdvancedOptions>(_advncMtngOptProp.Value);
@@ -268,7 +268,7 @@ namespace GalbeNex
                                 else
                                 {
                                     _logger.ErrorFormat("Problem in saving delegator meeting advnaced options. Status:{0}", httpCode);
-                                    Show(Resources.launch_error, Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                    Show(Properties.Resources.launch_error, Properties.Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 }
                                 ComObjects.Release(_advncMtngOptProp);
                                 _advncMtngOptProp = null;

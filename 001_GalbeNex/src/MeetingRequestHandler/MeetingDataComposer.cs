@@ -13,6 +13,8 @@ using Exception = System.Exception;
 
 namespace GalbeNex.MeetingRequestHandler
 {
+    using Resources = GalbeNex.Properties.Resources;
+
     /// <summary>
     /// Turns Outlook appointments into ScheduledMeeting data for the service and keeps the
     /// advanced-option JSON, personal-meeting flag, meeting version and moderator content on the
