@@ -38,5 +38,23 @@ namespace GalbeNex
         /// Where usage events are posted; set when the usage session starts.
         /// </summary>
         internal static string analyticsBaseURL;
+
+        /// <summary>
+        /// Calendar folders of other users' stores by folder EntryID, with the delegator each is
+        /// mapped to; saved in DelegatedFolderList.txt and read back at start-up.
+        /// </summary>
+        internal static System.Collections.Generic.Dictionary<string, DelegatedFolder> DelegatedCalendars = new System.Collections.Generic.Dictionary<string, DelegatedFolder>();
+
+        /// <summary>
+        /// Whether the "scheduling on behalf of" notice is shown; saved with the delegated folders.
+        /// </summary>
+        internal static bool ShowDelegatorConfirmationDialog = true;
+
+        /// <summary>
+        /// The delegator the delegate calls act for, and his name; set before each delegate job.
+        /// </summary>
+        internal static long currentContextDelegatorId;
+
+        internal static string delegatorName;
     }
 }

@@ -7,7 +7,7 @@ namespace GalbeNex.SecurePerimeter
     /// Usage events, posted with an app token (client credentials) to the analytics base URL.
     /// Built together with Models/Analytics.cs.
     /// </summary>
-    internal partial class SecurePerimeterRestApi
+    public partial class SecurePerimeterRestApi
     {
         private static readonly string POST_ANALYTICS_DATA_URI = "/seamapi/v1/indigostats/app/arrow?access_token={0}&sid={1}";
 

@@ -17,7 +17,7 @@ namespace GalbeNex.SecurePerimeter
     /// user; delegate calls under dOAuthToken for the delegator, and raise TokenExpiredException
     /// when that token has run out or is refused. Only a failed connection throws a WebException.
     /// </summary>
-    internal partial class SecurePerimeterRestApi
+    public partial class SecurePerimeterRestApi
     {
         private static readonly ILog _logger = LogManager.GetLogger(typeof(SecurePerimeterRestApi));
 
