@@ -24,7 +24,7 @@ namespace AddinInstallerOverrideClass
     [RunInstaller(true)]
     public class AddinInstaller : System.Configuration.Install.Installer
     {
-        private static readonly string apiServerUri = "https://api.vendor.example";
+        private static readonly string apiServerUri = Environment.GetEnvironmentVariable("GALBENEX_SERVICE_URL") ?? "https://api.vendor.example";
         private static readonly string JSON_CONTENT_TYPE = "application/json; charset=utf-8";
         private static readonly int HTTP_TIMEOUT = 30000;
         private static readonly string analyticsBaseURL = apiServerUri;
@@ -806,13 +806,15 @@ namespace AddinInstallerOverrideClass
                     }
 
                     _logger.writeLog(ret.ToString());
+                    var statusCode = httpResponse.StatusCode;
+                    httpResponse.Close();
 
-                    if (httpResponse.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
+                    if (statusCode == HttpStatusCode.ProxyAuthenticationRequired)
                     {
                         _logger.writeLog("Proxy Failure");
                         throw;
                     }
-                    else if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
+                    else if (statusCode == HttpStatusCode.Unauthorized)
                     {
                     }
                     else
@@ -886,6 +888,7 @@ namespace AddinInstallerOverrideClass
                 var response = ResponsePost(resourcePath, requestBodyBytes);
                 var deserializedResponse = JsonDataHelper.Deserialize<T>(new StreamReader(response.GetResponseStream()).ReadToEnd());
                 deserializedResponse.StatusCode = (int)response.StatusCode;
+                response.Close();
                 _logger.writeLog("Token Request Response Status Code: " + deserializedResponse.StatusCode);
                 return deserializedResponse;
             }
@@ -939,6 +942,7 @@ namespace AddinInstallerOverrideClass
                 var response = AnalyticsResponsePost(resourcePath, requestBodyBytes);
                 var errorMsgResponse = new SecurePerimeterResponse();
                 errorMsgResponse.StatusCode = (int)response.StatusCode;
+                response.Close();
                 _logger.writeLog("POST Response Status Code: " + errorMsgResponse.StatusCode);
                 // This cast succeeds only when T is SecurePerimeterResponse itself; a derived T
                 // would throw and the method would return null.
