@@ -21,12 +21,29 @@ namespace MeetingService
             public DateTime Expires;
         }
 
+        private class Meeting
+        {
+            public long Owner;
+            public string ModeratorPasscode;
+            public JObject Body;
+        }
+
+        // Advanced-settings names sent by the add-in, and the room settings they are kept under.
+        private static readonly Dictionary<string, string> RoomOptions = new Dictionary<string, string>
+        {
+            { "publishMeeting", "publishMeeting" }, { "encryptionType", "encryptionType" }, { "moderatorLess", "isModeratorLess" },
+            { "videoBestFit", "videoBestFit" }, { "disallowChat", "disallowChat" }, { "muteParticipantsOnEntry", "muteParticipantsOnEntry" },
+            { "autoRecord", "autoRecord" }, { "makeDefault", "makeDefault" }, { "showAllAttendeesInMeetingInvite", "showAllParticipantsInIcs" },
+            { "isLargeMeeting", "isLargeMeeting" }
+        };
+
         private readonly object sync = new object();
         private readonly JObject data;
         private readonly Random random = new Random();
         private readonly Dictionary<string, Token> tokens = new Dictionary<string, Token>();
         private readonly Dictionary<string, long> refreshTokens = new Dictionary<string, long>();
         private readonly List<JObject> events = new List<JObject>();
+        private readonly List<Meeting> meetings = new List<Meeting>();
         private HttpListener listener;
         private Thread thread;
         private string baseUrl;
@@ -40,6 +57,23 @@ namespace MeetingService
         public IList<JObject> Events
         {
             get { lock (sync) { return events.ToList().AsReadOnly(); } }
+        }
+
+        /// <summary>The stored meetings, each with its owner's id under "owner".</summary>
+        public IList<JObject> Meetings
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return meetings.Select(m =>
+                    {
+                        var copy = (JObject)m.Body.DeepClone();
+                        copy["owner"] = m.Owner;
+                        return copy;
+                    }).ToList().AsReadOnly();
+                }
+            }
         }
 
         /// <summary>Starts listening on 127.0.0.1 (port 0 picks a free one) and returns the base URL.</summary>
@@ -164,7 +198,7 @@ namespace MeetingService
             {
                 return 403;
             }
-            return HandleUser(method, User(uid), parts.Skip(5).ToArray(), query, body, out reply);
+            return HandleUser(method, User(uid), string.Join("/", parts.Skip(5)), body, query["access_token"], token, out reply);
         }
 
         private int GrantToken(JObject request, out JToken reply)
@@ -244,10 +278,198 @@ namespace MeetingService
             return 200;
         }
 
-        private int HandleUser(string method, JObject user, string[] rest, System.Collections.Specialized.NameValueCollection query, string body, out JToken reply)
+        private int HandleUser(string method, JObject user, string resource, string body, string access, Token token, out JToken reply)
         {
             reply = null;
+            long uid = (long)user["id"];
+            JObject enterprise = (JObject)user["enterprise"];
+            switch (method + " " + resource)
+            {
+                case "GET personal_meeting":
+                    reply = Personal(user).Body;
+                    return 200;
+                case "POST personal_meeting":
+                    reply = Apply(Personal(user), JObject.Parse(body)).Body;
+                    return 200;
+                case "GET personal_meeting/emails":
+                    reply = Emails(Personal(user));
+                    return 200;
+                case "POST scheduled_meeting":
+                    reply = Create(uid, JObject.Parse(body), false).Body;
+                    return 200;
+                case "GET room":
+                    reply = Room(user);
+                    return 200;
+                case "PUT room":
+                    foreach (JProperty option in JObject.Parse(body).Properties().Where(p => RoomOptions.ContainsKey(p.Name)))
+                    {
+                        user["room"][RoomOptions[option.Name]] = option.Value.DeepClone();
+                    }
+                    return 200;
+                case "GET recording":
+                    reply = user["recording"];
+                    return 200;
+                case "GET billing":
+                    reply = user["billing"];
+                    return 200;
+                case "GET aggregate":
+                    reply = JObject.FromObject(new
+                    {
+                        oauthToken = new
+                        {
+                            access_token = access,
+                            expires_in = (int)(token.Expires - DateTime.UtcNow).TotalSeconds,
+                            scope = new { user = uid, partitionName = enterprise["name"], partition = enterprise }
+                        },
+                        user = new
+                        {
+                            status = 200,
+                            body = new { id = uid, username = user["username"], firstName = user["firstName"], lastName = user["lastName"], emailId = user["emailId"], company = enterprise["name"] }
+                        },
+                        room = new { status = 200, body = Room(user) }
+                    });
+                    return 200;
+                case "GET delegators":
+                    reply = new JArray(data["delegations"].Where(d => (long)d["delegate"] == uid).Select(d => User((long)d["delegator"])).Select(u => JObject.FromObject(new
+                    {
+                        active = true,
+                        delegator = new { id = u["id"], firstName = u["firstName"], lastName = u["lastName"], emailId = u["emailId"], url = JoinAddress(Personal(u), null) }
+                    })));
+                    return 200;
+            }
+            string[] parts = resource.Split('/');
+            if (method == "GET" && parts.Length == 2 && parts[0] == "features")
+            {
+                JToken feature = user["features"][parts[1]];
+                if (feature == null)
+                {
+                    return 404;
+                }
+                reply = new JObject(new JProperty("name", parts[1]), new JProperty("editable", feature["editable"]), new JProperty("available", feature["available"]));
+                return 200;
+            }
+            if (parts.Length < 2 || parts.Length > 3 || parts[0] != "scheduled_meeting" || (parts.Length == 3 && parts[2] != "emails"))
+            {
+                return 404;
+            }
+            Meeting meeting = meetings.FirstOrDefault(m => (string)m.Body["id"] == parts[1] || (string)m.Body["numericMeetingId"] == parts[1]);
+            if (meeting == null)
+            {
+                return 404;
+            }
+            if (meeting.Owner != uid)
+            {
+                return 403;
+            }
+            switch (method + (parts.Length == 3 ? " emails" : ""))
+            {
+                case "GET":
+                    reply = meeting.Body;
+                    return 200;
+                case "PUT":
+                    reply = Apply(meeting, JObject.Parse(body)).Body;
+                    return 200;
+                case "DELETE":
+                    meetings.Remove(meeting);
+                    return 200;
+                case "GET emails":
+                    reply = Emails(meeting);
+                    return 200;
+            }
             return 404;
+        }
+
+        private Meeting Create(long owner, JObject request, bool personal)
+        {
+            long numericId;
+            do
+            {
+                numericId = 1000000000L + (long)(random.NextDouble() * 8999999999L);
+            }
+            while (meetings.Any(m => (long)m.Body["numericMeetingId"] == numericId));
+            var meeting = new Meeting { Owner = owner, ModeratorPasscode = Digits(6), Body = new JObject() };
+            meeting.Body["id"] = NewToken().Substring(0, 24);
+            meeting.Body["numericMeetingId"] = numericId;
+            Apply(meeting, request);
+            if (personal)
+            {
+                meeting.Body["isPersonalMeeting"] = true;
+            }
+            meetings.Add(meeting);
+            return meeting;
+        }
+
+        /// <summary>Takes the request's fields, except those the service makes.</summary>
+        private Meeting Apply(Meeting meeting, JObject request)
+        {
+            foreach (JProperty field in request.Properties())
+            {
+                if (field.Name != "id" && field.Name != "numericMeetingId" && field.Name != "attendeePasscode" && field.Name != "isPersonalMeeting")
+                {
+                    meeting.Body[field.Name] = field.Value.DeepClone();
+                }
+            }
+            if ((bool?)meeting.Body["addAttendeePasscode"] == true)
+            {
+                meeting.Body["attendeePasscode"] = (string)meeting.Body["attendeePasscode"] ?? Digits(6);
+            }
+            else
+            {
+                meeting.Body.Remove("attendeePasscode");
+            }
+            return meeting;
+        }
+
+        private Meeting Personal(JObject user)
+        {
+            long uid = (long)user["id"];
+            return meetings.FirstOrDefault(m => m.Owner == uid && (bool?)m.Body["isPersonalMeeting"] == true)
+                ?? Create(uid, new JObject(new JProperty("title", user["room"]["name"]), new JProperty("addAttendeePasscode", false)), true);
+        }
+
+        private JObject Room(JObject user)
+        {
+            Meeting personal = Personal(user);
+            var room = (JObject)user["room"].DeepClone();
+            room["numericId"] = room["personalMeetingId"] = personal.Body["numericMeetingId"];
+            room["moderatorPasscode"] = personal.ModeratorPasscode;
+            return room;
+        }
+
+        private string JoinAddress(Meeting meeting, string passcode)
+        {
+            return baseUrl + "/" + meeting.Body["numericMeetingId"] + "/" + (passcode == null ? "" : passcode + "/");
+        }
+
+        /// <summary>The invitation texts for moderator and participants, built from the stored meeting.</summary>
+        private JObject Emails(Meeting meeting)
+        {
+            JObject m = meeting.Body;
+            Func<bool, bool, JObject> text = (moderator, update) =>
+            {
+                var ics = new StringBuilder();
+                ics.AppendLine((update ? "Updated meeting: " : "Meeting: ") + (string)m["title"]);
+                if ((long?)m["start"] > 0)
+                {
+                    DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                    ics.AppendLine(string.Format("When: {0:yyyy-MM-dd HH:mm} - {1:yyyy-MM-dd HH:mm} UTC ({2})",
+                        epoch.AddMilliseconds((long)m["start"]), epoch.AddMilliseconds((long?)m["end"] ?? 0), (string)m["timezone"]));
+                }
+                ics.AppendLine("Join: " + JoinAddress(meeting, moderator ? meeting.ModeratorPasscode : (string)m["attendeePasscode"]));
+                ics.AppendLine("Meeting ID: " + m["numericMeetingId"]);
+                if (m["attendeePasscode"] != null)
+                {
+                    ics.AppendLine("Participant passcode: " + m["attendeePasscode"]);
+                }
+                if (moderator)
+                {
+                    ics.AppendLine("Moderator passcode: " + meeting.ModeratorPasscode);
+                }
+                return new JObject(new JProperty("ICS", ics.ToString()));
+            };
+            return new JObject(
+                new JProperty("moderator", new JObject(new JProperty("create", text(true, false)), new JProperty("update", text(true, true)))),
+                new JProperty("participant", new JObject(new JProperty("create", text(false, false)), new JProperty("update", text(false, true)))));
         }
 
         private Token Valid(string access)
@@ -259,6 +481,11 @@ namespace MeetingService
         private JObject User(long id)
         {
             return data["users"].Cast<JObject>().First(u => (long)u["id"] == id);
+        }
+
+        private string Digits(int count)
+        {
+            return string.Concat(Enumerable.Range(0, count).Select(i => random.Next(10)));
         }
 
         private string NewToken()
