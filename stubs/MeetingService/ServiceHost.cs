@@ -352,7 +352,7 @@ namespace MeetingService
             {
                 return 404;
             }
-            Meeting meeting = meetings.FirstOrDefault(m => (string)m.Body["id"] == parts[1] || (string)m.Body["numericMeetingId"] == parts[1]);
+            Meeting meeting = meetings.FirstOrDefault(m => (string)m.Body["id"] == parts[1]);
             if (meeting == null)
             {
                 return 404;
@@ -388,7 +388,8 @@ namespace MeetingService
             }
             while (meetings.Any(m => (long)m.Body["numericMeetingId"] == numericId));
             var meeting = new Meeting { Owner = owner, ModeratorPasscode = Digits(6), Body = new JObject() };
-            meeting.Body["id"] = NewToken().Substring(0, 24);
+            // The add-in keeps the id on the appointment and passes it back as a long.
+            meeting.Body["id"] = numericId.ToString();
             meeting.Body["numericMeetingId"] = numericId;
             Apply(meeting, request);
             if (personal)
