@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using MeetingService;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace GalbeNex.Tests
@@ -16,7 +17,7 @@ namespace GalbeNex.Tests
             Environment.SetEnvironmentVariable("GALBENEX_SERVICE_URL", Service.Start(0));
         }
 
-        private static string[] Run(string action, string expectedVersion, Func<dynamic, bool> check)
+        private static string[] Run(string action, string expectedVersion, Func<JToken, bool> check)
         {
             int before = Service.Events.Count;
             InstallerHost.Program.Run(action, "/VERSION=" + expectedVersion, "/PACKAGE=PERMACHINE");
