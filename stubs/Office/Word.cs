@@ -12,7 +12,7 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdReplace { wdReplaceNone = 0, wdReplaceOne = 1, wdReplaceAll = 2 }
 
-    public enum WdUnderline { wdUnderlineNone = 0, wdUnderlineSingle = 1 }
+    public enum WdUnderline { wdUnderlineNone = 0 }
 
     [ComImport, Guid("6A2F4D90-57C1-4B0E-8D3A-2E9B1C7F4E01")]
     public interface Document
