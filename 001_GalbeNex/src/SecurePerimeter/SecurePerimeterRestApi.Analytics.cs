@@ -18,9 +18,9 @@ namespace GalbeNex.SecurePerimeter
             if (appAccessToken == null)
             {
                 AppAccessTokenRequest request = new AppAccessTokenRequest { ClientId = "<client-id>", ClientSecret = "<client-secret>" };
-                appAccessToken = Send<AppAccessTokenResponse>("POST", _apiServerUri + OAUTH2_TOKEN_URL, request);
+                appAccessToken = Send<AppAccessTokenResponse>(HttpMethodType.POST, _apiServerUri + OAUTH2_TOKEN_URL, request);
             }
-            SecurePerimeterResponse response = Send<SecurePerimeterResponse>("POST", Globals.analyticsBaseURL + string.Format(POST_ANALYTICS_DATA_URI, appAccessToken.AccessToken, analyticsEvent.SessionId), analyticsEvent);
+            SecurePerimeterResponse response = Send<SecurePerimeterResponse>(HttpMethodType.POST, Globals.analyticsBaseURL + string.Format(POST_ANALYTICS_DATA_URI, appAccessToken.AccessToken, analyticsEvent.SessionId), analyticsEvent);
             if (response.StatusCode == 401)
             {
                 // A refused app token is fetched anew for the next event.

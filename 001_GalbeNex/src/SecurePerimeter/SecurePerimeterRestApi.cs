@@ -51,7 +51,7 @@ namespace GalbeNex.SecurePerimeter
         public OAuthResponse GetOAuthToken(string userName, string password)
         {
             OAuthRequest request = new OAuthRequest { UserName = userName, Password = password };
-            return KeepToken(Send<OAuthResponse>("POST", _apiServerUri + OAUTH2_TOKEN_URL, request));
+            return KeepToken(Send<OAuthResponse>(HttpMethodType.POST, _apiServerUri + OAUTH2_TOKEN_URL, request));
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace GalbeNex.SecurePerimeter
         public OAuthResponse RefreshOAuthToken()
         {
             OauthRequestRT request = new OauthRequestRT { grant_type = "refresh_token", refresh_token = OAuthToken.refresh_token };
-            return KeepToken(Send<OAuthResponse>("POST", _apiServerUri + OAUTH2_TOKEN_URL, request));
+            return KeepToken(Send<OAuthResponse>(HttpMethodType.POST, _apiServerUri + OAUTH2_TOKEN_URL, request));
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace GalbeNex.SecurePerimeter
         public DelegateOAuthResponse GetDelegatorOAuthToken(long delegatorId)
         {
             DelegateOAuthRequest request = new DelegateOAuthRequest { DelegatorID = delegatorId, DelegateToken = OAuthToken.AccessToken };
-            DelegateOAuthResponse token = Send<DelegateOAuthResponse>("POST", _apiServerUri + OAUTH2_TOKEN_URL, request);
+            DelegateOAuthResponse token = Send<DelegateOAuthResponse>(HttpMethodType.POST, _apiServerUri + OAUTH2_TOKEN_URL, request);
             if (token.StatusCode == 200)
             {
                 dOAuthToken = token;
@@ -81,72 +81,72 @@ namespace GalbeNex.SecurePerimeter
 
         public ScheduledMeeting CreateScheduledMeeting(ScheduledMeeting meeting)
         {
-            return UserRequest<ScheduledMeeting>("POST", "scheduled_meeting", meeting);
+            return UserRequest<ScheduledMeeting>(HttpMethodType.POST, "scheduled_meeting", meeting);
         }
 
         public ScheduledMeeting CreatePersonalMeeting(ScheduledMeeting meeting)
         {
-            return UserRequest<ScheduledMeeting>("POST", "personal_meeting", meeting);
+            return UserRequest<ScheduledMeeting>(HttpMethodType.POST, "personal_meeting", meeting);
         }
 
         public SecurePerimeterResponse UpdateScheduledMeeting(ScheduledMeeting meeting)
         {
-            return UserRequest<SecurePerimeterResponse>("PUT", "scheduled_meeting/" + meeting.Id, meeting);
+            return UserRequest<SecurePerimeterResponse>(HttpMethodType.PUT, "scheduled_meeting/" + meeting.Id, meeting);
         }
 
         public SecurePerimeterResponse DeleteScheduledMeeting(long meetingId)
         {
-            return UserRequest<SecurePerimeterResponse>("DELETE", "scheduled_meeting/" + meetingId, null);
+            return UserRequest<SecurePerimeterResponse>(HttpMethodType.DELETE, "scheduled_meeting/" + meetingId, null);
         }
 
         public ScheduledMeeting GetScheduledMeeting(long meetingId)
         {
-            return UserRequest<ScheduledMeeting>("GET", "scheduled_meeting/" + meetingId, null);
+            return UserRequest<ScheduledMeeting>(HttpMethodType.GET, "scheduled_meeting/" + meetingId, null);
         }
 
         public ScheduledMeeting GetPersonalMeeting()
         {
-            return UserRequest<ScheduledMeeting>("GET", "personal_meeting", null);
+            return UserRequest<ScheduledMeeting>(HttpMethodType.GET, "personal_meeting", null);
         }
 
         public ScheduledMeetingEmail GetScheduledMeetingEmail(long meetingId, string locale)
         {
-            return UserRequest<ScheduledMeetingEmail>("GET", "scheduled_meeting/" + meetingId + "/emails", null, "&locale=" + locale);
+            return UserRequest<ScheduledMeetingEmail>(HttpMethodType.GET, "scheduled_meeting/" + meetingId + "/emails", null, "&locale=" + locale);
         }
 
         public ScheduledMeetingEmail GetPersonalMeetingEmail(string locale)
         {
-            return UserRequest<ScheduledMeetingEmail>("GET", "personal_meeting/emails", null, "&locale=" + locale);
+            return UserRequest<ScheduledMeetingEmail>(HttpMethodType.GET, "personal_meeting/emails", null, "&locale=" + locale);
         }
 
         public UserRoomSettings GetUserRoomSettings()
         {
-            return UserRequest<UserRoomSettings>("GET", "room", null);
+            return UserRequest<UserRoomSettings>(HttpMethodType.GET, "room", null);
         }
 
         public SecurePerimeterResponse UpdatePersonalMeetingSettings(UserAdvanceMeetingSettings settings)
         {
-            return UserRequest<SecurePerimeterResponse>("PUT", "room", settings);
+            return UserRequest<SecurePerimeterResponse>(HttpMethodType.PUT, "room", settings);
         }
 
         public UserRecordingInfo GetUserRecordingSetting()
         {
-            return UserRequest<UserRecordingInfo>("GET", "recording", null);
+            return UserRequest<UserRecordingInfo>(HttpMethodType.GET, "recording", null);
         }
 
         public UserBillingInfo GetUserBillingInfo()
         {
-            return UserRequest<UserBillingInfo>("GET", "billing", null);
+            return UserRequest<UserBillingInfo>(HttpMethodType.GET, "billing", null);
         }
 
         public UserAggregateInfo GetUserMeetingInformation()
         {
-            return UserRequest<UserAggregateInfo>("GET", "aggregate", null);
+            return UserRequest<UserAggregateInfo>(HttpMethodType.GET, "aggregate", null);
         }
 
         public Feature GetFeatureInfo(string featureName)
         {
-            return UserRequest<Feature>("GET", "features/" + featureName, null);
+            return UserRequest<Feature>(HttpMethodType.GET, "features/" + featureName, null);
         }
 
         /// <summary>
@@ -156,43 +156,43 @@ namespace GalbeNex.SecurePerimeter
         public List<DelegatorInfo> GetListOfDelegators(bool promptForLogin)
         {
             int statusCode;
-            string reply = Send("GET", _apiServerUri + string.Format(USER_URI, OAuthToken.Scope.User, "delegators", OAuthToken.AccessToken), null, out statusCode);
+            string reply = Send(HttpMethodType.GET, _apiServerUri + string.Format(USER_URI, OAuthToken.Scope.User, "delegators", OAuthToken.AccessToken), null, out statusCode);
             return statusCode == 200 ? JsonDataHelper.Deserialize<List<DelegatorInfo>>(reply) : null;
         }
 
         public DelegateScheduledMeeting CreateDelegateScheduledMeeting(DelegateScheduledMeeting meeting)
         {
-            return DelegateRequest<DelegateScheduledMeeting>("POST", "scheduled_meeting", meeting);
+            return DelegateRequest<DelegateScheduledMeeting>(HttpMethodType.POST, "scheduled_meeting", meeting);
         }
 
         public DelegateScheduledMeeting CreateDelegatorPersonalMeeting(DelegateScheduledMeeting meeting)
         {
-            return DelegateRequest<DelegateScheduledMeeting>("POST", "personal_meeting", meeting);
+            return DelegateRequest<DelegateScheduledMeeting>(HttpMethodType.POST, "personal_meeting", meeting);
         }
 
         public SecurePerimeterResponse UpdateDelegateScheduledMeeting(DelegateScheduledMeeting meeting)
         {
-            return DelegateRequest<SecurePerimeterResponse>("PUT", "scheduled_meeting/" + meeting.Id, meeting);
+            return DelegateRequest<SecurePerimeterResponse>(HttpMethodType.PUT, "scheduled_meeting/" + meeting.Id, meeting);
         }
 
         public SecurePerimeterResponse DeleteDelegatorScheduledMeeting(long meetingId)
         {
-            return DelegateRequest<SecurePerimeterResponse>("DELETE", "scheduled_meeting/" + meetingId, null);
+            return DelegateRequest<SecurePerimeterResponse>(HttpMethodType.DELETE, "scheduled_meeting/" + meetingId, null);
         }
 
         public DelegateScheduledMeeting GetDelegateScheduledMeeting(long meetingId)
         {
-            return DelegateRequest<DelegateScheduledMeeting>("GET", "scheduled_meeting/" + meetingId, null);
+            return DelegateRequest<DelegateScheduledMeeting>(HttpMethodType.GET, "scheduled_meeting/" + meetingId, null);
         }
 
         public ScheduledMeetingEmail GetDelegatorScheduledMeetingEmail(long meetingId, string locale)
         {
-            return DelegateRequest<ScheduledMeetingEmail>("GET", "scheduled_meeting/" + meetingId + "/emails", null, "&locale=" + locale);
+            return DelegateRequest<ScheduledMeetingEmail>(HttpMethodType.GET, "scheduled_meeting/" + meetingId + "/emails", null, "&locale=" + locale);
         }
 
         public ScheduledMeetingEmail GetDelegatorPersonalMeetingEmail(string locale)
         {
-            return DelegateRequest<ScheduledMeetingEmail>("GET", "personal_meeting/emails", null, "&locale=" + locale);
+            return DelegateRequest<ScheduledMeetingEmail>(HttpMethodType.GET, "personal_meeting/emails", null, "&locale=" + locale);
         }
 
         private OAuthResponse KeepToken(OAuthResponse token)
@@ -204,12 +204,12 @@ namespace GalbeNex.SecurePerimeter
             return token;
         }
 
-        private T UserRequest<T>(string method, string resource, object body, string query = "") where T : SecurePerimeterResponse, new()
+        private T UserRequest<T>(HttpMethodType method, string resource, object body, string query = "") where T : SecurePerimeterResponse, new()
         {
             return Send<T>(method, _apiServerUri + string.Format(USER_URI, OAuthToken.Scope.User, resource, OAuthToken.AccessToken) + query, body);
         }
 
-        private T DelegateRequest<T>(string method, string resource, object body, string query = "") where T : SecurePerimeterResponse, new()
+        private T DelegateRequest<T>(HttpMethodType method, string resource, object body, string query = "") where T : SecurePerimeterResponse, new()
         {
             if (dOAuthToken == null || DateTime.Now > delegatorTokenCreationTime.AddSeconds(dOAuthToken.ExpiresIn))
             {
@@ -223,7 +223,7 @@ namespace GalbeNex.SecurePerimeter
             return response;
         }
 
-        private T Send<T>(string method, string uri, object body) where T : SecurePerimeterResponse, new()
+        private T Send<T>(HttpMethodType method, string uri, object body) where T : SecurePerimeterResponse, new()
         {
             int statusCode;
             string reply = Send(method, uri, body, out statusCode);
@@ -236,15 +236,15 @@ namespace GalbeNex.SecurePerimeter
         /// Sends the request through the system proxy and returns the reply body; an HTTP error
         /// status is returned like any other, and the response is always closed.
         /// </summary>
-        private string Send(string method, string uri, object body, out int statusCode)
+        private string Send(HttpMethodType method, string uri, object body, out int statusCode)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
-            request.Method = method;
+            request.Method = method.ToString();
             request.ContentType = JSON_CONTENT_TYPE;
             request.Timeout = HTTP_TIMEOUT;
             request.Proxy = WebRequest.GetSystemWebProxy();
             request.Proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
-            if (method != "GET")
+            if (method != HttpMethodType.GET)
             {
                 byte[] requestBody = body == null ? new byte[0] : Encoding.UTF8.GetBytes(JsonDataHelper.Serialize(body));
                 request.ContentLength = requestBody.Length;
