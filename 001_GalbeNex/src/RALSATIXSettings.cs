@@ -136,5 +136,25 @@ namespace GalbeNex
         {
             return File.Exists(Globals.CONFIG_FOLDER + TEMP_FILE);
         }
+
+        /// <summary>
+        /// Writes the settings back in the form GetRALSATIXSettings reads; unset values are left
+        /// out.
+        /// </summary>
+        public void SaveRALSATIXSettings()
+        {
+            Func<string, string, string> line = (name, value) => value == null ? null : name + "=" + Encryption.Encrypt(value, Globals.ENCRYPTION_PASSWORD);
+            string[] lines =
+            {
+                EmailId == null ? null : "EMAIL=" + EmailId,
+                Password == null ? null : "PASSWORD=" + Password,
+                line("PROFILE", Profile),
+                line("RALSATIXURL", RALSATIXUrl),
+                line("USEMYMEETINGID", UseMyMeetingId.ToString()),
+                line("ASSEMBLYVERSION", AssemblyVersion),
+            };
+            Directory.CreateDirectory(Globals.CONFIG_FOLDER);
+            File.WriteAllLines(Globals.CONFIG_FOLDER + SETTINGS_FILE, Array.FindAll(lines, l => l != null));
+        }
     }
 }

@@ -115,7 +115,7 @@ namespace GalbeNex.Tests
         {
             List<Control> controls = new List<Control>();
             Collect(form, controls);
-            ButtonBase button = controls.OfType<ButtonBase>().FirstOrDefault(b => b.Text.Replace("&", "") == step[1]);
+            ButtonBase button = controls.OfType<ButtonBase>().FirstOrDefault(b => b.Enabled && b.Text.Replace("&", "") == step[1]);
             if (button == null)
             {
                 return null;
