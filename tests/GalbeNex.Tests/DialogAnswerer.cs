@@ -22,7 +22,7 @@ namespace GalbeNex.Tests
         public static TimeSpan Wait = TimeSpan.FromSeconds(15);
 
         private readonly Queue<string[]> _steps = new Queue<string[]>();
-        private readonly HashSet<Form> _done = new HashSet<Form>();
+        private readonly Dictionary<Form, DateTime> _pressed = new Dictionary<Form, DateTime>();
         private readonly List<string> _answered = new List<string>();
         private readonly Thread _thread;
         private volatile bool _stop;
@@ -75,7 +75,7 @@ namespace GalbeNex.Tests
                 }
                 string[] step;
                 lock (_steps) step = _steps.Count > 0 ? _steps.Peek() : null;
-                Form form = step == null ? null : open.FirstOrDefault(f => !_done.Contains(f) && TextOf(f).Contains(step[0]));
+                Form form = step == null ? null : open.FirstOrDefault(f => Waiting(f) && TextOf(f).Contains(step[0]));
                 Action press = null;
                 try
                 {
@@ -93,12 +93,12 @@ namespace GalbeNex.Tests
                     lock (_answered) _answered.Add(step[0] + " -> " + step[1]);
                     since = DateTime.Now;
                 }
-                else if (open.Any(f => !_done.Contains(f)) && DateTime.Now - since > Wait)
+                else if (open.Any(Waiting) && DateTime.Now - since > Wait)
                 {
-                    foreach (Form left in open.Where(f => !_done.Contains(f)))
+                    foreach (Form left in open.Where(Waiting))
                     {
                         lock (_answered) _answered.Add("unanswered: " + TextOf(left));
-                        _done.Add(left);
+                        _pressed[left] = DateTime.Now;
                         left.BeginInvoke(new Action(left.Close));
                     }
                     since = DateTime.Now;
@@ -133,8 +133,15 @@ namespace GalbeNex.Tests
             {
                 return () => ((RadioButton)button).Checked = true;
             }
-            _done.Add(form);
+            _pressed[form] = DateTime.Now;
             return ((Button)button).PerformClick;
+        }
+
+        /// <summary>A dialog is taken as closing for a second after a button on it was pressed.</summary>
+        private bool Waiting(Form form)
+        {
+            DateTime pressed;
+            return !_pressed.TryGetValue(form, out pressed) || DateTime.Now - pressed > TimeSpan.FromSeconds(1);
         }
 
         private static void Collect(Control parent, List<Control> controls)
