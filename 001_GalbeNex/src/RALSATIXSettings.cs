@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using GalbeNex.SecurePerimeter.Models.OAuth;
 using GalbeNex.Utils;
@@ -138,23 +140,28 @@ namespace GalbeNex
         }
 
         /// <summary>
-        /// Writes the settings back in the form GetRALSATIXSettings reads; unset values are left
-        /// out.
+        /// Writes the e-mail, password and personal meeting ID choice to the settings file as
+        /// GetRALSATIXSettings reads them, ahead of the file's other lines, which are kept.
         /// </summary>
         public void SaveRALSATIXSettings()
         {
-            Func<string, string, string> line = (name, value) => value == null ? null : name + "=" + Encryption.Encrypt(value, Globals.ENCRYPTION_PASSWORD);
-            string[] lines =
+            string file = Globals.CONFIG_FOLDER + SETTINGS_FILE;
+            string[] names = { "EMAIL", "PASSWORD", "USEMYMEETINGID" };
+            string[] values = { EmailId, Password, Encryption.Encrypt(UseMyMeetingId.ToString(), Globals.ENCRYPTION_PASSWORD) };
+            List<string> lines = new List<string>();
+            for (int i = 0; i < names.Length; i++)
             {
-                EmailId == null ? null : "EMAIL=" + EmailId,
-                Password == null ? null : "PASSWORD=" + Password,
-                line("PROFILE", Profile),
-                line("RALSATIXURL", RALSATIXUrl),
-                line("USEMYMEETINGID", UseMyMeetingId.ToString()),
-                line("ASSEMBLYVERSION", AssemblyVersion),
-            };
+                if (values[i] != null)
+                {
+                    lines.Add(names[i] + "=" + values[i]);
+                }
+            }
+            if (File.Exists(file))
+            {
+                lines.AddRange(File.ReadAllLines(file).Where(line => Array.IndexOf(names, line.Split('=')[0].Trim().ToUpperInvariant()) < 0));
+            }
             Directory.CreateDirectory(Globals.CONFIG_FOLDER);
-            File.WriteAllLines(Globals.CONFIG_FOLDER + SETTINGS_FILE, Array.FindAll(lines, l => l != null));
+            File.WriteAllLines(file, lines);
         }
     }
 }
