@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using GalbeNex.SecurePerimeter.Models.OAuth;
 using GalbeNex.Utils;
@@ -135,6 +137,31 @@ namespace GalbeNex
         public bool DoesTempFileExist()
         {
             return File.Exists(Globals.CONFIG_FOLDER + TEMP_FILE);
+        }
+
+        /// <summary>
+        /// Writes the e-mail, password and personal meeting ID choice to the settings file as
+        /// GetRALSATIXSettings reads them, ahead of the file's other lines, which are kept.
+        /// </summary>
+        public void SaveRALSATIXSettings()
+        {
+            string file = Globals.CONFIG_FOLDER + SETTINGS_FILE;
+            string[] names = { "EMAIL", "PASSWORD", "USEMYMEETINGID" };
+            string[] values = { EmailId, Password, Encryption.Encrypt(UseMyMeetingId.ToString(), Globals.ENCRYPTION_PASSWORD) };
+            List<string> lines = new List<string>();
+            for (int i = 0; i < names.Length; i++)
+            {
+                if (values[i] != null)
+                {
+                    lines.Add(names[i] + "=" + values[i]);
+                }
+            }
+            if (File.Exists(file))
+            {
+                lines.AddRange(File.ReadAllLines(file).Where(line => Array.IndexOf(names, line.Split('=')[0].Trim().ToUpperInvariant()) < 0));
+            }
+            Directory.CreateDirectory(Globals.CONFIG_FOLDER);
+            File.WriteAllLines(file, lines);
         }
     }
 }
