@@ -1,5 +1,6 @@
 using System;
 using GalbeNex.SecurePerimeter;
+using GalbeNex.SecurePerimeter.Models;
 
 namespace GalbeNex
 {
@@ -38,5 +39,78 @@ namespace GalbeNex
         /// Where usage events are posted; set when the usage session starts.
         /// </summary>
         internal static string analyticsBaseURL;
+
+        /// <summary>
+        /// The service address the handlers fall back to; set at start-up from the settings.
+        /// </summary>
+        internal static string RALSATIX_REST_SERVICE_URL;
+
+        /// <summary>
+        /// Two-letter language of the invitation texts asked of the service; set at start-up.
+        /// </summary>
+        internal static string LOCALE;
+
+        /// <summary>
+        /// Ticks of 1970-01-01 00:00 UTC: meeting times are sent as milliseconds from it.
+        /// </summary>
+        internal static readonly long EPOCH_TIME = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
+
+        /// <summary>
+        /// Stamped on each appointment that carries a meeting.
+        /// </summary>
+        internal static readonly string APPOINTMENT_VERSION = "1";
+
+        /// <summary>
+        /// From this many recipients on, sending asks whether to turn on the large meeting
+        /// settings.
+        /// </summary>
+        internal static readonly int LARGE_MEETING_THRESHOLD = 25;
+
+        internal static Microsoft.Office.Core.IRibbonUI ribbon;
+
+        /// <summary>
+        /// The calendar folder the user works in now (explorer folder or the open item's folder).
+        /// </summary>
+        internal static CalendarFolderInfo currentCalendarFolder = new CalendarFolderInfo();
+
+        internal static bool ShowDelegatorConfirmationDialog = true;
+        internal static int ralsatixDelegatorCount;
+        internal static long currentContextDelegatorId;
+        internal static string delegatorName;
+
+        internal static UserAdvanceMeetingSettings DefaultPersonalMeetingSettings;
+        internal static UserAdvanceMeetingSettings DefaultScheduledMeetingSettings;
+        internal static UserAggregateInfo UserAggregateMeetingInfo;
+
+        /// <summary>
+        /// The usage event being filled: slot 0 the event name, the others its data (see
+        /// UIHelper.EnqueueEvents); cleared after each enqueue.
+        /// </summary>
+        internal static string[] eventData = new string[58];
+        internal static System.Timers.Timer analyticsTimer;
+        internal static string sessionId;
+        internal static string computerId;
+
+        /// <summary>
+        /// The signed-in user, as usage events carry it; set at start-up.
+        /// </summary>
+        internal static string userId;
+        internal static string userEmail;
+        internal static string userName;
+        internal static string enterpriseId;
+        internal static string enterpriseName;
+    }
+
+    /// <summary>
+    /// What the ribbon needs to know of the current calendar folder.
+    /// </summary>
+    internal class CalendarFolderInfo
+    {
+        public string FolderID { get; set; }
+        public string FolderName { get; set; }
+        public string FolderOwnerName { get; set; }
+        public bool Owner { get; set; } = true;
+        public bool CanCreate { get; set; } = true;
+        public bool DelegatorMapped { get; set; }
     }
 }

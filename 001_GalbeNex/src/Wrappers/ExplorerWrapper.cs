@@ -105,6 +105,20 @@ namespace GalbeNex.Wrappers
             }
         }
 
+        private void ConnectEvents()
+        {
+            ((ExplorerEvents_10_Event)Explorer).Activate += ExplorerWrapper_Activate;
+            ((ExplorerEvents_10_Event)Explorer).FolderSwitch += ExplorerWrapper_FolderSwitch;
+            ExplorerEx.Closed += _explorerEx_Closed;
+        }
+
+        private void DisconnectEvents()
+        {
+            ((ExplorerEvents_10_Event)Explorer).Activate -= ExplorerWrapper_Activate;
+            ((ExplorerEvents_10_Event)Explorer).FolderSwitch -= ExplorerWrapper_FolderSwitch;
+            ExplorerEx.Closed -= _explorerEx_Closed;
+        }
+
         #endregion Private Methods
     }
 }
