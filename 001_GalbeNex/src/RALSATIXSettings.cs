@@ -50,12 +50,13 @@ namespace GalbeNex
         }
 
         /// <summary>
-        /// Reads the settings file; a missing file or line keeps the default.
+        /// Reads the settings file; a missing file or line keeps the default (the service address
+        /// from GALBENEX_SERVICE_URL when that is set, as for the installer).
         /// </summary>
         public static RALSATIXSettings GetRALSATIXSettings()
         {
             RALSATIXSettings settings = new RALSATIXSettings();
-            settings.RALSATIXUrl = "https://api.vendor.example";
+            settings.RALSATIXUrl = Environment.GetEnvironmentVariable("GALBENEX_SERVICE_URL") ?? "https://api.vendor.example";
             settings.AssemblyVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             try
             {
