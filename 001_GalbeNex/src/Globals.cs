@@ -41,6 +41,24 @@ namespace GalbeNex
         internal static string analyticsBaseURL;
 
         /// <summary>
+        /// Calendar folders of other users' stores by folder EntryID, with the delegator each is
+        /// mapped to; saved in DelegatedFolderList.txt and read back at start-up.
+        /// </summary>
+        internal static System.Collections.Generic.Dictionary<string, DelegatedFolder> DelegatedCalendars = new System.Collections.Generic.Dictionary<string, DelegatedFolder>();
+
+        /// <summary>
+        /// Whether the "scheduling on behalf of" notice is shown; saved with the delegated folders.
+        /// </summary>
+        internal static bool ShowDelegatorConfirmationDialog = true;
+
+        /// <summary>
+        /// The delegator the delegate calls act for, and his name; set before each delegate job.
+        /// </summary>
+        internal static long currentContextDelegatorId;
+
+        internal static string delegatorName;
+
+        /// <summary>
         /// The service address the handlers fall back to; set at start-up from the settings.
         /// </summary>
         internal static string RALSATIX_REST_SERVICE_URL;
@@ -73,10 +91,7 @@ namespace GalbeNex
         /// </summary>
         internal static CalendarFolderInfo currentCalendarFolder = new CalendarFolderInfo();
 
-        internal static bool ShowDelegatorConfirmationDialog = true;
         internal static int ralsatixDelegatorCount;
-        internal static long currentContextDelegatorId;
-        internal static string delegatorName;
 
         internal static UserAdvanceMeetingSettings DefaultPersonalMeetingSettings;
         internal static UserAdvanceMeetingSettings DefaultScheduledMeetingSettings;
