@@ -11,7 +11,6 @@ using Microsoft.Win32;
 using System.Reflection;
 using System.Xml.Serialization;
 using System.Security.Cryptography.X509Certificates;
-using GalbeNex.Core;
 using System.Security;
 using System.Security.Cryptography;
 using log4net;

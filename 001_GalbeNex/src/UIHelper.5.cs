@@ -5,7 +5,6 @@ using Microsoft.Office.Core;
 using System.Windows.Forms;
 using GalbeNex.SecurePerimeter.Models;
 using GalbeNex.MeetingRequestHandler;
-using SeldaNixCommon.Helper;
 
 namespace GalbeNex
 {
