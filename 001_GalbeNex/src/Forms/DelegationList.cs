@@ -1,20 +1,17 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Windows.Forms;
 using GalbeNex.SecurePerimeter.Models;
 
 namespace GalbeNex
 {
     /// <summary>
-    /// Lets the user pick which of the active delegators owns the open calendar. On OK,
-    /// SelectedDelegator holds the chosen "First Last" name.
+    /// Lets the user pick which of the active delegators owns the open calendar, one choice per
+    /// delegator. On OK, SelectedDelegator holds the chosen "First Last" name.
     /// </summary>
     internal class DelegationList : Form
     {
-        private ListBox listDelegators;
-        private Button buttonOK;
-        private Button buttonCancel;
+        private readonly FlowLayoutPanel _delegators = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true };
 
         public string SelectedDelegator { get; private set; }
 
@@ -23,34 +20,31 @@ namespace GalbeNex
         {
             Text = editDelegator ? Properties.Resources.edit_ralsatix_delegate_ribbon_label : Properties.Resources.schedule_on_behalf_ribbon_label;
             FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterScreen;
-            MinimizeBox = false;
             MaximizeBox = false;
-            ClientSize = new Size(320, 230);
+            MinimizeBox = false;
+            StartPosition = FormStartPosition.CenterScreen;
+            AutoSize = true;
+            AutoSizeMode = AutoSizeMode.GrowAndShrink;
 
-            Label labelPrompt = new Label { Text = Properties.Resources.select_folder_delegator_tip, Location = new Point(12, 12), Size = new Size(296, 20) };
-            listDelegators = new ListBox { Name = "listDelegators", Location = new Point(12, 36), Size = new Size(296, 144) };
+            _delegators.Controls.Add(new Label { Text = Properties.Resources.select_folder_delegator_tip, AutoSize = true });
             foreach (DelegatorInfo di in delegators)
             {
-                listDelegators.Items.Add((di.delegator.firstName + " " + di.delegator.lastName).Trim());
+                string name = (di.delegator.firstName + " " + di.delegator.lastName).Trim();
+                RadioButton choice = new RadioButton { Text = name, Checked = name == preSelectedDelegator, AutoSize = true };
+                choice.CheckedChanged += (sender, e) => { if (choice.Checked) SelectedDelegator = name; };
+                _delegators.Controls.Add(choice);
             }
-            listDelegators.SelectedItem = preSelectedDelegator;
-            listDelegators.DoubleClick += (sender, e) => buttonOK.PerformClick();
+            SelectedDelegator = preSelectedDelegator;
 
-            buttonOK = new Button { Name = "buttonOK", Text = "OK", Location = new Point(152, 192), Size = new Size(75, 26) };
-            buttonOK.Click += buttonOK_Click;
-            buttonCancel = new Button { Name = "buttonCancel", Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(233, 192), Size = new Size(75, 26) };
-
-            Controls.AddRange(new Control[] { labelPrompt, listDelegators, buttonOK, buttonCancel });
-            AcceptButton = buttonOK;
-            CancelButton = buttonCancel;
-        }
-
-        private void buttonOK_Click(object sender, EventArgs e)
-        {
-            // Nothing chosen is the same as cancelling.
-            SelectedDelegator = listDelegators.SelectedItem as string;
-            DialogResult = String.IsNullOrEmpty(SelectedDelegator) ? DialogResult.Cancel : DialogResult.OK;
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
+            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+            buttons.Controls.Add(cancel);
+            buttons.Controls.Add(ok);
+            AcceptButton = ok;
+            CancelButton = cancel;
+            Controls.Add(_delegators);
+            Controls.Add(buttons);
         }
     }
 }

@@ -1,0 +1,44 @@
+using System;
+using System.Windows.Forms;
+
+namespace GalbeNex
+{
+    /// <summary>
+    /// Tells the user that the owner of the open calendar has not delegated scheduling to them on
+    /// the meeting service, so the meeting goes on their own account. Shown once per folder: the
+    /// folder's flag is set and saved when the notice closes.
+    /// </summary>
+    internal class NoRALSATIXDelegation : Form
+    {
+        public NoRALSATIXDelegation(DelegatedFolder folder)
+        {
+            Text = Properties.Resources.caption_defaultbjn;
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MaximizeBox = false;
+            MinimizeBox = false;
+            StartPosition = FormStartPosition.CenterScreen;
+            AutoSize = true;
+            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+
+            string owner = String.IsNullOrEmpty(folder.PrimarySMTPAddress) ? folder.FolderName : folder.PrimarySMTPAddress;
+            Label message = new Label
+            {
+                Text = String.Format("{0} has not delegated scheduling to you on {1}.\nThe meeting will be scheduled on your own account.", owner, Properties.Resources.caption_defaultbjn),
+                AutoSize = true,
+                Dock = DockStyle.Fill
+            };
+
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
+            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+            buttons.Controls.Add(ok);
+            AcceptButton = ok;
+            Controls.Add(message);
+            Controls.Add(buttons);
+            FormClosed += (sender, e) =>
+            {
+                folder.NoRALSATIXDelegationDialogShown = true;
+                Delegation.StoreDelegatedFolders();
+            };
+        }
+    }
+}
