@@ -392,6 +392,12 @@ namespace MeetingService
             meeting.Body["id"] = numericId.ToString();
             meeting.Body["numericMeetingId"] = numericId;
             Apply(meeting, request);
+            if (meeting.Body["advancedMeetingOptions"] == null)
+            {
+                // A meeting asked for without options (as a delegate does) takes its owner's room settings.
+                JToken room = User(owner)["room"];
+                meeting.Body["advancedMeetingOptions"] = new JObject(RoomOptions.Select(o => new JProperty(o.Key, room[o.Value])));
+            }
             if (personal)
             {
                 meeting.Body["isPersonalMeeting"] = true;
