@@ -125,7 +125,7 @@ namespace GalbeNex.Tests
         }
 
         [Fact]
-        public void MeetingScheduledForTheDelegatorIsDeletedAfterItsRefusedTokenIsRenewed()
+        public void DelegatorMeetingIsScheduledEditedAndDeletedAfterItsRefusedTokenIsRenewed()
         {
             Folder bobCalendar = SharedCalendar("Bob Baker", "bob@example.com");
             DelegatedFolder bob = MappedByAlias(bobCalendar);
@@ -148,6 +148,19 @@ namespace GalbeNex.Tests
             Assert.Equal(start, item.Start);
             string id = item.UserProperties.Find(Properties.Resources.identifier_RALSATIX_Mid).Value;
             Assert.Equal(1002L, (long)service.Meetings.Single(m => (string)m["id"] == id)["owner"]);
+
+            // Bob's room publishes meetings; Alice turns that off for this one.
+            Func<bool> published = () => (bool)service.Meetings.Single(m => (string)m["id"] == id)["advancedMeetingOptions"]["publishMeeting"];
+            Assert.True(published());
+            using (var person = new DialogAnswerer()
+                .Press(Properties.Resources.edit_meeting, Resources.InfoMsg.advmopt_ralsatix_publish_meeting)
+                .Press(Properties.Resources.edit_meeting, "OK")
+                .Press(Properties.Resources.saved_user_adv_settings, "OK"))
+            {
+                UIHelper.ShowDelegateAdvancedSettingsDialog(item, true);
+                Assert.Equal(3, person.Answered.Count);
+            }
+            Assert.False(published());
 
             string refused = Globals.restApi.dOAuthToken.AccessToken;
             service.ExpireToken(refused);
