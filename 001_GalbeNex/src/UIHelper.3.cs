@@ -358,9 +358,7 @@ namespace GalbeNex
                 }
 
                 String emailcontent = "\n" + PATTERN_TO_COMPARE + "\n" + Properties.Resources.email_body_participant_header + "\n" + participantContent + "\n\n";
-                body += InsertRALSATIXContentPT(emailcontent, moderatorContent);
-                // body still holds the text read before the trim, so the appended block repeats
-                // the earlier content.
+                body = InsertRALSATIXContentPT(emailcontent, moderatorContent);
                 appt.Body += body;
                 appt.Save();
             }
