@@ -128,5 +128,21 @@ namespace GalbeNex.Tests
             Assert.Contains("Meeting ID: " + meeting["numericMeetingId"], appt.Body);
             Assert.Equal(2, UIHelper.IsRALSATIXParentAppt(item));
         }
+
+        [Fact]
+        public void SigningInAgainWhileCreatingSendsTheComposedMeeting()
+        {
+            AppointmentItem appt = NewAppointment("Retro");
+            service.ExpireToken(Globals.restApi.OAuthToken.AccessToken);
+            service.ExpireToken(Globals.restApi.OAuthToken.refresh_token);
+            using (var person = new DialogAnswerer()
+                .Press(Properties.Resources.onschedulemtg_invalid_cred, "OK")
+                .Press("Sign In", "Sign In", "alice@example.com", "alice-pass"))
+            {
+                Assert.Equal(200, Globals.MeetingRequestHandler.MeetingCreateRequest(appt));
+                Assert.Equal(2, person.Answered.Count);
+            }
+            Assert.NotNull(Meeting("Retro"));
+        }
     }
 }

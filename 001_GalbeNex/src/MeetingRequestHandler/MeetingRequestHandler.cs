@@ -180,7 +180,7 @@ namespace GalbeNex.MeetingRequestHandler
                 // meetingData is passed by ref so the composer fills it from the appointment
                 // before it is sent.
                 MeetingDataComposer.ComposeAppointmentToScheduleMeeting(ApptItem, ref meetingData);
-
+                ScheduledMeeting composedMeeting = meetingData;
                 //will set id and status code in the msg
                 meetingData = Globals.MeetingScheduler.CreatePersonalMeeting(meetingData);
 
@@ -191,9 +191,7 @@ namespace GalbeNex.MeetingRequestHandler
                     UIHelper.Show(GalbeNex.Properties.Resources.onschedulemtg_invalid_cred, GalbeNex.Properties.Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     if (ValidateCredentials() == 200)
                     {
-                        // The retry resends the object returned by the failed call, not the object
-                        // composed from the appointment.
-                        meetingData = Globals.MeetingScheduler.CreatePersonalMeeting(meetingData);
+                        meetingData = Globals.MeetingScheduler.CreatePersonalMeeting(composedMeeting);
                         res = meetingData.StatusCode;
                     }
                 }
@@ -275,7 +273,7 @@ namespace GalbeNex.MeetingRequestHandler
             {
                 ScheduledMeeting meetingData = new ScheduledMeeting();
                 MeetingDataComposer.ComposeAppointmentToScheduleMeeting(ApptItem, ref meetingData);
-
+                ScheduledMeeting composedMeeting = meetingData;
                 //will set id and status code in the msg
                 meetingData = Globals.MeetingScheduler.CreateScheduledMeeting(meetingData);
 
@@ -286,7 +284,7 @@ namespace GalbeNex.MeetingRequestHandler
                     UIHelper.Show(GalbeNex.Properties.Resources.onschedulemtg_invalid_cred, GalbeNex.Properties.Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     if (ValidateCredentials() == 200)
                     {
-                        meetingData = Globals.MeetingScheduler.CreateScheduledMeeting(meetingData);
+                        meetingData = Globals.MeetingScheduler.CreateScheduledMeeting(composedMeeting);
                         res = meetingData.StatusCode;
                     }
                 }
