@@ -27,7 +27,7 @@ namespace Microsoft.Office.Interop.Outlook
 
     public enum OlInspectorClose { olSave = 0, olDiscard = 1, olPromptForSave = 2 }
 
-    public enum OlItemType { olAppointmentItem = 1 }
+    public enum OlItemType { olMailItem = 0, olAppointmentItem = 1 }
 
     public enum OlMeetingStatus { olNonMeeting = 0, olMeeting = 1, olMeetingCanceled = 5 }
 

@@ -30,30 +30,42 @@ namespace OutlookHost
             {
                 lines.Add("  " + message.GetValue(form));
             }
+            int field = 0;
             foreach (Control c in All(form).Where(c => c.Visible))
             {
-                if (c is Button) lines.Add("  button: " + c.Text + (c.Enabled ? "" : " (disabled)"));
-                else if (c is CheckBox) lines.Add("  check " + c.Name + ": [" + (((CheckBox)c).Checked ? "x" : " ") + "] " + c.Text);
-                else if (c is RadioButton) lines.Add("  radio " + c.Name + ": (" + (((RadioButton)c).Checked ? "o" : " ") + ") " + c.Text);
-                else if (c is TextBox || c is ComboBox) lines.Add("  field " + c.Name + ": " + (c is TextBox && ((TextBox)c).PasswordChar != '\0' ? new string('*', c.Text.Length) : c.Text));
-                else if (c is Label || c is LinkLabel) lines.Add("  " + c.Text);
+                if (c is CheckBox) lines.Add("  [" + (((CheckBox)c).Checked ? "x" : " ") + "] " + c.Text);
+                else if (c is RadioButton) lines.Add("  (" + (((RadioButton)c).Checked ? "o" : " ") + ") " + c.Text);
+                else if (c is Button) lines.Add("  button: " + c.Text.Replace("&", "") + (c.Enabled ? "" : " (disabled)"));
+                else if (c is TextBox || c is ComboBox) lines.Add("  field " + ++field + ": " + (c is TextBox && ((TextBox)c).UseSystemPasswordChar ? new string('*', c.Text.Length) : c.Text));
+                else if (c is Label) lines.Add("  " + c.Text);
             }
             return string.Join(Environment.NewLine, lines);
         }
 
-        /// <summary>Types into a field, ticks a box or picks a radio button, by name.</summary>
-        public static void Set(Form form, string name, string value)
+        /// <summary>Types into the n-th field (text box or list), counted as Describe shows them.</summary>
+        public static void Set(Form form, int n, string value)
         {
-            Control c = All(form).First(x => x.Name == name);
-            if (c is CheckBox) ((CheckBox)c).Checked = value == "on";
-            else if (c is RadioButton) ((RadioButton)c).Checked = true;
-            else c.Text = value;
+            All(form).Where(c => c.Visible && (c is TextBox || c is ComboBox)).ElementAt(n - 1).Text = value;
         }
 
-        /// <summary>Clicks the button with this text (the underlined letter's marker is ignored).</summary>
+        /// <summary>Presses the button, ticks or clears the box, or picks the option with this text.</summary>
         public static void Click(Form form, string text)
         {
-            All(form).OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
+            ButtonBase control = All(form).OfType<ButtonBase>().First(b => b.Visible && b.Text.Replace("&", "") == text);
+            if (control is CheckBox) ((CheckBox)control).Checked = !((CheckBox)control).Checked;
+            else if (control is RadioButton) ((RadioButton)control).Checked = true;
+            else ((Button)control).PerformClick();
+        }
+
+        /// <summary>Closes every open dialog, as a person leaving does.</summary>
+        public static void CloseAll()
+        {
+            Form form;
+            while ((form = Open()) != null)
+            {
+                Do(form, form.Close);
+                System.Threading.Thread.Sleep(200);
+            }
         }
 
         private static IEnumerable<Control> All(Control parent)

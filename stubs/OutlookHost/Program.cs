@@ -15,7 +15,7 @@ namespace OutlookHost
         private const string Help = @"folders | folder NAME | items | slot YYYY-MM-DD HH:MM MINUTES | select N
 ribbon | context item|view | press ID [item|view] | menu [CAPTION]
 new | open N | set subject|location|start|end VALUE | to ADDRESS | save | send | close [discard] | delete | show
-dialog | field NAME VALUE | click BUTTON   (answer the dialog in front)
+dialog | field N VALUE | click TEXT   (answer the dialog in front: type into its n-th field, press a button or tick a box)
 quit";
 
         private static Host host;
@@ -47,6 +47,7 @@ quit";
                     else commands.Add(line);
                 }
                 commands.Add("quit");
+                Dialogs.CloseAll();
             }) { IsBackground = true }.Start();
 
             foreach (string line in commands.GetConsumingEnumerable())
@@ -76,7 +77,7 @@ quit";
             try
             {
                 if (words[0] == "dialog") Dialogs.Do(form, () => Console.WriteLine(Dialogs.Describe(form)));
-                else if (words[0] == "field") Dialogs.Do(form, () => Dialogs.Set(form, words[1], words.Length > 2 ? words[2] : ""));
+                else if (words[0] == "field") Dialogs.Do(form, () => Dialogs.Set(form, int.Parse(words[1]), words.Length > 2 ? words[2] : ""));
                 else
                 {
                     Dialogs.Do(form, () => Dialogs.Click(form, line.Substring(6)));
