@@ -46,20 +46,13 @@ namespace GalbeNex
         }
 
         /// <summary>
-        /// Account settings: the sign-in dialog with the stored e-mail; after a sign-in the ribbon
-        /// shows the account.
+        /// Account settings: the sign-in dialog with the stored e-mail.
         /// </summary>
         public static void ShowSettingsDialog(MeetingRequestHandler.MeetingRequestHandler request)
         {
-            int status;
             using (UserLoginForm loginForm = new UserLoginForm())
             {
                 loginForm.ShowDialog();
-                status = loginForm.CloseStatus;
-            }
-            if (status == 200)
-            {
-                FetchUserLoginInfo();
             }
         }
 
@@ -142,8 +135,9 @@ namespace GalbeNex
         }
 
         /// <summary>
-        /// The signed-in user's name as "First Middle Last" (an empty middle name leaves two
-        /// spaces), or "" when the service does not answer.
+        /// The signed-in user's name as "First Middle Last", three words even with no middle name,
+        /// from which FetchUserLoginInfo keeps the first and third; "" when the service does not
+        /// answer.
         /// </summary>
         public static string GetJoinName()
         {

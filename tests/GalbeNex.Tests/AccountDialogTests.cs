@@ -27,7 +27,7 @@ namespace GalbeNex.Tests
                 Assert.Equal(new[] { "Sign In -> Sign In" }, person.Answered);
             }
             Assert.Equal("alice@example.com", RALSATIXSettings.GetRALSATIXSettings().DecryptedEmail);
-            Assert.Equal("Alice  Archer", UIHelper.GetFromStorage("LOGIN_NAME", true));
+            Assert.Equal("Alice Archer", UIHelper.GetFromStorage("LOGIN_NAME", true));
         }
 
         [Fact]

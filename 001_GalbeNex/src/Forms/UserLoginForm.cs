@@ -9,8 +9,8 @@ namespace GalbeNex
     /// <summary>
     /// The sign-in dialog: e-mail and password, checked by the meeting service through
     /// Globals.MeetingScheduler. Once signed in, the e-mail and password are kept encrypted in the
-    /// settings, the login name in storage, and CloseStatus is 200; a dialog closed without
-    /// signing in leaves 405.
+    /// settings, the login name in storage, the ribbon shows the account and CloseStatus is 200; a
+    /// dialog closed without signing in leaves 405.
     /// </summary>
     internal class UserLoginForm : Form
     {
@@ -55,7 +55,9 @@ namespace GalbeNex
                 Globals.RALSATIXSettings.EmailId = Encryption.Encrypt(_email.Text.Trim(), Globals.ENCRYPTION_PASSWORD);
                 Globals.RALSATIXSettings.Password = Encryption.Encrypt(_password.Text, Globals.ENCRYPTION_PASSWORD);
                 Globals.RALSATIXSettings.SaveRALSATIXSettings();
-                UIHelper.AddToStorage("LOGIN_NAME", UIHelper.GetJoinName(), true);
+                // The login name is fetched again for this account, and the ribbon shows it.
+                UIHelper.AddToStorage("LOGIN_NAME", "", true);
+                UIHelper.FetchUserLoginInfo();
                 CloseStatus = 200;
                 Close();
             }
