@@ -792,9 +792,9 @@ namespace GalbeNex.MeetingRequestHandler
         }
 
         /// <summary>
-        /// Shows the login dialog modally and returns its CloseStatus. The value is preset to 401,
-        /// so closing the dialog without signing in reads as still unauthorised. Callers treat only
-        /// 200 as a successful sign-in.
+        /// Shows the login dialog modally and returns its CloseStatus: 200 once signed in, 405 when
+        /// the user closed the dialog without signing in. Callers treat only 200 as a successful
+        /// sign-in.
         /// </summary>
         public int ValidateCredentials()
         {
