@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Interop.Word;
-using GalbeNex.MeetingRequestHandler;
 
 namespace GalbeNex
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using GalbeNex.Carmel;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using Word = Microsoft.Office.Interop.Word;
