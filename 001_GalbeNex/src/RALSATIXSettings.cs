@@ -59,6 +59,8 @@ namespace GalbeNex
         {
             RALSATIXSettings settings = new RALSATIXSettings();
             settings.RALSATIXUrl = Environment.GetEnvironmentVariable("GALBENEX_SERVICE_URL") ?? "https://api.vendor.example";
+            // A password sign-in is the default profile (Models.AuthenticationType.PASSWORD).
+            settings.Profile = SecurePerimeter.Models.AuthenticationType.PASSWORD.ToString();
             settings.AssemblyVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             try
             {
