@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using GalbeNex.SecurePerimeter;
 using OfficeStandIn;
@@ -18,6 +19,9 @@ namespace GalbeNex.Tests
         public DelegationTests(ServiceFixture fixture)
         {
             service = fixture.Service;
+            // A sign-in through the dialog writes no profile.
+            string settings = Globals.CONFIG_FOLDER + @"\VendorSettings.settings";
+            File.WriteAllLines(settings, File.ReadAllLines(settings).Where(line => !line.StartsWith("PROFILE=")).ToArray());
             Globals.RALSATIXSettings = RALSATIXSettings.GetRALSATIXSettings();
             Globals.RALSATIX_REST_SERVICE_URL = Globals.RALSATIXSettings.RALSATIXUrl;
             Globals.LOCALE = "en";
