@@ -63,9 +63,9 @@ namespace GalbeNex.Tests
             UIHelper.AddMeeting(item, false, Globals.MeetingRequestHandler);
             JObject meeting = Meeting(appt.Subject);
             Assert.Equal(2, UIHelper.IsRALSATIXParentAppt(item));
-            Assert.StartsWith("Agenda: the new lobby.\n", appt.Body);
+            Assert.StartsWith("Agenda: the new lobby.\r\n", appt.Body);
             Assert.Equal(1, Count(appt.Body, Separator));
-            Assert.Contains(Properties.Resources.email_body_participant_header + "\nMeeting: " + appt.Subject, appt.Body);
+            Assert.Contains(Properties.Resources.email_body_participant_header + "\r\nMeeting: " + appt.Subject, appt.Body);
             Assert.Contains(Properties.Resources.email_body_moderator_header, appt.Body);
             Assert.Contains("Meeting ID: " + meeting["numericMeetingId"], appt.Body);
             Assert.DoesNotContain("Participant passcode", appt.Body);
@@ -89,7 +89,7 @@ namespace GalbeNex.Tests
                 Assert.Single(person.Answered);
             }
             Assert.Null(Meeting(appt.Subject));
-            Assert.Equal("Agenda: the new lobby.\n", appt.Body.TrimEnd('\n') + "\n");
+            Assert.Equal("Agenda: the new lobby.\r\n", appt.Body.TrimEnd('\r', '\n') + "\r\n");
             Assert.Equal(1, UIHelper.IsRALSATIXParentAppt(item));
             Assert.Null(appt.UserProperties.Find(Properties.Resources.identifier_RALSATIX_Mid));
         }
@@ -125,6 +125,7 @@ namespace GalbeNex.Tests
             Assert.True(appt.Sent);
             Assert.Equal("Standup (team)", (string)Meeting("Standup (team)")["title"]);
             Assert.DoesNotContain(Properties.Resources.email_body_moderator_header, appt.Body);
+            Assert.Contains(Separator + "\r\nMeeting: Standup", appt.Body);
             Assert.Contains("Meeting ID: " + meeting["numericMeetingId"], appt.Body);
             Assert.Equal(2, UIHelper.IsRALSATIXParentAppt(item));
         }

@@ -10,7 +10,8 @@ namespace OfficeStandIn
 {
     /// <summary>
     /// The one text of an appointment's body and its Word document. An edit moves the ranges and
-    /// bookmarks that lie after it, as Word does.
+    /// bookmarks that lie after it, as Word does; its line breaks are stored as "\r\n", as Outlook
+    /// gives the body back.
     /// </summary>
     public class TextStore
     {
@@ -25,8 +26,9 @@ namespace OfficeStandIn
             _ranges.Add(new WeakReference(range));
         }
 
-        internal void Replace(int start, int end, string text)
+        internal string Replace(int start, int end, string text)
         {
+            text = text.Replace("\r\n", "\n").Replace("\n", "\r\n");
             Text = Text.Substring(0, start) + text + Text.Substring(end);
             int delta = text.Length - (end - start);
             foreach (Range r in _ranges.Select(w => w.Target).OfType<Range>())
@@ -34,6 +36,7 @@ namespace OfficeStandIn
                 r.Move(start, end, delta);
             }
             Edited?.Invoke();
+            return text;
         }
     }
 
@@ -145,9 +148,8 @@ namespace OfficeStandIn
         internal void Replace(string text)
         {
             int start = Start, end = End;
-            Document.Text.Replace(start, end, text);
+            End = start + Document.Text.Replace(start, end, text).Length;
             Start = start;
-            End = start + text.Length;
         }
 
         internal void Move(int start, int end, int delta)
@@ -246,7 +248,7 @@ namespace OfficeStandIn
                     break;
                 }
                 match.Replace(with);
-                to += with.Length - what.Length;
+                to += match.End - at - what.Length;
                 from = match.End;
                 if (replace == (int)Word.WdReplace.wdReplaceOne)
                 {
