@@ -289,7 +289,9 @@ namespace GalbeNex
         /// <summary>
         /// The meeting's numeric id and passcodes: the personal room's for a personal meeting (or no
         /// appointment); for a scheduled meeting the moderator passcode is the one in its moderator
-        /// text's join address. False, after telling the user, when the service does not give them.
+        /// text's join address. A meeting on a mapped delegator's calendar is read through the
+        /// delegate path with the delegator's token, its passcodes taken from the texts stored on the
+        /// item. False, after telling the user, when the service does not give them.
         /// </summary>
         private static bool GetJoinDetails(Outlook.AppointmentItem apptItem, out long meetingId, out string moderatorPasscode, out string participantPasscode)
         {
@@ -299,6 +301,26 @@ namespace GalbeNex
             {
                 MeetingRequestHandler.MeetingRequestHandler handler = Globals.MeetingRequestHandler;
                 ScheduledMeeting meeting = new ScheduledMeeting();
+                DelegatedFolder delegated = apptItem == null ? null : Delegation.GetDelegatedFolderInfo(apptItem);
+                if (delegated != null && !string.IsNullOrEmpty(delegated.DelegatorID))
+                {
+                    Globals.currentContextDelegatorId = Convert.ToInt64(delegated.DelegatorID);
+                    Globals.restApi.dOAuthToken = delegated.DelegatorToken;
+                    Globals.restApi.delegatorTokenCreationTime = delegated.TokenCreationTime;
+                    DelegateScheduledMeeting delegateMeeting = Globals.DelegateRequestHandler.delegateScheduler.GetDelegateScheduledMeeting(
+                        long.Parse((string)apptItem.UserProperties.Find(Properties.Resources.identifier_RALSATIX_Mid).Value));
+                    if (delegateMeeting.StatusCode != 200)
+                    {
+                        ShowErrorMessage(delegateMeeting.StatusCode);
+                        return false;
+                    }
+                    meetingId = delegateMeeting.MeetingId;
+                    moderatorPasscode = PasscodeIn((string)apptItem.UserProperties.Find(Properties.Resources.identifier_RALSATIX_moderator_content).Value, meetingId);
+                    participantPasscode = delegateMeeting.AddAttendeePasscode
+                        ? PasscodeIn((string)apptItem.UserProperties.Find(Properties.Resources.identifier_RALSATIX_participant_content).Value, meetingId)
+                        : null;
+                    return true;
+                }
                 if (apptItem == null || GetApptItemPropertyValue(apptItem, Properties.Resources.identifier_pm_tag))
                 {
                     UserRoomSettings room = new UserRoomSettings();
@@ -322,10 +344,7 @@ namespace GalbeNex
                     {
                         return false;
                     }
-                    string address = JoinAddress(meeting.MeetingId, null);
-                    int at = moderatorContent.IndexOf(address);
-                    int end = at == -1 ? -1 : moderatorContent.IndexOf('/', at + address.Length);
-                    moderatorPasscode = end == -1 ? null : moderatorContent.Substring(at + address.Length, end - at - address.Length);
+                    moderatorPasscode = PasscodeIn(moderatorContent, meeting.MeetingId);
                 }
                 meetingId = meeting.MeetingId;
                 participantPasscode = meeting.AttendeePasscode;
@@ -337,6 +356,17 @@ namespace GalbeNex
                 Show(Properties.Resources.launch_error, Properties.Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The passcode in the meeting's join address within the text, or null when it has none.
+        /// </summary>
+        private static string PasscodeIn(string content, long meetingId)
+        {
+            string address = JoinAddress(meetingId, null);
+            int at = content.IndexOf(address);
+            int end = at == -1 ? -1 : content.IndexOf('/', at + address.Length);
+            return end == -1 ? null : content.Substring(at + address.Length, end - at - address.Length);
         }
 
         /// <summary>

@@ -152,6 +152,13 @@ namespace GalbeNex.Tests
             Assert.Equal(start, item.Start);
             string id = item.UserProperties.Find(Properties.Resources.identifier_RALSATIX_Mid).Value;
             Assert.Equal(1002L, (long)service.Meetings.Single(m => (string)m["id"] == id)["owner"]);
+            using (var person = new DialogAnswerer())
+            {
+                // Bob's meeting is read with his token: no "not allowed" message.
+                UIHelper.ReplaceHyperLinksToCarmel(item);
+                Assert.Empty(person.Answered);
+            }
+            Assert.Contains("ralsatix://meeting/", item.Body);
 
             // Bob's room publishes meetings; Alice turns that off for this one.
             Func<bool> published = () => (bool)service.Meetings.Single(m => (string)m["id"] == id)["advancedMeetingOptions"]["publishMeeting"];
