@@ -64,17 +64,8 @@ namespace GalbeNex
         /// </summary>
         public static void ShowDelegateAdvancedSettingsDialog(Outlook.AppointmentItem apptItem, bool isMeetingRALSATIXTagged)
         {
-            UserAdvanceMeetingSettings settings = new UserAdvanceMeetingSettings();
-            Outlook.UserProperties userProps = apptItem.UserProperties;
-            Outlook.UserProperty optionsProperty = userProps.Find(Properties.Resources.identifier_RALSATIX_AdvncMtngOpt);
-            if (optionsProperty != null)
-            {
-                settings = JsonDataHelper.Deserialize<UserAdvanceMeetingSettings>(optionsProperty.Value);
-                ComObjects.Release(optionsProperty);
-            }
-            ComObjects.Release(userProps);
-            bool personalMeeting = GetApptItemPropertyValue(apptItem, Properties.Resources.identifier_pm_tag);
-            using (MeetingOptionsForm form = new MeetingOptionsForm(Properties.Resources.edit_meeting, settings, personalMeeting, false))
+            UserAdvanceMeetingSettings settings;
+            using (MeetingOptionsForm form = MeetingOptionsFormFor(apptItem, false, out settings))
             {
                 if (form.ShowDialog() == DialogResult.OK)
                 {

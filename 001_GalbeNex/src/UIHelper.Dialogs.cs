@@ -95,7 +95,22 @@ namespace GalbeNex
         /// </summary>
         public static void ShowAdvancedSettingsDialog(Outlook.AppointmentItem apptItem, bool isMeetingRALSATIXTagged, MeetingRequestHandler.MeetingRequestHandler request)
         {
-            UserAdvanceMeetingSettings settings = new UserAdvanceMeetingSettings();
+            UserAdvanceMeetingSettings settings;
+            using (MeetingOptionsForm form = MeetingOptionsFormFor(apptItem, true, out settings))
+            {
+                if (form.ShowDialog() == DialogResult.OK)
+                {
+                    SaveAdvancedSettings(apptItem, form.PersonalMeeting, settings);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The meeting options dialog over the options stored on the appointment.
+        /// </summary>
+        private static MeetingOptionsForm MeetingOptionsFormFor(Outlook.AppointmentItem apptItem, bool ownAccount, out UserAdvanceMeetingSettings settings)
+        {
+            settings = new UserAdvanceMeetingSettings();
             Outlook.UserProperties userProps = apptItem.UserProperties;
             Outlook.UserProperty optionsProperty = userProps.Find(Properties.Resources.identifier_RALSATIX_AdvncMtngOpt);
             if (optionsProperty != null)
@@ -105,13 +120,7 @@ namespace GalbeNex
             }
             ComObjects.Release(userProps);
             bool personalMeeting = GetApptItemPropertyValue(apptItem, Properties.Resources.identifier_pm_tag);
-            using (MeetingOptionsForm form = new MeetingOptionsForm(Properties.Resources.edit_meeting, settings, personalMeeting, true))
-            {
-                if (form.ShowDialog() == DialogResult.OK)
-                {
-                    SaveAdvancedSettings(apptItem, form.PersonalMeeting, settings);
-                }
-            }
+            return new MeetingOptionsForm(Properties.Resources.edit_meeting, settings, personalMeeting, ownAccount);
         }
 
         public static void ShowAboutDialog()
