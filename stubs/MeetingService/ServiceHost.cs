@@ -305,6 +305,8 @@ namespace MeetingService
                     {
                         user["room"][RoomOptions[option.Name]] = option.Value.DeepClone();
                     }
+                    // These are the personal meeting's options as well.
+                    Personal(user).Body["advancedMeetingOptions"] = new JObject(RoomOptions.Select(o => new JProperty(o.Key, user["room"][o.Value])));
                     return 200;
                 case "GET recording":
                     reply = user["recording"];

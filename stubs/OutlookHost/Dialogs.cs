@@ -57,14 +57,20 @@ namespace OutlookHost
             else ((Button)control).PerformClick();
         }
 
-        /// <summary>Closes every open dialog, as a person leaving does.</summary>
+        /// <summary>Closes the open dialogs, as a person leaving does.</summary>
         public static void CloseAll()
         {
-            Form form;
-            while ((form = Open()) != null)
+            try
             {
-                Do(form, form.Close);
-                System.Threading.Thread.Sleep(200);
+                Form form = Open();
+                if (form != null)
+                {
+                    Do(form, form.Close);
+                }
+            }
+            catch (Exception)
+            {
+                // it closed meanwhile
             }
         }
 

@@ -171,7 +171,8 @@ namespace OutlookHost
 
         /// <summary>
         /// The user deletes the item: a command that repurposes Delete runs first and may cancel
-        /// Outlook's own delete.
+        /// Outlook's own delete, which deletes an appointment at once but turns a meeting with
+        /// attendees into a cancellation and opens it to be sent.
         /// </summary>
         public void Delete()
         {
@@ -183,7 +184,16 @@ namespace OutlookHost
             {
                 Call((string)command.Attribute("onAction"), args);
             }
-            if (!(bool)args[1])
+            if ((bool)args[1])
+            {
+                return;
+            }
+            if (item.MeetingStatus == Outlook.OlMeetingStatus.olMeeting && item.Recipients.Count > 0)
+            {
+                item.MeetingStatus = Outlook.OlMeetingStatus.olMeetingCanceled;
+                item.Display();
+            }
+            else
             {
                 item.Delete();
             }
@@ -223,9 +233,15 @@ namespace OutlookHost
             ActivateExplorerWhenNoWindow();
         }
 
+        /// <summary>Sends the item; a sent cancellation takes the meeting out of the calendar.</summary>
         public void Send()
         {
-            Item.Send();
+            AppointmentItem item = Item;
+            item.Send();
+            if (item.Sent && item.MeetingStatus == Outlook.OlMeetingStatus.olMeetingCanceled)
+            {
+                item.Delete();
+            }
             ActivateExplorerWhenNoWindow();
         }
 

@@ -46,8 +46,13 @@ quit";
                     if (verb == "dialog" || verb == "field" || verb == "click") Answer(line.Trim());
                     else commands.Add(line);
                 }
+                // Input has ended: the person has left, and dialogs still to come are closed.
                 commands.Add("quit");
-                Dialogs.CloseAll();
+                while (true)
+                {
+                    Dialogs.CloseAll();
+                    Thread.Sleep(200);
+                }
             }) { IsBackground = true }.Start();
 
             foreach (string line in commands.GetConsumingEnumerable())
@@ -132,7 +137,7 @@ quit";
                 case "ribbon":
                 case "context":
                     foreach (var c in host.Controls(words[0] == "context" ? rest : null).Where(c => c.Name.LocalName == "button"))
-                        Console.WriteLine((string)c.Attribute("id") + ": \"" + host.Label(c) + "\"" + (host.Enabled(c) ? "" : " disabled") + (host.Visible(c) ? "" : " hidden"));
+                        Console.WriteLine((string)c.Attribute("id") + ": \"" + host.Label(c).Replace("\n", " ") + "\"" + (host.Enabled(c) ? "" : " disabled") + (host.Visible(c) ? "" : " hidden"));
                     break;
                 case "press":
                     string[] press = rest.Split(' ');
