@@ -255,6 +255,41 @@ namespace GalbeNex.Tests
         }
 
         [Fact]
+        public void Job16_ADelegatorsCalendarSchedulesAndDeletesOnHisBehalfAndAnUndelegatedOneSaysSo()
+        {
+            using (var outlook = new OutlookSession())
+            {
+                var host = outlook.Host;
+                // The user chose the browser (the desktop app's links are put in through calls that are not the delegator's).
+                UIHelper.UpdateEndPointPreference("DEFAULT_ENDPOINT", "BROWSER");
+                host.Explorer.CurrentFolder = host.Folders.First(f => f.Store.DisplayName == "Bob Baker");
+                Assert.Equal("Scheduling on behalf of Bob Baker", host.Label(host.Control("buttonCalAccountHolderName")));
+                AppointmentItem item;
+                using (new DialogAnswerer().Press("Scheduling on behalf of Bob Baker", "OK"))
+                {
+                    item = Schedule(outlook);
+                }
+                string id = MeetingId(item);
+                Assert.Equal(1002L, (long)OutlookSession.Meeting(id)["owner"]);
+                host.Close(false);
+                host.Explorer.AddToSelection(item);
+                using (new DialogAnswerer().Press(Properties.Resources.notify_mtgcancel, "OK"))
+                {
+                    host.Delete();
+                }
+                Assert.Null(OutlookSession.Meeting(id));
+                Assert.Empty(((Folder)host.Explorer.CurrentFolder).Items.Cast<object>());
+
+                host.Explorer.CurrentFolder = host.Folders.First(f => f.Store.DisplayName == "Carol Clark");
+                using (new DialogAnswerer().Press("Schedule on Behalf", "Cancel").Press(Properties.Resources.caption_defaultbjn, "OK"))
+                {
+                    item = Schedule(outlook);
+                }
+                Assert.Equal(1001L, (long)OutlookSession.Meeting(MeetingId(item))["owner"]);
+            }
+        }
+
+        [Fact]
         public void Job17_Outlook2007MenuHasTheCommandsAndKeepsItsPlace()
         {
             using (var outlook = new OutlookSession(signIn: false, version: "12"))
