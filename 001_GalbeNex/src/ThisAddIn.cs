@@ -118,13 +118,13 @@ namespace GalbeNex
                     UIHelper.PostEvents();
                 }
                 UIHelper.AddToStorage("SESSION_ID", "", true);
+                _explorers.NewExplorer -= Explorers_NewExplorer;
+                _inspectors.NewInspector -= Inspectors_NewInspector;
             }
             catch (Exception ex)
             {
                 _logger.Error("Failed to end the usage session.", ex);
             }
-            _explorers.NewExplorer -= Explorers_NewExplorer;
-            _inspectors.NewInspector -= Inspectors_NewInspector;
             _wrappers.Clear();
         }
 
@@ -139,7 +139,7 @@ namespace GalbeNex
             if (!string.IsNullOrEmpty(accessToken))
             {
                 Globals.restApi.OAuthToken = JsonDataHelper.Deserialize<OAuthResponse>(accessToken.Split(new char[] { '=' }, 2)[1]);
-                Globals.userId = Globals.restApi.OAuthToken.Scope == null ? null : Globals.restApi.OAuthToken.Scope.User;
+                Globals.userId = Globals.restApi.OAuthToken?.Scope?.User;
             }
             Globals.userName = UIHelper.GetFromStorage("LOGIN_NAME", true);
         }
