@@ -64,7 +64,8 @@ namespace OutlookHost
 
         /// <summary>
         /// Loads the add-in as Outlook does: creates it, asks for its ribbon object, raises
-        /// Startup, then loads the explorer's ribbon and activates the explorer.
+        /// Startup, then loads the explorer's ribbon (the appointment's with the first appointment
+        /// window) and activates the explorer.
         /// </summary>
         public void Start()
         {
@@ -75,6 +76,7 @@ namespace OutlookHost
             {
                 LoadRibbon(ExplorerRibbon);
             }
+            Application.Inspectors.NewInspector += inspector => LoadRibbon(AppointmentRibbon);
             Explorer.Activate();
         }
 
