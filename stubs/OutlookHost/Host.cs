@@ -64,7 +64,8 @@ namespace OutlookHost
 
         /// <summary>
         /// Loads the add-in as Outlook does: creates it, asks for its ribbon object, raises
-        /// Startup, then loads the explorer's ribbon and activates the explorer.
+        /// Startup, then loads the explorer's ribbon (the appointment's with the first appointment
+        /// window) and activates the explorer.
         /// </summary>
         public void Start()
         {
@@ -75,6 +76,7 @@ namespace OutlookHost
             {
                 LoadRibbon(ExplorerRibbon);
             }
+            Application.Inspectors.NewInspector += inspector => LoadRibbon(AppointmentRibbon);
             Explorer.Activate();
         }
 
@@ -171,7 +173,8 @@ namespace OutlookHost
 
         /// <summary>
         /// The user deletes the item: a command that repurposes Delete runs first and may cancel
-        /// Outlook's own delete.
+        /// Outlook's own delete, which deletes an appointment at once but turns a meeting with
+        /// attendees into a cancellation and opens it to be sent.
         /// </summary>
         public void Delete()
         {
@@ -183,7 +186,16 @@ namespace OutlookHost
             {
                 Call((string)command.Attribute("onAction"), args);
             }
-            if (!(bool)args[1])
+            if ((bool)args[1])
+            {
+                return;
+            }
+            if (item.MeetingStatus == Outlook.OlMeetingStatus.olMeeting && item.Recipients.Count > 0)
+            {
+                item.MeetingStatus = Outlook.OlMeetingStatus.olMeetingCanceled;
+                item.Display();
+            }
+            else
             {
                 item.Delete();
             }
@@ -223,9 +235,15 @@ namespace OutlookHost
             ActivateExplorerWhenNoWindow();
         }
 
+        /// <summary>Sends the item; a sent cancellation takes the meeting out of the calendar.</summary>
         public void Send()
         {
-            Item.Send();
+            AppointmentItem item = Item;
+            item.Send();
+            if (item.Sent && item.MeetingStatus == Outlook.OlMeetingStatus.olMeetingCanceled)
+            {
+                item.Delete();
+            }
             ActivateExplorerWhenNoWindow();
         }
 
