@@ -62,7 +62,14 @@ namespace GalbeNex
                 }
                 if (Item.MeetingStatus == OlMeetingStatus.olMeetingCanceled)
                 {
-                    UIHelper.RemoveMeeting(Item, true);
+                    if (Delegation.IsDelegatedFolder() && Globals.currentCalendarFolder.DelegatorMapped)
+                    {
+                        UIHelper.RemoveDelegateMeeting(Item);
+                    }
+                    else
+                    {
+                        UIHelper.RemoveMeeting(Item, true);
+                    }
                 }
                 else if (Item.MeetingStatus == OlMeetingStatus.olMeeting && !Item.Saved)
                 {

@@ -260,22 +260,20 @@ namespace GalbeNex.Tests
             using (var outlook = new OutlookSession())
             {
                 var host = outlook.Host;
-                // The user chose the browser (the desktop app's links are put in through calls that are not the delegator's).
-                UIHelper.UpdateEndPointPreference("DEFAULT_ENDPOINT", "BROWSER");
                 host.Explorer.CurrentFolder = host.Folders.First(f => f.Store.DisplayName == "Bob Baker");
                 Assert.Equal("Scheduling on behalf of Bob Baker", host.Label(host.Control("buttonCalAccountHolderName")));
                 AppointmentItem item;
                 using (new DialogAnswerer().Press("Scheduling on behalf of Bob Baker", "OK"))
                 {
-                    item = Schedule(outlook);
+                    item = Sent(outlook, "Board");
                 }
                 string id = MeetingId(item);
                 Assert.Equal(1002L, (long)OutlookSession.Meeting(id)["owner"]);
-                host.Close(false);
                 host.Explorer.AddToSelection(item);
+                host.Delete();
                 using (new DialogAnswerer().Press(Properties.Resources.notify_mtgcancel, "OK"))
                 {
-                    host.Delete();
+                    host.Send();
                 }
                 Assert.Null(OutlookSession.Meeting(id));
                 Assert.Empty(((Folder)host.Explorer.CurrentFolder).Items.Cast<object>());
