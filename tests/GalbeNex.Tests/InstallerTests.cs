@@ -15,6 +15,8 @@ namespace GalbeNex.Tests
         {
             // Read once by AddinInstaller's static fields, so it is set before the class is first touched.
             Environment.SetEnvironmentVariable("GALBENEX_SERVICE_URL", Service.Start(0));
+            // The installer looks for the add-in's settings under the user's application data; an empty one here.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "galbenex-" + Guid.NewGuid().ToString("N")));
         }
 
         private static string[] Run(string action, string expectedVersion, Func<JToken, bool> check)
