@@ -55,24 +55,5 @@ namespace GalbeNex.Tests
                 Assert.Equal(405, handler.ValidateCredentials());
             }
         }
-
-        [Fact]
-        public void SchedulingDefaultsAreSavedToTheService()
-        {
-            string title = Properties.Resources.ribbon_btn_mail_scheduling_defaults_label;
-            using (var person = new DialogAnswerer()
-                .Press(title, Resources.InfoMsg.advmopt_ralsatix_meet_now)
-                .Press(title, "Mute attendees on entry")
-                .Press(title, "Join with the desktop app")
-                .Press(title, "OK")
-                .Press(Properties.Resources.saved_user_adv_settings, "OK"))
-            {
-                UIHelper.ShowSchedulingDefaultsDialog(handler);
-                Assert.Equal(5, person.Answered.Count);
-            }
-            Assert.True(RALSATIXSettings.GetRALSATIXSettings().UseMyMeetingId);
-            Assert.True(Globals.MeetingScheduler.GetUserRoomSettings().MuteParticipantsOnEntry);
-            Assert.Equal("SELDANIXAPP", UIHelper.GetFromStorage("DEFAULT_ENDPOINT", false));
-        }
     }
 }

@@ -104,11 +104,18 @@ namespace GalbeNex.Tests
             {
                 bool muted = Globals.MeetingScheduler.GetUserRoomSettings().MuteParticipantsOnEntry;
                 string title = Properties.Resources.ribbon_btn_mail_scheduling_defaults_label;
-                using (new DialogAnswerer().Press(title, "Mute attendees on entry").Press(title, "OK").Press(Properties.Resources.saved_user_adv_settings, "OK"))
+                using (new DialogAnswerer()
+                    .Press(title, Resources.InfoMsg.advmopt_ralsatix_meet_now)
+                    .Press(title, "Mute attendees on entry")
+                    .Press(title, "Join with the desktop app")
+                    .Press(title, "OK")
+                    .Press(Properties.Resources.saved_user_adv_settings, "OK"))
                 {
                     outlook.Click("ExplSchedulingDefaults");
                 }
                 Assert.Equal(!muted, Globals.MeetingScheduler.GetUserRoomSettings().MuteParticipantsOnEntry);
+                Assert.True(RALSATIXSettings.GetRALSATIXSettings().UseMyMeetingId);
+                Assert.Equal("SELDANIXAPP", UIHelper.GetFromStorage("DEFAULT_ENDPOINT", false));
             }
         }
 
