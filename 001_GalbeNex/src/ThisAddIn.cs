@@ -132,7 +132,7 @@ namespace GalbeNex
         /// The signed-in user's stored token becomes the client's, and the user's globals follow
         /// it.
         /// </summary>
-        private void LoadSignIn()
+        internal void LoadSignIn()
         {
             Globals.userEmail = Globals.RALSATIXSettings.DecryptedEmail;
             string accessToken = Globals.RALSATIXSettings.LoadAccessToken();

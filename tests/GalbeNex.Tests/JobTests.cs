@@ -50,6 +50,7 @@ namespace GalbeNex.Tests
                 Assert.Equal("Settings", host.Label(host.Control("buttonCalExplAccountCredentials")));
                 Assert.Equal("Alice Archer", host.Label(host.Control("buttonCalAccountHolderName")));
                 Assert.Equal("alice@example.com", RALSATIXSettings.GetRALSATIXSettings().DecryptedEmail);
+                Assert.Equal("1001", Globals.userId);
             }
         }
 
@@ -257,7 +258,7 @@ namespace GalbeNex.Tests
                 UIHelper.UpdateEndPointPreference("DEFAULT_ENDPOINT", "SELDANIXAPP");
                 outlook.Click("CalExplStartMeeting");
                 Assert.StartsWith("meeting app opened: ralsatix://meeting/", outlook.Opened);
-                Assert.Single(OutlookSession.Service.Meetings.Where(m => (long)m["owner"] == 1001 && (bool?)m["isPersonalMeeting"] == true));
+                Assert.Single(OutlookSession.Service.Meetings, m => (long)m["owner"] == 1001 && (bool?)m["isPersonalMeeting"] == true);
             }
         }
 

@@ -58,6 +58,10 @@ namespace GalbeNex
                 // The login name is fetched again for this account, and the ribbon shows it.
                 UIHelper.AddToStorage("LOGIN_NAME", "", true);
                 UIHelper.FetchUserLoginInfo();
+                if (Globals.ThisAddIn != null)
+                {
+                    Globals.ThisAddIn.LoadSignIn();
+                }
                 CloseStatus = 200;
                 Close();
             }
