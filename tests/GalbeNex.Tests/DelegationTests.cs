@@ -89,12 +89,16 @@ namespace GalbeNex.Tests
                 Assert.False(Delegation.MatchDelegatedFolderDelegator(folder, false));
                 Assert.Single(person.Answered);
             }
+            // Alice's session has run out meanwhile: she signs in again before she picks.
+            service.ExpireToken(Globals.restApi.OAuthToken.AccessToken);
+            Globals.MeetingRequestHandler = new MeetingRequestHandler.MeetingRequestHandler();
             using (var person = new DialogAnswerer()
+                .Press("Sign In", "Sign In", "alice@example.com", "alice-pass")
                 .Press(Properties.Resources.schedule_on_behalf_ribbon_label, "Bob Baker")
                 .Press(Properties.Resources.schedule_on_behalf_ribbon_label, "OK"))
             {
                 Assert.True(Delegation.MatchDelegatedFolderDelegator(folder, false));
-                Assert.Equal(2, person.Answered.Count);
+                Assert.Equal(3, person.Answered.Count);
             }
             Assert.Equal("1002", folder.DelegatorID);
             Assert.Equal("bob@example.com", folder.DelegatorEmail);

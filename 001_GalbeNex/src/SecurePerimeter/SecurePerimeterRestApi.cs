@@ -151,12 +151,18 @@ namespace GalbeNex.SecurePerimeter
 
         /// <summary>
         /// The users who delegated scheduling to the signed-in user, or null when the service
-        /// refuses. promptForLogin is for the sign-in dialog, which is not part of the client.
+        /// refuses. With promptForLogin, a refused token opens the sign-in dialog and, once signed
+        /// in, the list is asked for again with the new token.
         /// </summary>
         public List<DelegatorInfo> GetListOfDelegators(bool promptForLogin)
         {
             int statusCode;
             string reply = Send(HttpMethodType.GET, _apiServerUri + string.Format(USER_URI, OAuthToken.Scope.User, "delegators", OAuthToken.AccessToken), null, out statusCode);
+            if (statusCode == 401 && promptForLogin && Globals.MeetingRequestHandler.ValidateCredentials() == 200)
+            {
+                OAuthToken = Globals.restApi.OAuthToken;
+                return GetListOfDelegators(false);
+            }
             return statusCode == 200 ? JsonDataHelper.Deserialize<List<DelegatorInfo>>(reply) : null;
         }
 
