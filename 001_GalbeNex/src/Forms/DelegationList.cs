@@ -9,7 +9,7 @@ namespace GalbeNex
     /// Lets the user pick which of the active delegators owns the open calendar, one choice per
     /// delegator. On OK, SelectedDelegator holds the chosen "First Last" name.
     /// </summary>
-    internal class DelegationList : Form
+    internal class DelegationList : DialogForm
     {
         private readonly FlowLayoutPanel _delegators = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true };
 
@@ -17,15 +17,8 @@ namespace GalbeNex
 
         /// <param name="editDelegator">true when opened from the edit delegator button, false while scheduling.</param>
         public DelegationList(List<DelegatorInfo> delegators, string preSelectedDelegator, bool editDelegator)
+            : base(editDelegator ? Properties.Resources.edit_ralsatix_delegate_ribbon_label : Properties.Resources.schedule_on_behalf_ribbon_label)
         {
-            Text = editDelegator ? Properties.Resources.edit_ralsatix_delegate_ribbon_label : Properties.Resources.schedule_on_behalf_ribbon_label;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterScreen;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
-
             _delegators.Controls.Add(new Label { Text = Properties.Resources.select_folder_delegator_tip, AutoSize = true });
             foreach (DelegatorInfo di in delegators)
             {
@@ -36,15 +29,7 @@ namespace GalbeNex
             }
             SelectedDelegator = preSelectedDelegator;
 
-            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-            buttons.Controls.Add(cancel);
-            buttons.Controls.Add(ok);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            Controls.Add(_delegators);
-            Controls.Add(buttons);
+            AddContent(_delegators, true);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace GalbeNex
     /// the account has them. On OK the answers are written into the settings passed in and into
     /// PersonalMeeting.
     /// </summary>
-    internal class MeetingOptionsForm : Form
+    internal class MeetingOptionsForm : DialogForm
     {
         private readonly FlowLayoutPanel _options = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true };
         private readonly List<Action> _apply = new List<Action>();
@@ -20,15 +20,8 @@ namespace GalbeNex
         public bool PersonalMeeting { get; private set; }
 
         public MeetingOptionsForm(string title, UserAdvanceMeetingSettings settings, bool personalMeeting, bool makeDefault)
+            : base(title)
         {
-            Text = title;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterScreen;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
-
             AddOption(InfoMsg.advmopt_ralsatix_meet_now, personalMeeting, true, v => PersonalMeeting = v);
             AddOption(InfoMsg.advmopt_ralsatix_moderator_less, settings.ModeratorLess, true, v => settings.ModeratorLess = v);
             AddOption(InfoMsg.advmopt_ralsatix_add_pcode, settings.AddAttendeePasscode, true, v => settings.AddAttendeePasscode = v);
@@ -51,15 +44,7 @@ namespace GalbeNex
                 AddOption(InfoMsg.advmopt_ralsatix_mak_default, settings.MakeDefault, true, v => settings.MakeDefault = v);
             }
 
-            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-            buttons.Controls.Add(cancel);
-            buttons.Controls.Add(ok);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            Controls.Add(_options);
-            Controls.Add(buttons);
+            AddContent(_options, true);
         }
 
         /// <summary>

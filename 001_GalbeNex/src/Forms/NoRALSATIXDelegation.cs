@@ -8,18 +8,11 @@ namespace GalbeNex
     /// the meeting service, so the meeting goes on their own account. Shown once per folder: the
     /// folder's flag is set and saved when the notice closes.
     /// </summary>
-    internal class NoRALSATIXDelegation : Form
+    internal class NoRALSATIXDelegation : DialogForm
     {
         public NoRALSATIXDelegation(DelegatedFolder folder)
+            : base(Properties.Resources.caption_defaultbjn)
         {
-            Text = Properties.Resources.caption_defaultbjn;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterScreen;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
-
             string owner = String.IsNullOrEmpty(folder.PrimarySMTPAddress) ? folder.FolderName : folder.PrimarySMTPAddress;
             Label message = new Label
             {
@@ -28,12 +21,7 @@ namespace GalbeNex
                 Dock = DockStyle.Fill
             };
 
-            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
-            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-            buttons.Controls.Add(ok);
-            AcceptButton = ok;
-            Controls.Add(message);
-            Controls.Add(buttons);
+            AddContent(message, false);
             FormClosed += (sender, e) =>
             {
                 folder.NoRALSATIXDelegationDialogShown = true;

@@ -12,7 +12,7 @@ namespace GalbeNex
     /// settings, the login name in storage, the ribbon shows the account and CloseStatus is 200; a
     /// dialog closed without signing in leaves 405.
     /// </summary>
-    internal class UserLoginForm : Form
+    internal class UserLoginForm : DialogForm
     {
         private static ILog _logger = LogManager.GetLogger(typeof(UserLoginForm));
 
@@ -22,15 +22,8 @@ namespace GalbeNex
         public int CloseStatus { get; set; }
 
         public UserLoginForm()
+            : base(Properties.Resources.ribbon_btn_mail_sign_in_label)
         {
-            Text = Properties.Resources.ribbon_btn_mail_sign_in_label;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterScreen;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
-
             if (!string.IsNullOrEmpty(Globals.RALSATIXSettings.EmailId))
             {
                 _email.Text = Globals.RALSATIXSettings.DecryptedEmail;
