@@ -266,7 +266,7 @@ namespace GalbeNex
             return httpStatusCode;
         }
 
-        private int InspectWebException(WebException wex)
+        internal static int InspectWebException(WebException wex)
         {
             int httpStatusCode = 0;
             if (wex.Response != null)

@@ -173,20 +173,7 @@ namespace GalbeNex
             }
             else if (ex is WebException)
             {
-                WebException wex = (WebException)ex;
-                using (HttpWebResponse webResponse = wex.Response as HttpWebResponse)
-                {
-                    if (webResponse != null)
-                    {
-                        httpStatusCode = (int)webResponse.StatusCode;
-                    }
-                }
-                if (wex.Status == WebExceptionStatus.ConnectFailure ||
-                    wex.Status == WebExceptionStatus.NameResolutionFailure ||
-                    wex.Status == WebExceptionStatus.Timeout)
-                {
-                    httpStatusCode = 601;
-                }
+                httpStatusCode = DelegateScheduler.InspectWebException((WebException)ex);
             }
             _logger.Error("Status Returned: " + httpStatusCode, ex);
             return httpStatusCode;
