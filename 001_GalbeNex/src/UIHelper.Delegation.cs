@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using GalbeNex.MeetingRequestHandler;
 using GalbeNex.SecurePerimeter;
 using GalbeNex.SecurePerimeter.Models;
-using GalbeNex.SecurePerimeter.Models.OAuth;
 using GalbeNex.Utils;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
@@ -11,22 +10,13 @@ namespace GalbeNex
 {
     internal partial class UIHelper
     {
-        private string _apiServerUri;
-        private SecurePerimeterRestApi _restApi;
-
         /// <summary>
-        /// Builds a new REST client with the stored access token of the signed-in user, as
-        /// Delegation.RestApi does.
+        /// A new REST client with the stored access token of the signed-in user, as
+        /// Delegation.RestApi builds it.
         /// </summary>
         public SecurePerimeterRestApi RestApi(string apiServerUri)
         {
-            _apiServerUri = String.IsNullOrWhiteSpace(apiServerUri) ? Globals.RALSATIX_REST_SERVICE_URL : apiServerUri;
-            _restApi = new SecurePerimeterRestApi(_apiServerUri);
-            if ((Globals.RALSATIXSettings.Profile == "SAML") || (Globals.RALSATIXSettings.Profile == "PASSWORD"))
-            {
-                _restApi.OAuthToken = JsonDataHelper.Deserialize<OAuthResponse>(Globals.RALSATIXSettings.LoadAccessToken().Split(new[] { '=' }, 2)[1]);
-            }
-            return _restApi;
+            return new Delegation().RestApi(apiServerUri);
         }
 
         /// <summary>
