@@ -5,7 +5,6 @@ namespace GalbeNex.SecurePerimeter
 {
     /// <summary>
     /// Usage events, posted with an app token (client credentials) to the analytics base URL.
-    /// Built together with Models/Analytics.cs.
     /// </summary>
     public partial class SecurePerimeterRestApi
     {
