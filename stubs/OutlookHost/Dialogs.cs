@@ -48,13 +48,15 @@ namespace OutlookHost
             All(form).Where(c => c.Visible && (c is TextBox || c is ComboBox)).ElementAt(n - 1).Text = value;
         }
 
-        /// <summary>Presses the button, ticks or clears the box, or picks the option with this text.</summary>
-        public static void Click(Form form, string text)
+        /// <summary>Presses the button, ticks or clears the box, or picks the option with this text; true for a button,
+        /// whose handler runs after this returns, so that a message it shows can be answered.</summary>
+        public static bool Click(Form form, string text)
         {
             ButtonBase control = All(form).OfType<ButtonBase>().First(b => b.Visible && b.Text.Replace("&", "") == text);
             if (control is CheckBox) ((CheckBox)control).Checked = !((CheckBox)control).Checked;
             else if (control is RadioButton) ((RadioButton)control).Checked = true;
-            else ((Button)control).PerformClick();
+            else form.BeginInvoke(new Action(((Button)control).PerformClick));
+            return control is Button;
         }
 
         /// <summary>Closes the open dialogs, as a person leaving does.</summary>

@@ -85,8 +85,9 @@ quit";
                 else if (words[0] == "field") Dialogs.Do(form, () => Dialogs.Set(form, int.Parse(words[1]), words.Length > 2 ? words[2] : ""));
                 else
                 {
-                    Dialogs.Do(form, () => Dialogs.Click(form, line.Substring(6)));
-                    WaitFor(() => Dialogs.Open() != form ? form : null, form);
+                    bool button = false;
+                    Dialogs.Do(form, () => button = Dialogs.Click(form, line.Substring(6)));
+                    if (button) WaitFor(() => Dialogs.Open(), form);
                 }
             }
             catch (Exception ex)
