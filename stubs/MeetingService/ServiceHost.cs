@@ -44,6 +44,7 @@ namespace MeetingService
         private readonly Dictionary<string, long> refreshTokens = new Dictionary<string, long>();
         private readonly List<JObject> events = new List<JObject>();
         private readonly List<Meeting> meetings = new List<Meeting>();
+        private readonly Dictionary<long, JObject> billing = new Dictionary<long, JObject>();
         private HttpListener listener;
         private Thread thread;
         private string baseUrl;
@@ -99,6 +100,15 @@ namespace MeetingService
         {
             listener.Close();
             thread.Join(5000);
+        }
+
+        /// <summary>Sets the user's billing answer, for tests; every other account answers unpaid.</summary>
+        public void SetBilling(long user, string status, bool largeMeetingsEnabled)
+        {
+            lock (sync)
+            {
+                billing[user] = new JObject(new JProperty("billingStatus", status), new JProperty("largeMeetingsEnabled", largeMeetingsEnabled));
+            }
         }
 
         /// <summary>Makes an access or refresh token expire at once.</summary>
@@ -312,7 +322,7 @@ namespace MeetingService
                     reply = user["recording"];
                     return 200;
                 case "GET billing":
-                    reply = user["billing"];
+                    reply = billing.ContainsKey(uid) ? billing[uid] : new JObject(new JProperty("billingStatus", "INACTIVE"), new JProperty("largeMeetingsEnabled", false));
                     return 200;
                 case "GET aggregate":
                     reply = JObject.FromObject(new

@@ -67,6 +67,24 @@ namespace GalbeNex.Tests
         }
 
         [Fact]
+        public void Job04_AnUnpaidAccountIsToldItHasExpiredAndNoMeetingIsMade()
+        {
+            using (var outlook = new OutlookSession())
+            {
+                // The service's answer for any account a test has not paid.
+                OutlookSession.Service.SetBilling(1001, "INACTIVE", false);
+                int meetings = OutlookSession.Service.Meetings.Count;
+                using (var person = new DialogAnswerer().Press(Properties.Resources.notify_expired, "OK").Press(Properties.Resources.launch_error, "OK"))
+                {
+                    outlook.Host.SelectSlot(Slot, Slot.AddHours(1));
+                    outlook.Click("CalExplSplitBtnDefaultButton");
+                    Assert.Equal(Properties.Resources.notify_expired + " -> OK", person.Answered.First());
+                }
+                Assert.Equal(meetings, OutlookSession.Service.Meetings.Count);
+            }
+        }
+
+        [Fact]
         public void Job12_JoinOpensTheMeetingInTheDesktopApp()
         {
             using (var outlook = new OutlookSession())

@@ -27,6 +27,8 @@ namespace GalbeNex.Tests
         {
             Environment.SetEnvironmentVariable("GALBENEX_SERVICE_URL", Url);
             Environment.SetEnvironmentVariable("GALBENEX_OPENED", opened);
+            // The service answers every account unpaid; alice's is paid, with large meetings.
+            Service.SetBilling(1001, "ACTIVE", true);
             // A new Outlook is a new process: the add-in's shared state starts afresh.
             typeof(Globals).TypeInitializer.Invoke(null, null);
             Globals.CONFIG_FOLDER = Path.Combine(Path.GetTempPath(), "galbenex-" + Guid.NewGuid().ToString("N"));

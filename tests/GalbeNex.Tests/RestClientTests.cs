@@ -19,6 +19,8 @@ namespace GalbeNex.Tests
         {
             Service = new MeetingService.ServiceHost(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"));
             string url = Service.Start(0);
+            // The service answers every account unpaid; alice's is paid, with large meetings.
+            Service.SetBilling(1001, "ACTIVE", true);
             Globals.CONFIG_FOLDER = Path.Combine(Path.GetTempPath(), "galbenex-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Globals.CONFIG_FOLDER);
             File.WriteAllLines(Globals.CONFIG_FOLDER + @"\VendorSettings.settings", new[]
