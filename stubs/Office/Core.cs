@@ -6,12 +6,12 @@ namespace Microsoft.Office.Core
 {
     public enum MsoBarPosition
     {
-        msoBarLeft = 0, msoBarTop = 1, msoBarRight = 2, msoBarBottom = 3, msoBarFloating = 4, msoBarPopup = 5, msoBarMenuBar = 6
+        msoBarLeft = 0, msoBarTop = 1
     }
 
     public enum MsoControlType { msoControlButton = 1, msoControlPopup = 10 }
 
-    public enum MsoButtonStyle { msoButtonAutomatic = 0, msoButtonIcon = 1, msoButtonCaption = 2, msoButtonIconAndCaption = 3 }
+    public enum MsoButtonStyle { msoButtonIcon = 1, msoButtonCaption = 2 }
 
     public delegate void _CommandBarButtonEvents_ClickEventHandler(CommandBarButton Ctrl, ref bool CancelDefault);
 
@@ -35,21 +35,17 @@ namespace Microsoft.Office.Core
     {
         string Id { get; }
         object Context { get; }
-        string Tag { get; }
     }
 
     [ComImport, Guid("9D41B7E2-6C3A-4F18-A5D0-7B2E8C1F3A04")]
     public interface CommandBars : IEnumerable
     {
-        int Count { get; }
-        CommandBar this[object Index] { get; }
         CommandBar Add([Optional] object Name, [Optional] object Position, [Optional] object MenuBar, [Optional] object Temporary);
     }
 
     [ComImport, Guid("9D41B7E2-6C3A-4F18-A5D0-7B2E8C1F3A05")]
     public interface CommandBar
     {
-        string Name { get; }
         MsoBarPosition Position { get; set; }
         int RowIndex { get; set; }
         int Top { get; set; }
@@ -62,8 +58,6 @@ namespace Microsoft.Office.Core
     [ComImport, Guid("9D41B7E2-6C3A-4F18-A5D0-7B2E8C1F3A06")]
     public interface CommandBarControls : IEnumerable
     {
-        int Count { get; }
-        CommandBarControl this[object Index] { get; }
         CommandBarControl Add([Optional] object Type, [Optional] object Id, [Optional] object Parameter, [Optional] object Before, [Optional] object Temporary);
     }
 
@@ -71,13 +65,9 @@ namespace Microsoft.Office.Core
     public interface CommandBarControl
     {
         int Id { get; }
-        MsoControlType Type { get; }
         string Caption { get; set; }
         string Tag { get; set; }
         string TooltipText { get; set; }
-        bool Visible { get; set; }
-        bool BeginGroup { get; set; }
-        void Delete([Optional] object Temporary);
     }
 
     [ComImport, Guid("9D41B7E2-6C3A-4F18-A5D0-7B2E8C1F3A08")]

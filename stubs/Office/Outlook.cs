@@ -1,4 +1,4 @@
-// Stand-in for the Outlook host's interop types: only what the add-in calls; OfficeStandIn implements them in memory.
+// Stand-in for the Outlook host's interop types: only what the add-in calls (and the recurrence setters the tests use); OfficeStandIn implements them in memory.
 using System;
 using System.Collections;
 using System.Runtime.InteropServices;
@@ -25,20 +25,20 @@ namespace Microsoft.Office.Interop.Outlook
 
     public enum OlEditorType { olEditorText = 1, olEditorWord = 4 }
 
-    public enum OlInspectorClose { olSave = 0, olDiscard = 1, olPromptForSave = 2 }
+    public enum OlInspectorClose { olSave = 0, olDiscard = 1 }
 
     public enum OlItemType { olMailItem = 0, olAppointmentItem = 1 }
 
     public enum OlMeetingStatus { olNonMeeting = 0, olMeeting = 1, olMeetingCanceled = 5 }
 
-    public enum OlRecurrenceState { olApptNotRecurring = 0, olApptMaster = 1, olApptOccurrence = 2, olApptException = 3 }
+    public enum OlRecurrenceState { olApptNotRecurring = 0, olApptMaster = 1 }
 
     public enum OlRecurrenceType
     {
         olRecursDaily = 0, olRecursWeekly = 1, olRecursMonthly = 2, olRecursMonthNth = 3, olRecursYearly = 5, olRecursYearNth = 6
     }
 
-    public enum OlStorageIdentifierType { olIdentifyByEntryID = 0, olIdentifyByMessageClass = 1, olIdentifyBySubject = 2 }
+    public enum OlStorageIdentifierType { olIdentifyByMessageClass = 1 }
 
     public enum OlUserPropertyType { olText = 1, olYesNo = 6 }
 
@@ -52,9 +52,7 @@ namespace Microsoft.Office.Interop.Outlook
     public delegate void ItemEvents_10_OpenEventHandler(ref bool Cancel);
     public delegate void ItemEvents_10_WriteEventHandler(ref bool Cancel);
     public delegate void ItemEvents_10_SendEventHandler(ref bool Cancel);
-    public delegate void ItemEvents_10_CloseEventHandler(ref bool Cancel);
     public delegate void ItemEvents_10_BeforeDeleteEventHandler(object Item, ref bool Cancel);
-    public delegate void ItemEvents_10_PropertyChangeEventHandler(string Name);
 
     public interface ExplorersEvents_Event { event ExplorersEvents_NewExplorerEventHandler NewExplorer; }
 
@@ -78,21 +76,17 @@ namespace Microsoft.Office.Interop.Outlook
         event ItemEvents_10_OpenEventHandler Open;
         event ItemEvents_10_WriteEventHandler Write;
         event ItemEvents_10_SendEventHandler Send;
-        event ItemEvents_10_CloseEventHandler Close;
         event ItemEvents_10_BeforeDeleteEventHandler BeforeDelete;
-        event ItemEvents_10_PropertyChangeEventHandler PropertyChange;
     }
 
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D01")]
     public interface Application
     {
-        NameSpace Session { get; }
         string Version { get; }
         Explorers Explorers { get; }
         Inspectors Inspectors { get; }
         NameSpace GetNamespace(string Type);
         Explorer ActiveExplorer();
-        Inspector ActiveInspector();
         object CreateItem(OlItemType ItemType);
     }
 
@@ -109,8 +103,6 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D03")]
     public interface _Explorers : IEnumerable
     {
-        int Count { get; }
-        Explorer this[object Index] { get; }
     }
 
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D04")]
@@ -119,8 +111,6 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D05")]
     public interface _Inspectors : IEnumerable
     {
-        int Count { get; }
-        Inspector this[object Index] { get; }
     }
 
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D06")]
@@ -130,12 +120,10 @@ namespace Microsoft.Office.Interop.Outlook
     public interface _Explorer
     {
         string Caption { get; }
-        Folder CurrentFolder { get; set; }
+        Folder CurrentFolder { get; }
         object CurrentView { get; }
         Selection Selection { get; }
         Microsoft.Office.Core.CommandBars CommandBars { get; }
-        void Activate();
-        void Close();
     }
 
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D08")]
@@ -144,7 +132,6 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D1E")]
     public interface View
     {
-        string Name { get; }
     }
 
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D09")]
@@ -155,7 +142,7 @@ namespace Microsoft.Office.Interop.Outlook
     }
 
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D0A")]
-    public interface Selection : IEnumerable
+    public interface Selection
     {
         int Count { get; }
         object this[object Index] { get; }
@@ -164,14 +151,11 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D0B")]
     public interface _Inspector
     {
-        string Caption { get; }
         object CurrentItem { get; }
         OlEditorType EditorType { get; }
         object WordEditor { get; }
         bool IsWordMail();
         void Activate();
-        void Display([Optional] object Modal);
-        void Close(OlInspectorClose SaveMode);
     }
 
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D0C")]
@@ -194,8 +178,6 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D0E")]
     public interface Items : IEnumerable
     {
-        int Count { get; }
-        object this[object Index] { get; }
         object Add([Optional] object Type);
     }
 
@@ -203,7 +185,6 @@ namespace Microsoft.Office.Interop.Outlook
     public interface Store
     {
         string DisplayName { get; }
-        string StoreID { get; }
         string FilePath { get; }
         bool IsDataFileStore { get; }
         PropertyAccessor PropertyAccessor { get; }
@@ -212,16 +193,14 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D10")]
     public interface StorageItem
     {
-        string Subject { get; set; }
+        string Subject { get; }
         PropertyAccessor PropertyAccessor { get; }
-        void Save();
     }
 
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D11")]
     public interface PropertyAccessor
     {
         dynamic GetProperty(string SchemaName);
-        void SetProperty(string SchemaName, object Value);
         string BinaryToString(object Value);
     }
 
@@ -237,8 +216,8 @@ namespace Microsoft.Office.Interop.Outlook
         string Companies { get; set; }
         DateTime Start { get; set; }
         DateTime End { get; set; }
-        DateTime StartUTC { get; set; }
-        DateTime EndUTC { get; set; }
+        DateTime StartUTC { get; }
+        DateTime EndUTC { get; }
         int Duration { get; set; }
         TimeZone StartTimeZone { get; }
         OlMeetingStatus MeetingStatus { get; set; }
@@ -252,7 +231,6 @@ namespace Microsoft.Office.Interop.Outlook
         RecurrencePattern GetRecurrencePattern();
         Inspector GetInspector { get; }
         void Save();
-        void Send();
         void Display([Optional] object Modal);
         void Close(OlInspectorClose SaveMode);
         void Delete();
@@ -270,18 +248,18 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D15")]
     public interface RecurrencePattern
     {
-        OlRecurrenceType RecurrenceType { get; set; }
+        OlRecurrenceType RecurrenceType { get; }
         int Interval { get; set; }
         OlDaysOfWeek DayOfWeekMask { get; set; }
-        int DayOfMonth { get; set; }
-        int Instance { get; set; }
-        int MonthOfYear { get; set; }
+        int DayOfMonth { get; }
+        int Instance { get; }
+        int MonthOfYear { get; }
         bool NoEndDate { get; set; }
         int Occurrences { get; set; }
     }
 
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D16")]
-    public interface Attachments : IEnumerable
+    public interface Attachments
     {
         int Count { get; }
     }
@@ -289,7 +267,6 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D17")]
     public interface UserProperties : IEnumerable
     {
-        int Count { get; }
         UserProperty Add(string Name, OlUserPropertyType Type, [Optional] object AddToFolderFields, [Optional] object DisplayFormat);
         UserProperty Find(string Name, [Optional] object Custom);
     }
@@ -298,7 +275,6 @@ namespace Microsoft.Office.Interop.Outlook
     public interface UserProperty
     {
         string Name { get; }
-        OlUserPropertyType Type { get; }
         dynamic Value { get; set; }
         void Delete();
     }
@@ -308,13 +284,11 @@ namespace Microsoft.Office.Interop.Outlook
     {
         int Count { get; }
         Recipient this[object Index] { get; }
-        Recipient Add(string Name);
     }
 
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D1A")]
     public interface Recipient
     {
-        string Name { get; }
         string Address { get; }
         AddressEntry AddressEntry { get; }
         bool Resolved { get; }
@@ -335,14 +309,12 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D1C")]
     public interface ExchangeUser
     {
-        string Name { get; }
         string PrimarySmtpAddress { get; }
     }
 
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D1D")]
     public interface ExchangeDistributionList
     {
-        string Name { get; }
         string PrimarySmtpAddress { get; }
     }
 }

@@ -51,32 +51,16 @@ namespace Microsoft.Office.Tools.Outlook
     }
 
     /// <summary>
-    /// Outlook add-in base: the host sets Application and adds the form regions shown in each
-    /// explorer or inspector; GetFormRegions hands them out as the collection type asked for.
+    /// Outlook add-in base: the host sets Application; no window shows a form region, so
+    /// GetFormRegions hands out an empty collection of the type asked for.
     /// </summary>
     public abstract class OutlookAddInBase : AddInBase
     {
-        private readonly Dictionary<object, List<IFormRegion>> _formRegions = new Dictionary<object, List<IFormRegion>>();
-
         public Microsoft.Office.Interop.Outlook.Application Application { get; set; }
-
-        public void AddFormRegion(object window, IFormRegion region)
-        {
-            List<IFormRegion> list;
-            if (!_formRegions.TryGetValue(window, out list))
-            {
-                _formRegions[window] = list = new List<IFormRegion>();
-            }
-            list.Add(region);
-        }
 
         public FormRegionCollectionBase GetFormRegions(object windowOrInspector, Type type)
         {
-            List<IFormRegion> list;
-            if (!_formRegions.TryGetValue(windowOrInspector, out list))
-            {
-                list = new List<IFormRegion>();
-            }
+            List<IFormRegion> list = new List<IFormRegion>();
             return (FormRegionCollectionBase)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
                 null, new object[] { list }, null);
         }

@@ -6,11 +6,11 @@ namespace Microsoft.Office.Interop.Word
 {
     public enum WdCollapseDirection { wdCollapseEnd = 0, wdCollapseStart = 1 }
 
-    public enum WdColorIndex { wdAuto = 0, wdBlack = 1 }
+    public enum WdColorIndex { wdBlack = 1 }
 
-    public enum WdFindWrap { wdFindStop = 0, wdFindContinue = 1 }
+    public enum WdFindWrap { wdFindContinue = 1 }
 
-    public enum WdReplace { wdReplaceNone = 0, wdReplaceOne = 1, wdReplaceAll = 2 }
+    public enum WdReplace { wdReplaceAll = 2 }
 
     public enum WdUnderline { wdUnderlineNone = 0 }
 
@@ -30,10 +30,10 @@ namespace Microsoft.Office.Interop.Word
         int Start { get; set; }
         int End { get; set; }
         string Text { get; set; }
-        Range FormattedText { get; set; }
+        Range FormattedText { get; }
         Document Document { get; }
         Find Find { get; }
-        Font Font { get; set; }
+        Font Font { get; }
         void Select();
         void Collapse([Optional] ref object Direction);
         int Delete([Optional] ref object Unit, [Optional] ref object Count);
@@ -42,7 +42,6 @@ namespace Microsoft.Office.Interop.Word
     [ComImport, Guid("6A2F4D90-57C1-4B0E-8D3A-2E9B1C7F4E03")]
     public interface StoryRanges : IEnumerable
     {
-        int Count { get; }
     }
 
     [ComImport, Guid("6A2F4D90-57C1-4B0E-8D3A-2E9B1C7F4E04")]
@@ -79,19 +78,12 @@ namespace Microsoft.Office.Interop.Word
     }
 
     [ComImport, Guid("6A2F4D90-57C1-4B0E-8D3A-2E9B1C7F4E07")]
-    public interface Bookmarks : IEnumerable
+    public interface Bookmarks
     {
-        int Count { get; }
-        Bookmark this[object Index] { get; }
-        bool Exists(string Name);
-        Bookmark Add(string Name, [Optional] ref object Range);
     }
 
     [ComImport, Guid("6A2F4D90-57C1-4B0E-8D3A-2E9B1C7F4E08")]
     public interface Bookmark
     {
-        string Name { get; }
-        Range Range { get; }
-        void Delete();
     }
 }

@@ -36,12 +36,7 @@ namespace OutlookHost
             foreach (JToken shared in data["sharedCalendars"])
             {
                 AddressEntry owner = people[(string)shared["owner"]];
-                Folder calendar = new Folder(new Store(Session, owner.Name, Store.ExchangeDelegate, owner), "Calendar");
-                if (!(bool)shared["canCreate"])
-                {
-                    calendar.Access = Mapi.Read;
-                    calendar.ItemAccess = Mapi.Read;
-                }
+                new Folder(new Store(Session, owner.Name, Store.ExchangeDelegate, owner), "Calendar");
             }
             Application = new Application(Session, version);
             Explorer = Application.Explorers.Add(Session.DefaultCalendar);

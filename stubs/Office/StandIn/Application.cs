@@ -81,7 +81,6 @@ namespace OfficeStandIn
         }
 
         public NameSpace Session { get; }
-        Outlook.NameSpace Outlook.Application.Session => Session;
         public string Version { get; }
         public Explorers Explorers { get; }
         Outlook.Explorers Outlook.Application.Explorers => Explorers;
@@ -122,9 +121,6 @@ namespace OfficeStandIn
         public event Outlook.ExplorersEvents_NewExplorerEventHandler NewExplorer;
 
         internal Explorer Active { get; set; }
-
-        public int Count => _list.Count;
-        public Outlook.Explorer this[object Index] => _list[Convert.ToInt32(Index) - 1];
 
         /// <summary>Opens an explorer on the folder and raises NewExplorer.</summary>
         public Explorer Add(Folder folder)
@@ -240,17 +236,11 @@ namespace OfficeStandIn
         {
             _items.Clear();
         }
-
-        public IEnumerator GetEnumerator()
-        {
-            return _items.ToList().GetEnumerator();
-        }
     }
 
     /// <summary>The calendar view of an explorer: the time slot the user has selected.</summary>
     public class CalendarView : Outlook.CalendarView
     {
-        public string Name => "Calendar";
         public DateTime SelectedStartTime { get; set; }
         public DateTime SelectedEndTime { get; set; }
     }
@@ -262,9 +252,6 @@ namespace OfficeStandIn
         public event Outlook.InspectorsEvents_NewInspectorEventHandler NewInspector;
 
         internal Inspector Active { get; set; }
-
-        public int Count => _list.Count;
-        public Outlook.Inspector this[object Index] => _list[Convert.ToInt32(Index) - 1];
 
         internal void Add(Inspector inspector)
         {
@@ -322,7 +309,6 @@ namespace OfficeStandIn
 
         public AppointmentItem Item { get; }
         public object CurrentItem => Item;
-        public string Caption => Item.Subject;
         public bool WordMail { get; set; }
         public Outlook.OlEditorType EditorType => WordMail ? Outlook.OlEditorType.olEditorWord : Outlook.OlEditorType.olEditorText;
         public object WordEditor => WordMail ? Item.Document : null;
@@ -340,16 +326,6 @@ namespace OfficeStandIn
                 inspectors.Active = this;
                 _activate?.Invoke();
             }
-        }
-
-        public void Display([Optional] object Modal)
-        {
-            Item.Display(Modal);
-        }
-
-        public void Close(Outlook.OlInspectorClose SaveMode)
-        {
-            Item.Close(SaveMode);
         }
 
         internal void CloseWindow()

@@ -9,8 +9,8 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 namespace OfficeStandIn
 {
     /// <summary>
-    /// An appointment in a folder. Save, Send, Display, Close and Delete raise the item events the
-    /// way Outlook does, and a handler that sets Cancel stops the action. The body is one text with
+    /// An appointment in a folder. Save, Send, Display and Delete raise the item events the way
+    /// Outlook does, and a handler that sets Cancel stops the action. The body is one text with
     /// the Word document of its inspector.
     /// </summary>
     public class AppointmentItem : Outlook.AppointmentItem
@@ -27,7 +27,6 @@ namespace OfficeStandIn
         private Document _document;
         private object[] _savedState;
         private Outlook.ItemEvents_10_SendEventHandler _send;
-        private Outlook.ItemEvents_10_CloseEventHandler _close;
 
         public AppointmentItem(Folder folder)
         {
@@ -47,7 +46,6 @@ namespace OfficeStandIn
         public event Outlook.ItemEvents_10_OpenEventHandler Open;
         public event Outlook.ItemEvents_10_WriteEventHandler Write;
         public event Outlook.ItemEvents_10_BeforeDeleteEventHandler BeforeDelete;
-        public event Outlook.ItemEvents_10_PropertyChangeEventHandler PropertyChange;
 
         event Outlook.ItemEvents_10_SendEventHandler Outlook.ItemEvents_10_Event.Send
         {
@@ -55,14 +53,7 @@ namespace OfficeStandIn
             remove { _send -= value; }
         }
 
-        event Outlook.ItemEvents_10_CloseEventHandler Outlook.ItemEvents_10_Event.Close
-        {
-            add { _close += value; }
-            remove { _close -= value; }
-        }
-
         internal Application Application => _folder.Store.Session.Application;
-        internal TextStore Text => _text;
         internal Document Document => _document ?? (_document = new Document(_text));
 
         public string EntryID { get; private set; }
@@ -101,8 +92,8 @@ namespace OfficeStandIn
             set { Duration = (int)(value - _start).TotalMinutes; }
         }
 
-        public DateTime StartUTC { get { return Start.ToUniversalTime(); } set { Start = value.ToLocalTime(); } }
-        public DateTime EndUTC { get { return End.ToUniversalTime(); } set { End = value.ToLocalTime(); } }
+        public DateTime StartUTC { get { return Start.ToUniversalTime(); } }
+        public DateTime EndUTC { get { return End.ToUniversalTime(); } }
 
         public bool IsRecurring => _recurrence != null;
         public Outlook.OlRecurrenceState RecurrenceState => IsRecurring ? Outlook.OlRecurrenceState.olApptMaster : Outlook.OlRecurrenceState.olApptNotRecurring;
@@ -173,15 +164,9 @@ namespace OfficeStandIn
             inspector.Activate();
         }
 
-        /// <summary>Close saves, discards the changes since the last save, or (prompt) saves.</summary>
+        /// <summary>Close saves, or discards the changes since the last save.</summary>
         public void Close(Outlook.OlInspectorClose SaveMode)
         {
-            bool cancel = false;
-            _close?.Invoke(ref cancel);
-            if (cancel)
-            {
-                return;
-            }
             if (SaveMode == Outlook.OlInspectorClose.olDiscard)
             {
                 Restore(_savedState);
@@ -214,7 +199,6 @@ namespace OfficeStandIn
         internal void Changed(string name)
         {
             Saved = false;
-            PropertyChange?.Invoke(name);
         }
 
         private object[] State()
@@ -250,29 +234,17 @@ namespace OfficeStandIn
 
     public class Attachments : Outlook.Attachments
     {
-        private readonly List<object> _list = new List<object>();
-
-        public int Count => _list.Count;
-
-        public void Add(object source)
-        {
-            _list.Add(source);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return _list.GetEnumerator();
-        }
+        public int Count => 0;
     }
 
     public class RecurrencePattern : Outlook.RecurrencePattern
     {
-        public Outlook.OlRecurrenceType RecurrenceType { get; set; } = Outlook.OlRecurrenceType.olRecursWeekly;
+        public Outlook.OlRecurrenceType RecurrenceType { get; } = Outlook.OlRecurrenceType.olRecursWeekly;
         public int Interval { get; set; } = 1;
         public Outlook.OlDaysOfWeek DayOfWeekMask { get; set; }
-        public int DayOfMonth { get; set; }
-        public int Instance { get; set; }
-        public int MonthOfYear { get; set; }
+        public int DayOfMonth { get; }
+        public int Instance { get; }
+        public int MonthOfYear { get; }
         public bool NoEndDate { get; set; } = true;
         public int Occurrences { get; set; }
     }
@@ -286,8 +258,6 @@ namespace OfficeStandIn
         {
             _item = item;
         }
-
-        public int Count => _item.Properties.Count;
 
         /// <summary>Adding a name that exists gives the existing property.</summary>
         public Outlook.UserProperty Add(string Name, Outlook.OlUserPropertyType Type, [Optional] object AddToFolderFields, [Optional] object DisplayFormat)

@@ -1,4 +1,4 @@
-// Stand-in for the Word editor of an appointment (in memory): ranges, find and replace, bookmarks and fonts over the item's body text.
+// Stand-in for the Word editor of an appointment (in memory): ranges, find and replace, and fonts over the item's body text.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,8 +9,8 @@ using Word = Microsoft.Office.Interop.Word;
 namespace OfficeStandIn
 {
     /// <summary>
-    /// The one text of an appointment's body and its Word document. An edit moves the ranges and
-    /// bookmarks that lie after it, as Word does; its line breaks are stored as "\r\n", as Outlook
+    /// The one text of an appointment's body and its Word document. An edit moves the ranges that
+    /// lie after it, as Word does; its line breaks are stored as "\r\n", as Outlook
     /// gives the body back.
     /// </summary>
     public class TextStore
@@ -45,12 +45,10 @@ namespace OfficeStandIn
         public Document(TextStore text)
         {
             Text = text;
-            Bookmarks = new Bookmarks(this);
-            Selection = new Range(this, 0, 0);
+            Bookmarks = new Bookmarks();
         }
 
         internal TextStore Text { get; }
-        public Range Selection { get; private set; }
         public Bookmarks Bookmarks { get; }
         Word.Bookmarks Word.Document.Bookmarks => Bookmarks;
         public Word.Range Content => new Range(this, 0, Text.Text.Length);
@@ -67,7 +65,6 @@ namespace OfficeStandIn
 
         public void Select()
         {
-            Selection = new Range(this, 0, Text.Text.Length);
         }
 
         internal static bool Given(object argument)
@@ -98,7 +95,6 @@ namespace OfficeStandIn
         public Word.Font Font
         {
             get { return _font ?? (_font = new Font()); }
-            set { _font = (Font)value; }
         }
 
         /// <summary>Setting the text replaces the range, which then covers the new text.</summary>
@@ -111,14 +107,10 @@ namespace OfficeStandIn
         public Word.Range FormattedText
         {
             get { return new Range(Document, Start, End); }
-            set { Text = value.Text; }
         }
 
         public void Select()
         {
-            Document.Select();
-            Document.Selection.Start = Start;
-            Document.Selection.End = End;
         }
 
         public void Collapse([Optional] ref object Direction)
@@ -178,8 +170,6 @@ namespace OfficeStandIn
             _document = document;
         }
 
-        public int Count => 1;
-
         public IEnumerator GetEnumerator()
         {
             yield return _document.Content;
@@ -196,8 +186,8 @@ namespace OfficeStandIn
     }
 
     /// <summary>
-    /// Find in a range, or in the whole story when it wraps. Without a replace the range moves to
-    /// the match; with one the matches are replaced.
+    /// Replaces every match of Text in the whole story with the replacement text, ignoring case:
+    /// the add-in always wraps (wdFindContinue) and replaces all (wdReplaceAll).
     /// </summary>
     public class Find : Word.Find
     {
@@ -222,40 +212,25 @@ namespace OfficeStandIn
             [Optional] ref object Replace, [Optional] ref object MatchKashida, [Optional] ref object MatchDiacritics,
             [Optional] ref object MatchAlefHamza, [Optional] ref object MatchControl)
         {
-            string what = Document.Given(FindText) ? (string)FindText : Text;
-            string with = Document.Given(ReplaceWith) ? (string)ReplaceWith : Replacement.Text;
-            int replace = Document.Given(Replace) ? Convert.ToInt32(Replace) : (int)Word.WdReplace.wdReplaceNone;
-            Word.WdFindWrap wrap = Document.Given(Wrap) ? (Word.WdFindWrap)Convert.ToInt32(Wrap) : this.Wrap;
-            StringComparison comparison = Document.Given(MatchCase) && Convert.ToBoolean(MatchCase) ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            string what = Text;
+            string with = Replacement.Text;
             if (string.IsNullOrEmpty(what))
             {
                 return false;
             }
 
             TextStore store = _range.Document.Text;
-            int from = wrap == Word.WdFindWrap.wdFindContinue ? 0 : _range.Start;
-            int to = wrap == Word.WdFindWrap.wdFindContinue ? store.Text.Length : _range.End;
+            int from = 0;
+            int to = store.Text.Length;
             bool found = false;
             int at;
-            while (from <= to - what.Length && (at = store.Text.IndexOf(what, from, to - from, comparison)) >= 0)
+            while (from <= to - what.Length && (at = store.Text.IndexOf(what, from, to - from, StringComparison.OrdinalIgnoreCase)) >= 0)
             {
                 found = true;
                 Range match = new Range(_range.Document, at, at + what.Length);
-                if (replace == (int)Word.WdReplace.wdReplaceNone)
-                {
-                    _range.Start = match.Start;
-                    _range.End = match.End;
-                    break;
-                }
                 match.Replace(with);
                 to += match.End - at - what.Length;
                 from = match.End;
-                if (replace == (int)Word.WdReplace.wdReplaceOne)
-                {
-                    _range.Start = match.Start;
-                    _range.End = match.End;
-                    break;
-                }
             }
             return found;
         }
@@ -273,67 +248,8 @@ namespace OfficeStandIn
         public Word.WdUnderline Underline { get; set; }
     }
 
-    /// <summary>Named places in the text; each follows the edits like a range.</summary>
+    /// <summary>The document's bookmarks: the add-in only takes the collection and releases it.</summary>
     public class Bookmarks : Word.Bookmarks
     {
-        private readonly Document _document;
-        private readonly List<Bookmark> _list = new List<Bookmark>();
-
-        public Bookmarks(Document document)
-        {
-            _document = document;
-        }
-
-        public int Count => _list.Count;
-
-        public Word.Bookmark this[object Index] => Index is string
-            ? _list.First(b => string.Equals(b.Name, (string)Index, StringComparison.OrdinalIgnoreCase))
-            : _list[Convert.ToInt32(Index) - 1];
-
-        public bool Exists(string Name)
-        {
-            return _list.Any(b => string.Equals(b.Name, Name, StringComparison.OrdinalIgnoreCase));
-        }
-
-        /// <summary>Marks the range (or the selection) under the name; a bookmark of that name moves there.</summary>
-        public Word.Bookmark Add(string Name, [Optional] ref object Range)
-        {
-            Range at = Document.Given(Range) ? (Range)Range : _document.Selection;
-            _list.RemoveAll(b => string.Equals(b.Name, Name, StringComparison.OrdinalIgnoreCase));
-            Bookmark bookmark = new Bookmark(this, Name, new Range(_document, at.Start, at.End));
-            _list.Add(bookmark);
-            return bookmark;
-        }
-
-        internal void Remove(Bookmark bookmark)
-        {
-            _list.Remove(bookmark);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return _list.ToList().GetEnumerator();
-        }
-    }
-
-    public class Bookmark : Word.Bookmark
-    {
-        private readonly Bookmarks _bookmarks;
-        private readonly Range _place;
-
-        public Bookmark(Bookmarks bookmarks, string name, Range place)
-        {
-            _bookmarks = bookmarks;
-            Name = name;
-            _place = place;
-        }
-
-        public string Name { get; }
-        public Word.Range Range => new Range(_place.Document, _place.Start, _place.End);
-
-        public void Delete()
-        {
-            _bookmarks.Remove(this);
-        }
     }
 }

@@ -15,11 +15,7 @@ namespace OfficeStandIn
         public const string PR_ACCESS = "http://schemas.microsoft.com/mapi/proptag/0x0FF40003";
         public const string PR_STORE_ID = "http://schemas.microsoft.com/mapi/proptag/0x0FFB0102";
         public const string PR_MDB_PROVIDER = "http://schemas.microsoft.com/mapi/proptag/0x34140102";
-        public const string PR_MAILBOX_OWNER_NAME_W = "http://schemas.microsoft.com/mapi/proptag/0x661C001F";
         public const string PR_EMS_AB_PROXY_ADDRESSES = "http://schemas.microsoft.com/mapi/proptag/0x800F101F";
-        public const string PR_SENDER_NAME_W = "http://schemas.microsoft.com/mapi/proptag/0x0C1A001F";
-        public const string SharingRemoteName = "http://schemas.microsoft.com/mapi/id/{00062040-0000-0000-C000-000000000046}/8A05001F";
-        public const string SharingLocalName = "http://schemas.microsoft.com/mapi/id/{00062040-0000-0000-C000-000000000046}/8A0F001F";
         public const string Invited = "http://schemas.microsoft.com/mapi/id/{00062002-0000-0000-C000-000000000046}/8229000B";
 
         // PR_ACCESS bits.
@@ -169,18 +165,13 @@ namespace OfficeStandIn
         // Provider UIDs of the store kinds the add-in tells apart.
         public const string ExchangePrimary = "5494A1C0297F101BA58708002B2A2517";
         public const string ExchangeDelegate = "9EB4770074E411CE8C5E00AA004254E2";
-        public const string ExchangePublic = "78B2FA70AFF711CD9BC800AA002FC45A";
-        public const string PersonalFile = "4E495441F9BFB80100AA0037D96E0000";
-        public const string GoogleSync = "31B5F0302234834F9C7DD9C7CC52A0CC";
 
         private const int FixedPartLength = 63;
 
-        public Store(NameSpace session, string displayName, string provider, AddressEntry owner, string filePath = "")
+        public Store(NameSpace session, string displayName, string provider, AddressEntry owner)
         {
             Session = session;
             DisplayName = displayName;
-            Owner = owner;
-            FilePath = filePath;
             byte[] uid = Enumerable.Range(0, provider.Length / 2).Select(i => Convert.ToByte(provider.Substring(i * 2, 2), 16)).ToArray();
             List<byte> id = new List<byte>(uid);
             id.AddRange(new byte[FixedPartLength - uid.Length]);
@@ -194,19 +185,14 @@ namespace OfficeStandIn
             PropertyAccessor = new PropertyAccessor();
             PropertyAccessor.SetProperty(Mapi.PR_MDB_PROVIDER, uid);
             PropertyAccessor.SetProperty(Mapi.PR_STORE_ID, id.ToArray());
-            if (provider == GoogleSync && owner != null)
-            {
-                PropertyAccessor.SetProperty(Mapi.PR_MAILBOX_OWNER_NAME_W, owner.PrimarySmtpAddress);
-            }
             StoreID = PropertyAccessor.BinaryToString(id.ToArray());
             session.Stores.Add(this);
         }
 
         public NameSpace Session { get; }
-        public AddressEntry Owner { get; }
         public string DisplayName { get; }
         public string StoreID { get; }
-        public string FilePath { get; }
+        public string FilePath => "";
         public bool IsDataFileStore => FilePath.Length > 0;
         public List<Folder> Folders { get; } = new List<Folder>();
         public PropertyAccessor PropertyAccessor { get; }
@@ -219,8 +205,6 @@ namespace OfficeStandIn
     /// </summary>
     public class Folder : Outlook.Folder
     {
-        private readonly List<StorageItem> _storage = new List<StorageItem>();
-
         public Folder(Store store, string name, Outlook.OlItemType defaultItemType = Outlook.OlItemType.olAppointmentItem)
         {
             Store = store;
@@ -242,7 +226,7 @@ namespace OfficeStandIn
         public Store Store { get; }
         Outlook.Store Outlook.Folder.Store => Store;
         public Outlook.OlItemType DefaultItemType { get; }
-        public bool IsSharePointFolder { get; set; }
+        public bool IsSharePointFolder { get; }
         public Items Items { get; }
         Outlook.Items Outlook.Folder.Items => Items;
         public PropertyAccessor PropertyAccessor { get; }
@@ -255,48 +239,24 @@ namespace OfficeStandIn
             set { PropertyAccessor.SetProperty(Mapi.PR_ACCESS, value); }
         }
 
-        /// <summary>The hidden item stored under the identifier, or a new empty one that Save keeps.</summary>
+        /// <summary>A new, empty hidden item: no folder stores one under any identifier.</summary>
         public Outlook.StorageItem GetStorage(string StorageIdentifier, Outlook.OlStorageIdentifierType StorageIdentifierType)
         {
-            StorageItem found = _storage.FirstOrDefault(s =>
-                StorageIdentifierType == Outlook.OlStorageIdentifierType.olIdentifyByMessageClass ? s.MessageClass == StorageIdentifier
-                : StorageIdentifierType == Outlook.OlStorageIdentifierType.olIdentifyBySubject ? s.Subject == StorageIdentifier
-                : s.EntryID == StorageIdentifier);
-            return found ?? new StorageItem(this, StorageIdentifierType == Outlook.OlStorageIdentifierType.olIdentifyByMessageClass ? StorageIdentifier : "IPM.Storage");
-        }
-
-        internal void Keep(StorageItem item)
-        {
-            if (!_storage.Contains(item))
-            {
-                _storage.Add(item);
-            }
+            return new StorageItem();
         }
     }
 
     public class StorageItem : Outlook.StorageItem
     {
-        private readonly Folder _folder;
-
-        public StorageItem(Folder folder, string messageClass)
+        public StorageItem()
         {
-            _folder = folder;
-            MessageClass = messageClass;
-            EntryID = Mapi.NewEntryId();
             Subject = "";
             PropertyAccessor = new PropertyAccessor();
         }
 
-        public string MessageClass { get; }
-        public string EntryID { get; }
-        public string Subject { get; set; }
+        public string Subject { get; }
         public PropertyAccessor PropertyAccessor { get; }
         Outlook.PropertyAccessor Outlook.StorageItem.PropertyAccessor => PropertyAccessor;
-
-        public void Save()
-        {
-            _folder.Keep(this);
-        }
     }
 
     public class Items : Outlook.Items
@@ -310,7 +270,6 @@ namespace OfficeStandIn
 
         internal List<AppointmentItem> List { get; } = new List<AppointmentItem>();
 
-        public int Count => List.Count;
         public object this[object Index] => List[Convert.ToInt32(Index) - 1];
 
         /// <summary>A new, unsaved appointment in this folder; Save puts it in the folder.</summary>
