@@ -140,6 +140,8 @@ namespace GalbeNex
             {
                 Globals.restApi.OAuthToken = JsonDataHelper.Deserialize<OAuthResponse>(accessToken.Split(new char[] { '=' }, 2)[1]);
                 Globals.userId = Globals.restApi.OAuthToken?.Scope?.User;
+                Globals.enterpriseId = Globals.restApi.OAuthToken?.Scope?.Partition?.Id.ToString();
+                Globals.enterpriseName = Globals.restApi.OAuthToken?.Scope?.PartitionName;
             }
             Globals.userName = UIHelper.GetFromStorage("LOGIN_NAME", true);
         }

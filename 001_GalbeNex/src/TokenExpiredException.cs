@@ -8,8 +8,6 @@ namespace GalbeNex
     /// </summary>
     public class TokenExpiredException : Exception
     {
-        public TokenExpiredException() { }
-
         public TokenExpiredException(string message) : base(message) { }
     }
 }

@@ -803,7 +803,7 @@ namespace GalbeNex
                 analyticsEvent.EventData.IsAdmin = String.IsNullOrEmpty(data[11]) ? null : data[11];
                 analyticsEvent.EventData.ExistingVersion = String.IsNullOrEmpty(data[12]) ? null : data[12];
                 analyticsEvent.EventData.AuthType = String.IsNullOrEmpty(data[13]) ? null : data[13];
-                analyticsEvent.EventData.EnterpriseId = String.IsNullOrEmpty(data[15]) ? null : data[15];
+                analyticsEvent.EventData.EnterpriseId = String.IsNullOrEmpty(data[15]) ? analyticsEvent.EventData.EnterpriseId : data[15];
                 analyticsEvent.EventData.ErrorStatus = String.IsNullOrEmpty(data[16]) ? null : data[16];
                 analyticsEvent.EventData.IdpURL = String.IsNullOrEmpty(data[17]) ? null : data[17];
                 analyticsEvent.EventData.MeetingTitle = String.IsNullOrEmpty(data[18]) ? null : data[18];
@@ -845,7 +845,7 @@ namespace GalbeNex
                 analyticsEvent.EventData.ExchangeVersion = String.IsNullOrEmpty(data[53]) ? null : data[53];
                 analyticsEvent.EventData.NoOfAccounts = String.IsNullOrEmpty(data[54]) ? null : data[54];
                 analyticsEvent.EventData.IsSharedCalendar = String.IsNullOrEmpty(data[55]) ? null : data[55];
-                analyticsEvent.EventData.EnterpriseName = String.IsNullOrEmpty(data[56]) ? null : data[56];
+                analyticsEvent.EventData.EnterpriseName = String.IsNullOrEmpty(data[56]) ? analyticsEvent.EventData.EnterpriseName : data[56];
                 analyticsEvent.EventData.DelegatorCount = String.IsNullOrEmpty(data[57]) ? null : data[57];
                 Globals.eventsQueue.Enqueue(analyticsEvent);
                 _logger.InfoFormat("Events Queue Length: {0}", Globals.eventsQueue.Count);

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using GalbeNex.Carmel;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using Word = Microsoft.Office.Interop.Word;
@@ -51,12 +52,18 @@ namespace GalbeNex
         }
 
         /// <summary>
-        /// Printing custom fields is set in their definitions, which this object model does not
-        /// reach; the properties are left as they are.
+        /// Keeps the appointment's properties out of its print-out: each one's Printable, which
+        /// the interop types do not declare, is set through late binding.
         /// </summary>
         public static void SuppressUserPropertyPrinting(Outlook.AppointmentItem apptItem)
         {
-            _logger.Info("Custom properties of the appointment left as they are for printing.");
+            Outlook.UserProperties userProperties = apptItem.UserProperties;
+            foreach (Outlook.UserProperty property in userProperties)
+            {
+                property.GetType().InvokeMember("Printable", BindingFlags.SetProperty, null, property, new object[] { false });
+                ComObjects.Release(property);
+            }
+            ComObjects.Release(userProperties);
         }
 
         /// <summary>

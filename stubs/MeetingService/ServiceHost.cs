@@ -208,7 +208,7 @@ namespace MeetingService
             {
                 return 403;
             }
-            return HandleUser(method, User(uid), string.Join("/", parts.Skip(5)), body, query["access_token"], token, out reply);
+            return HandleUser(method, User(uid), string.Join("/", parts.Skip(5)), body, out reply);
         }
 
         private int GrantToken(JObject request, out JToken reply)
@@ -269,10 +269,7 @@ namespace MeetingService
                     }
                     token.App = (string)request["client_id"];
                     tokens[access] = token;
-                    reply = new JObject(
-                        new JProperty("access_token", access),
-                        new JProperty("expires_in", lifetime),
-                        new JProperty("scope", new JObject(new JProperty("app", token.App))));
+                    reply = new JObject(new JProperty("access_token", access), new JProperty("expires_in", lifetime));
                     return 200;
                 default:
                     return 400;
@@ -280,19 +277,22 @@ namespace MeetingService
             string newRefresh = NewToken();
             tokens[access] = token;
             refreshTokens[newRefresh] = token.User;
+            JToken partition = User(token.User)["enterprise"];
             reply = new JObject(
                 new JProperty("access_token", access),
                 new JProperty("expires_in", lifetime),
                 new JProperty("refresh_token", newRefresh),
-                new JProperty("scope", new JObject(new JProperty("user", token.User.ToString()))));
+                new JProperty("scope", new JObject(
+                    new JProperty("user", token.User.ToString()),
+                    new JProperty("partitionName", partition["name"]),
+                    new JProperty("partition", partition.DeepClone()))));
             return 200;
         }
 
-        private int HandleUser(string method, JObject user, string resource, string body, string access, Token token, out JToken reply)
+        private int HandleUser(string method, JObject user, string resource, string body, out JToken reply)
         {
             reply = null;
             long uid = (long)user["id"];
-            JObject enterprise = (JObject)user["enterprise"];
             switch (method + " " + resource)
             {
                 case "GET personal_meeting":
@@ -327,26 +327,16 @@ namespace MeetingService
                 case "GET aggregate":
                     reply = JObject.FromObject(new
                     {
-                        oauthToken = new
-                        {
-                            access_token = access,
-                            expires_in = (int)(token.Expires - DateTime.UtcNow).TotalSeconds,
-                            scope = new { user = uid, partitionName = enterprise["name"], partition = enterprise }
-                        },
-                        user = new
-                        {
-                            status = 200,
-                            body = new { id = uid, username = user["username"], firstName = user["firstName"], lastName = user["lastName"], emailId = user["emailId"], company = enterprise["name"] }
-                        },
+                        user = new { status = 200, body = new { firstName = user["firstName"], lastName = user["lastName"] } },
                         room = new { status = 200, body = Room(user) }
                     });
                     return 200;
                 case "GET delegators":
-                    reply = new JArray(data["delegations"].Where(d => (long)d["delegate"] == uid).Select(d => User((long)d["delegator"])).Select(u => JObject.FromObject(new
+                    reply = new JArray(data["delegations"].Where(d => (long)d["delegate"] == uid).Select(d =>
                     {
-                        active = true,
-                        delegator = new { id = u["id"], firstName = u["firstName"], lastName = u["lastName"], emailId = u["emailId"], url = JoinAddress(Personal(u), null) }
-                    })));
+                        JObject u = User((long)d["delegator"]);
+                        return JObject.FromObject(new { active = d["active"], delegator = new { id = u["id"], firstName = u["firstName"], lastName = u["lastName"], emailId = u["emailId"] } });
+                    }));
                     return 200;
             }
             string[] parts = resource.Split('/');

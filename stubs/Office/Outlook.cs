@@ -274,7 +274,6 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("3C5E8A71-0B7D-4E55-9E64-1A0F3B7C2D18")]
     public interface UserProperty
     {
-        string Name { get; }
         dynamic Value { get; set; }
         void Delete();
     }

@@ -32,12 +32,17 @@ namespace GalbeNex.Tests
                 var host = outlook.Host;
                 Assert.Equal("Sign In", host.Label(host.Control("buttonCalExplAccountCredentials")));
                 Assert.Equal(host.Session.DefaultCalendar.EntryID, Globals.currentCalendarFolder.FolderID);
+                using (new DialogAnswerer().Press("Sign In", "Sign In", "alice@example.com", "alice-pass"))
+                {
+                    outlook.Click("AccountCredentials");
+                }
                 host.NewAppointment();
                 Assert.True(host.Visible(host.Control("buttonInspAddMeeting")));
             }
             var events = OutlookSession.Service.Events.Skip(before).ToList();
             Assert.Equal("EVT_SESSION_START", (string)events.First()["event"]);
             Assert.Equal("EVT_SESSION_END", (string)events.Last()["event"]);
+            Assert.Equal("501", (string)events.Last()["data"]["enterpriseId"]);
             Assert.Single(events.Select(e => (string)e["sid"]).Distinct());
         }
 
@@ -230,6 +235,7 @@ namespace GalbeNex.Tests
                 Assert.Equal(200, Globals.MeetingScheduler.UpdateScheduledMeeting(meeting));
                 item.Display();
                 Assert.Contains("Meeting: Standup moved", item.Body);
+                Assert.DoesNotContain(item.UserProperties.Cast<UserProperty>(), p => p.Printable);
             }
         }
 

@@ -300,6 +300,9 @@ namespace OfficeStandIn
         public string Name { get; }
         public Outlook.OlUserPropertyType Type { get; }
 
+        /// <summary>Outlook's own member, which the interop types do not declare: reached through late binding.</summary>
+        public bool Printable { get; set; } = true;
+
         public dynamic Value
         {
             get { return _value; }

@@ -5,7 +5,7 @@ namespace GalbeNex.SecurePerimeter.Models.OAuth
 {
     /// <summary>
     /// Separate from Models.Oauth.Scope, which differs only by letter case in the namespace. This
-    /// one holds the user name only.
+    /// one holds the user name and the user's enterprise (partition).
     /// </summary>
     [DataContract]
     public class Scope
@@ -16,5 +16,11 @@ namespace GalbeNex.SecurePerimeter.Models.OAuth
         /// </summary>
         [DataMember(Name = "user")]
         public string User { get; set; }
+
+        [DataMember(Name = "partitionName")]
+        public string PartitionName { get; set; }
+
+        [DataMember(Name = "partition")]
+        public Partition Partition { get; set; }
     }
 }
