@@ -107,8 +107,13 @@ namespace MeetingService
         {
             lock (sync)
             {
-                billing[user] = new JObject(new JProperty("billingStatus", status), new JProperty("largeMeetingsEnabled", largeMeetingsEnabled));
+                billing[user] = Billing(status, largeMeetingsEnabled);
             }
+        }
+
+        private static JObject Billing(string status, bool largeMeetingsEnabled)
+        {
+            return new JObject(new JProperty("billingStatus", status), new JProperty("largeMeetingsEnabled", largeMeetingsEnabled));
         }
 
         /// <summary>Makes an access or refresh token expire at once.</summary>
@@ -322,7 +327,7 @@ namespace MeetingService
                     reply = user["recording"];
                     return 200;
                 case "GET billing":
-                    reply = billing.ContainsKey(uid) ? billing[uid] : new JObject(new JProperty("billingStatus", "INACTIVE"), new JProperty("largeMeetingsEnabled", false));
+                    reply = billing.ContainsKey(uid) ? billing[uid] : Billing("INACTIVE", false);
                     return 200;
                 case "GET aggregate":
                     reply = JObject.FromObject(new

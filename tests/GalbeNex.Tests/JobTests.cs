@@ -32,10 +32,7 @@ namespace GalbeNex.Tests
                 var host = outlook.Host;
                 Assert.Equal("Sign In", host.Label(host.Control("buttonCalExplAccountCredentials")));
                 Assert.Equal(host.Session.DefaultCalendar.EntryID, Globals.currentCalendarFolder.FolderID);
-                using (new DialogAnswerer().Press("Sign In", "Sign In", "alice@example.com", "alice-pass"))
-                {
-                    outlook.Click("AccountCredentials");
-                }
+                outlook.SignIn();
                 host.NewAppointment();
                 Assert.True(host.Visible(host.Control("buttonInspAddMeeting")));
             }

@@ -41,10 +41,16 @@ namespace GalbeNex.Tests
             Host.Start();
             if (signIn)
             {
-                using (new DialogAnswerer().Press("Sign In", "Sign In", "alice@example.com", "alice-pass"))
-                {
-                    Click("AccountCredentials");
-                }
+                SignIn();
+            }
+        }
+
+        /// <summary>Signs in as alice through the Settings button's dialog.</summary>
+        public void SignIn()
+        {
+            using (new DialogAnswerer().Press("Sign In", "Sign In", "alice@example.com", "alice-pass"))
+            {
+                Click("AccountCredentials");
             }
         }
 
