@@ -558,14 +558,15 @@ namespace AddinInstallerOverrideClass
                 {
                     appPath = appPath.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\" + subKeyPath, false);
                     if (appPath != null)
+                    {
                         olPath = appPath.GetValue(String.Empty).ToString();
+                        appPath.Close();
+                    }
                 }
                 catch
                 {
                 }
 
-                // Reassigned even when the per-user lookup succeeded, so the key opened above is
-                // not the one closed below.
                 appPath = Registry.LocalMachine;
                 if (String.IsNullOrEmpty(olPath))
                 {
@@ -885,12 +886,14 @@ namespace AddinInstallerOverrideClass
                     var requestBody = JsonDataHelper.Serialize<R>(request);
                     requestBodyBytes = Encoding.UTF8.GetBytes(requestBody);
                 }
-                var response = ResponsePost(resourcePath, requestBodyBytes);
-                var deserializedResponse = JsonDataHelper.Deserialize<T>(new StreamReader(response.GetResponseStream()).ReadToEnd());
-                deserializedResponse.StatusCode = (int)response.StatusCode;
-                response.Close();
-                _logger.writeLog("Token Request Response Status Code: " + deserializedResponse.StatusCode);
-                return deserializedResponse;
+                using (var response = ResponsePost(resourcePath, requestBodyBytes))
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    var deserializedResponse = JsonDataHelper.Deserialize<T>(reader.ReadToEnd());
+                    deserializedResponse.StatusCode = (int)response.StatusCode;
+                    _logger.writeLog("Token Request Response Status Code: " + deserializedResponse.StatusCode);
+                    return deserializedResponse;
+                }
             }
             catch (Exception ex)
             {
@@ -925,9 +928,7 @@ namespace AddinInstallerOverrideClass
         }
 
         /// <summary>
-        /// Posts the event and returns only its status code; the response body is ignored.
-        /// Encoding.Default is the system ANSI code page, so non-ASCII text in the event can arrive
-        /// changed under the declared UTF-8 content type.
+        /// Posts the event as UTF-8 and returns only its status code; the response body is ignored.
         /// </summary>
         private T AnalyticsPost<T, R>(string resourcePath, R request) where T : SecurePerimeterResponse
         {
@@ -937,7 +938,7 @@ namespace AddinInstallerOverrideClass
                 if (request != null)
                 {
                     var requestBody = JsonDataHelper.Serialize<R>(request);
-                    requestBodyBytes = Encoding.Default.GetBytes(requestBody);
+                    requestBodyBytes = Encoding.UTF8.GetBytes(requestBody);
                 }
                 var response = AnalyticsResponsePost(resourcePath, requestBodyBytes);
                 var errorMsgResponse = new SecurePerimeterResponse();

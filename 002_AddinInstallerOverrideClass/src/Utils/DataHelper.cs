@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net.NetworkInformation;
 
@@ -58,9 +59,9 @@ namespace AddinInstallerOverrideClass.Utils
             try
             {
                 var currentTime = DateTime.UtcNow;
-                // Gives whole UTC seconds with a literal Z. ':' is the current culture's time
-                // separator, because no culture is passed.
-                return currentTime.ToString("yyyy-MM-ddTHH:mm:ssZ");
+                // Gives whole UTC seconds with a literal Z, in the invariant culture's separators
+                // and calendar whatever the user's culture.
+                return currentTime.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
             }
             catch (Exception e)
             {

@@ -22,8 +22,8 @@ namespace AddinInstallerOverrideClass.Utils
             // The password must be at least 54 characters or Substring throws. Only characters 7
             // through 53 form the key.
             encryptionPassword = encryptionPassword.Substring(7, 47);
-            var aes = GetAlgorithm(encryptionPassword);
             byte[] encrypted;
+            using (var aes = GetAlgorithm(encryptionPassword))
             using (var encryptor = aes.CreateEncryptor(aes.Key, aes.IV))
             {
                 encrypted = InMemoryCrypt(Encoding.UTF8.GetBytes(textToEncrypt), encryptor);
@@ -38,8 +38,8 @@ namespace AddinInstallerOverrideClass.Utils
                 return string.Empty;
 
             encryptionPassword = encryptionPassword.Substring(7, 47);
-            var aes = GetAlgorithm(encryptionPassword);
             byte[] decrypted;
+            using (var aes = GetAlgorithm(encryptionPassword))
             using (var decryptor = aes.CreateDecryptor(aes.Key, aes.IV))
             {
                 decrypted = InMemoryCrypt(Convert.FromBase64String(encryptedText), decryptor);
@@ -63,16 +63,18 @@ namespace AddinInstallerOverrideClass.Utils
 
         private static AesCryptoServiceProvider GetAlgorithm(string encryptionPassword)
         {
-            var key = new Rfc2898DeriveBytes(encryptionPassword, salt);
-            var algorithm = new AesCryptoServiceProvider();
-            // With the default AES sizes this is a 32-byte key and a 16-byte IV.
-            var keyBytes = algorithm.KeySize / 8;
-            var ivBytes = algorithm.BlockSize / 8;
-            // Key and IV are read in turn from one derived stream. Swapping them changes both and
-            // breaks existing ciphertext.
-            algorithm.Key = key.GetBytes(keyBytes);
-            algorithm.IV = key.GetBytes(ivBytes);
-            return algorithm;
+            using (var key = new Rfc2898DeriveBytes(encryptionPassword, salt))
+            {
+                var algorithm = new AesCryptoServiceProvider();
+                // With the default AES sizes this is a 32-byte key and a 16-byte IV.
+                var keyBytes = algorithm.KeySize / 8;
+                var ivBytes = algorithm.BlockSize / 8;
+                // Key and IV are read in turn from one derived stream. Swapping them changes both and
+                // breaks existing ciphertext.
+                algorithm.Key = key.GetBytes(keyBytes);
+                algorithm.IV = key.GetBytes(ivBytes);
+                return algorithm;
+            }
         }
     }
 }
