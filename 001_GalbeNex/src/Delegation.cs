@@ -120,10 +120,9 @@ namespace GalbeNex
             // requests without one.
             if ((Globals.RALSATIXSettings.Profile == "SAML") || (Globals.RALSATIXSettings.Profile == "PASSWORD"))
             {
-                // The stored token text is expected as "key=json". Only the part after the first
-                // '=' is deserialized, so a value with no '=' throws IndexOutOfRange here. If the
-                // JSON itself contains '=', it is cut off at that character.
-                OAuthResponse oauthResp = JsonDataHelper.Deserialize<OAuthResponse>(Globals.RALSATIXSettings.LoadAccessToken().Split('=')[1]);
+                // The stored token text is expected as "key=json". Everything after the first '='
+                // is deserialized, so a value with no '=' throws IndexOutOfRange here.
+                OAuthResponse oauthResp = JsonDataHelper.Deserialize<OAuthResponse>(Globals.RALSATIXSettings.LoadAccessToken().Split(new char[] { '=' }, 2)[1]);
                 _restApi.OAuthToken = oauthResp;
             }
 
@@ -332,16 +331,11 @@ namespace GalbeNex
                                         delegatedFolder.DelegatorLastName = di.delegator.lastName;
                                         delegatedFolder.DelegatorID = di.delegator.id.ToString();
 
-                                        // The token is fetched on one RestApi instance, but the
-                                        // creation time is read from a second, freshly built one.
-                                        // The time therefore comes from an instance that never
-                                        // made the call.
+                                        // The creation time is read from the client that
+                                        // fetched the token (RestApi keeps it in _restApi).
                                         DelegateOAuthResponse delOauthResp = del.RestApi(Globals.RALSATIX_REST_SERVICE_URL).GetDelegatorOAuthToken(Convert.ToInt64(delegatedFolder.DelegatorID));
                                         delegatedFolder.DelegatorToken = delOauthResp;
-                                        // Reads delegatorTokenCreationTime from a new
-                                        // SecurePerimeterRestApi, not from the instance used on
-                                        // the line above.
-                                        delegatedFolder.TokenCreationTime = del.RestApi(Globals.RALSATIX_REST_SERVICE_URL).delegatorTokenCreationTime;
+                                        delegatedFolder.TokenCreationTime = del._restApi.delegatorTokenCreationTime;
 
                                         mapped = true;
                                         Globals.currentCalendarFolder.DelegatorMapped = true;
@@ -391,7 +385,7 @@ namespace GalbeNex
 
                                         DelegateOAuthResponse delOauthResp = del.RestApi(Globals.RALSATIX_REST_SERVICE_URL).GetDelegatorOAuthToken(Convert.ToInt64(delegatedFolder.DelegatorID));
                                         delegatedFolder.DelegatorToken = delOauthResp;
-                                        delegatedFolder.TokenCreationTime = del.RestApi(Globals.RALSATIX_REST_SERVICE_URL).delegatorTokenCreationTime;
+                                        delegatedFolder.TokenCreationTime = del._restApi.delegatorTokenCreationTime;
 
                                         Globals.currentCalendarFolder.DelegatorMapped = true;
                                     }
@@ -465,7 +459,7 @@ namespace GalbeNex
 
                                         DelegateOAuthResponse delOauthResp = del.RestApi(Globals.RALSATIX_REST_SERVICE_URL).GetDelegatorOAuthToken(Convert.ToInt64(delegatedFolder.DelegatorID));
                                         delegatedFolder.DelegatorToken = delOauthResp;
-                                        delegatedFolder.TokenCreationTime = del.RestApi(Globals.RALSATIX_REST_SERVICE_URL).delegatorTokenCreationTime;
+                                        delegatedFolder.TokenCreationTime = del._restApi.delegatorTokenCreationTime;
 
                                         Globals.currentCalendarFolder.DelegatorMapped = true;
                                     }
@@ -917,8 +911,6 @@ namespace GalbeNex
                         provider = GetMDBProvider(store);
                         if (provider == GoogleAppsSyncProvider)
                         {
-                            // The Google sync helper releases the store it is given, and this
-                            // method then releases the same store again.
                             aeRet = GetGoogleAppsSyncStoreOwnerAsAddressEntry(store);
                         }
                         else
@@ -1403,10 +1395,7 @@ namespace GalbeNex
                         ComObjects.Release(pa);
                         pa = null;
                     }
-                    // Releases the caller's store object. Every caller shown here releases the
-                    // same store again afterwards.
-                    ComObjects.Release(store);
-                    store = null;
+                    // The store belongs to the caller, which releases it.
                 }
             }
             catch (System.Exception se)
@@ -1644,9 +1633,7 @@ namespace GalbeNex
                         ComObjects.Release(pa);
                         pa = null;
                     }
-                    // Same as above: the caller's store is released here and again by the caller.
-                    ComObjects.Release(store);
-                    store = null;
+                    // Same as above: the store belongs to the caller, which releases it.
                 }
             }
             catch (System.Exception se)
@@ -2326,10 +2313,11 @@ namespace GalbeNex
             String retVal = "";
 
             SearchResult sr = null;
+            DirectorySearcher ds = null;
 
             try
             {
-                DirectorySearcher ds = new DirectorySearcher()
+                ds = new DirectorySearcher()
                 {
                     Filter = "(&(objectClass=user)(legacyExchangeDN=" + EscapeLdapFilterValue(LegacyExchDN) + "))",
                     SearchScope = SearchScope.Subtree
@@ -2343,12 +2331,17 @@ namespace GalbeNex
                     // throws, the exception is logged and the result is empty.
                     retVal = sr.Properties["mail"][0].ToString();
                 }
-                // Dispose is skipped when FindOne throws, because it is not in a finally block.
-                ds.Dispose();
             }
             catch (System.Exception se)
             {
                 _logger.Error(se.Message, se);
+            }
+            finally
+            {
+                if (ds != null)
+                {
+                    ds.Dispose();
+                }
             }
 
             return retVal;
