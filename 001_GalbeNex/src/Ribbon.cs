@@ -172,7 +172,8 @@ namespace GalbeNex
                                     // The enum's hash code is its numeric status value, so this
                                     // compares the result with 400. A bad request from the
                                     // delegate check falls back to checking the signed-in user's
-                                    // own access to the meeting.
+                                    // own access to the meeting; if that is refused too, the
+                                    // delete is cancelled and the appointment is kept.
                                     if (result == HttpStatusCode.BadRequest.GetHashCode())
                                     {
                                         result = MeetingDataComposer.GetAccessPermission(ref appt, _meetingRequestHandler);
@@ -183,13 +184,17 @@ namespace GalbeNex
                                             {
                                                 UIHelper.RemoveMeeting(appt, true);
                                                 // The flag is set before Delete. If Delete throws,
-                                                // the inner catch only logs it, and the default
-                                                // delete stays cancelled rather than running a
-                                                // second time.
+                                                // the inner catch logs it, and the default delete
+                                                // stays cancelled rather than running a second
+                                                // time.
                                                 _deleteAppointment = true;
                                                 appt.Delete();
                                             }
                                             _logger.Info("Meeting removed from back end");
+                                        }
+                                        else
+                                        {
+                                            _deleteAppointment = true;
                                         }
                                     }
                                     else if (result == HttpStatusCode.OK.GetHashCode())
@@ -228,6 +233,9 @@ namespace GalbeNex
                         catch (System.Exception exception)
                         {
                             _logger.Error(exception.Message, exception);
+                            // The back end may still hold the meeting, so the default delete is
+                            // cancelled.
+                            _deleteAppointment = true;
                         }
                     }
                     else
@@ -1439,7 +1447,6 @@ namespace GalbeNex
                             {
                                 tip = GalbeNex.Properties.Resources.ribbon_btn_cal_settings_tip;
                             }
-                            tip = GalbeNex.Properties.Resources.ribbon_btn_cal_settings_tip;
                             break;
 
                         case "buttonMailExplHelp":

@@ -307,6 +307,17 @@ namespace GalbeNex.Tests
                 Assert.Null(OutlookSession.Meeting(id));
                 Assert.Empty(((Folder)host.Explorer.CurrentFolder).Items.Cast<object>());
 
+                // A personal meeting item whose meeting id is gone: neither Bob's account nor
+                // Alice's allows its removal, so the delete is refused and the item kept.
+                AppointmentItem orphan = (AppointmentItem)((Folder)host.Explorer.CurrentFolder).Items.Add();
+                orphan.Companies = Properties.Resources.identifier_tag;
+                orphan.UserProperties.Add(Properties.Resources.identifier_pm_tag, Microsoft.Office.Interop.Outlook.OlUserPropertyType.olYesNo).Value = true;
+                orphan.Save();
+                host.Explorer.ClearSelection();
+                host.Explorer.AddToSelection(orphan);
+                host.Delete();
+                Assert.Single(((Folder)host.Explorer.CurrentFolder).Items.Cast<object>());
+
                 host.Explorer.CurrentFolder = host.Folders.First(f => f.Store.DisplayName == "Carol Clark");
                 using (new DialogAnswerer().Press("Schedule on Behalf", "Cancel").Press(Properties.Resources.caption_defaultbjn, "OK"))
                 {
