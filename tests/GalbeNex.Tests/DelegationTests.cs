@@ -187,6 +187,15 @@ namespace GalbeNex.Tests
             Assert.DoesNotContain(service.Meetings, m => (string)m["id"] == id);
             Assert.NotEqual(refused, Globals.restApi.dOAuthToken.AccessToken);
             Assert.Equal("", item.Companies);
+
+            // A meeting added to an appointment of Bob's keeps the start Alice gave it.
+            Microsoft.Office.Interop.Outlook.AppointmentItem other = (AppointmentItem)bobCalendar.Items.Add();
+            other.Start = start.AddDays(1);
+            bool scheduled = false;
+            Assert.Contains(MeetingRequestHandler.DelegateMeetingDataComposer.CreateNewDelegateRALSATIXMeeting(ref other, Globals.DelegateRequestHandler, ref scheduled), new[] { 200, 201 });
+            Assert.Equal(start.AddDays(1), other.Start);
+            string otherId = other.UserProperties.Find(Properties.Resources.identifier_RALSATIX_Mid).Value;
+            Assert.Equal(new DateTimeOffset(other.Start).ToUnixTimeMilliseconds(), (long)service.Meetings.Single(m => (string)m["id"] == otherId)["start"]);
         }
     }
 }

@@ -73,13 +73,13 @@ namespace GalbeNex.MeetingRequestHandler
                                 // GetExchangeUser can return null, for example when the directory
                                 // entry cannot be resolved. That attendee is then dropped instead
                                 // of failing the whole list.
-                                if (exUser != null) { email = exUser.PrimarySmtpAddress; }
+                                if (exUser != null) { email = exUser.PrimarySmtpAddress; ComObjects.Release(exUser); }
                                 break;
 
                             case Outlook.OlAddressEntryUserType.olExchangeDistributionListAddressEntry:
                             case Outlook.OlAddressEntryUserType.olOutlookDistributionListAddressEntry:
                                 Outlook.ExchangeDistributionList exDL = oAE.GetExchangeDistributionList();
-                                if (exDL != null) { email = exDL.PrimarySmtpAddress; }
+                                if (exDL != null) { email = exDL.PrimarySmtpAddress; ComObjects.Release(exDL); }
                                 break;
                         }
 
@@ -92,6 +92,11 @@ namespace GalbeNex.MeetingRequestHandler
                             a.Email = email;
                             meetingData.attendees.Add(a);
                         }
+
+                        ComObjects.Release(oAE);
+                        oAE = null;
+                        ComObjects.Release(oRecip);
+                        oRecip = null;
                     }
                 }
 
@@ -119,10 +124,9 @@ namespace GalbeNex.MeetingRequestHandler
             }
             catch (Exception ex)
             {
-                // Any failure here, including the recurrence or date steps, is logged at Debug
-                // level only. The caller still receives whatever meetingData had been filled in so
-                // far.
-                _logger.Debug("Failed to read address list", ex);
+                // A failure here is logged as an error. The caller still receives whatever
+                // meetingData had been filled in so far.
+                _logger.Error("Failed to read address list", ex);
             }
         }
 
@@ -289,13 +293,6 @@ namespace GalbeNex.MeetingRequestHandler
                     {
                         apptItem.Location =  Properties.Resources.default_location;
                     }
-                    if (!apptItem.IsRecurring)
-                    {
-                        // A single appointment has its start moved to one hour from now. Recurring
-                        // items keep their own start, since changing Start on a series would alter
-                        // the pattern.
-                        apptItem.Start = DateTime.Now.AddHours(1);
-                    }
                     // Stores the service's meeting ID as text. The access checks and GetMeetingICS
                     // later parse it back with long.Parse, so it must stay numeric.
                     Outlook.UserProperty eventId = userProperties.Add(Properties.Resources.identifier_RALSATIX_Mid, Outlook.OlUserPropertyType.olText, false, Type.Missing);
@@ -364,9 +361,9 @@ namespace GalbeNex.MeetingRequestHandler
         }
 
         /// <summary>
-        /// Same flow as the overload above, but a non-recurring item takes the given start instead
-        /// of now plus one hour. This overload has no final Save of its own, so the version
-        /// property is persisted only if something saves the item later.
+        /// Same flow as the overload above, but a non-recurring item takes the given start. This
+        /// overload has no final Save of its own, so the version property is persisted only if
+        /// something saves the item later.
         /// </summary>
         public static int CreateNewDelegateRALSATIXMeeting(ref Outlook.AppointmentItem apptItem, DelegateRequestHandler request, ref bool scheduledMeeting, DateTime start)
         {

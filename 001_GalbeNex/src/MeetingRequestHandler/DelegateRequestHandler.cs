@@ -431,6 +431,8 @@ namespace GalbeNex.MeetingRequestHandler
                         _logger.InfoFormat("This is a personal meeting  and hence set the boolean to nullify Advcanced Options.");
                         scheduleMeeting.IsPersonalMeeting = ispersonalmeeting;
                     }
+                    ComObjects.Release(UserPropDelegateIsPersonalMeeting);
+                    UserPropDelegateIsPersonalMeeting = null;
                 }
 
                 // Personal meetings skip the stored options entirely, so the request carries only
