@@ -279,18 +279,22 @@ namespace MeetingService
                 default:
                     return 400;
             }
-            string newRefresh = NewToken();
             tokens[access] = token;
-            refreshTokens[newRefresh] = token.User;
             JToken partition = User(token.User)["enterprise"];
             reply = new JObject(
                 new JProperty("access_token", access),
                 new JProperty("expires_in", lifetime),
-                new JProperty("refresh_token", newRefresh),
                 new JProperty("scope", new JObject(
                     new JProperty("user", token.User.ToString()),
                     new JProperty("partitionName", partition["name"]),
                     new JProperty("partition", partition.DeepClone()))));
+            // A password grant gets a refresh token only when it asks for one.
+            if ((string)request["grant_type"] == "refresh_token" || (string)request["access_type"] == "get_refresh_token")
+            {
+                string newRefresh = NewToken();
+                refreshTokens[newRefresh] = token.User;
+                reply["refresh_token"] = newRefresh;
+            }
             return 200;
         }
 

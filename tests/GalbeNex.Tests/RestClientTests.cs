@@ -65,6 +65,8 @@ namespace GalbeNex.Tests
             var stored = JsonDataHelper.Deserialize<SecurePerimeter.Models.OAuth.OAuthResponse>(Globals.RALSATIXSettings.LoadAccessToken().Split('=')[1]);
             Assert.Equal(Globals.restApi.OAuthToken.AccessToken, stored.AccessToken);
             Assert.Equal("1001", stored.Scope.User);
+            // The sign-in asked for a refresh token, and it is kept with the token.
+            Assert.NotNull(stored.refresh_token);
         }
 
         [Fact]
@@ -101,6 +103,9 @@ namespace GalbeNex.Tests
             DelegateScheduledMeeting created = bob.CreateScheduledMeeting(new DelegateScheduledMeeting { Title = "For Bob", StartTime = 1700000000000, EndTime = 1700003600000, Timezone = "UTC" });
             Assert.Contains(created.StatusCode, new[] { 200, 201 });
             long id = long.Parse(created.Id);
+            // The token's scope names Bob's partition and Alice as his delegate.
+            Assert.Equal("Example Enterprise", Globals.restApi.dOAuthToken.Scope.Partition.Name);
+            Assert.Equal("1001", Globals.restApi.dOAuthToken.Scope.Delegate.Id);
 
             string refused = Globals.restApi.dOAuthToken.AccessToken;
             service.ExpireToken(refused);

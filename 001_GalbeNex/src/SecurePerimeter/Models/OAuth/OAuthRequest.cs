@@ -28,9 +28,9 @@ namespace GalbeNex.SecurePerimeter.Models.OAuth
         public string Password { get; set; }
 
         /// <summary>
-        /// No DataMember attribute is present, so under DataContract serialization this value is
-        /// not sent; it only appears with serializers that ignore the contract.
+        /// Access type; "get_refresh_token" asks for a refresh token with the access token.
         /// </summary>
+        [DataMember(Name = "access_type")]
         public string access_type { get; set; }
 
         /// <summary>

@@ -4,8 +4,8 @@ using System.Runtime.Serialization;
 namespace GalbeNex.SecurePerimeter.Models.Oauth
 {
     /// <summary>
-    /// Note the crossed mapping: key "partition" fills the Delegate property, and key "delegate"
-    /// fills the Partition property. Swapping them changes which JSON object lands where.
+    /// Scope of a delegation token: key "partition" fills the Partition property, and key
+    /// "delegate" fills the Delegate property.
     /// </summary>
     [DataContract]
     public class Scope
@@ -26,13 +26,13 @@ namespace GalbeNex.SecurePerimeter.Models.Oauth
         /// <summary>
         /// Delegate Details of the user which has the user's profile details
         /// </summary>
-        [DataMember(Name = "partition")]
+        [DataMember(Name = "delegate")]
         public Delegate Delegate { get; set; }
 
         /// <summary>
-        /// Delegator Details of the user which has the delegator's profile details
+        /// The delegator's partition, with its id and name.
         /// </summary>
-        [DataMember(Name = "delegate")]
+        [DataMember(Name = "partition")]
         public Partition Partition { get; set; }
     }
 
