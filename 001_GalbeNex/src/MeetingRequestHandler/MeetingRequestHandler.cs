@@ -353,13 +353,14 @@ namespace GalbeNex.MeetingRequestHandler
         public int MeetingUpdateRequest(Microsoft.Office.Interop.Outlook.AppointmentItem ApptItem)
         {
             int response = 0;
+            Microsoft.Office.Interop.Outlook.UserProperties userProperties = null;
 
             try
             {
                 ScheduledMeeting meetingData = new ScheduledMeeting();
-                var userProperties = ApptItem.UserProperties;
+                userProperties = ApptItem.UserProperties;
                 // If the id property is missing, meetingData.Id keeps its default value, and the
-                // Trim below may throw. That exception is caught and the result reported as 200.
+                // Trim below may throw. That exception is caught and the result reported as 0.
                 var ralsatixMid = userProperties.Find(GalbeNex.Properties.Resources.identifier_RALSATIX_Mid, Type.Missing);
                 if (ralsatixMid != null)
                 {
@@ -424,22 +425,24 @@ namespace GalbeNex.MeetingRequestHandler
                                                 response = Globals.MeetingScheduler.UpdatePersonalMeetingSettings(updatedPmSettings);
                                             }
                                         }
-
-                                        ComObjects.Release(ralsatixAdvanceSetting);
-                                        ralsatixAdvanceSetting = null;
                                     }
                                     else
                                     {
                                         response = 200;
+                                    }
+                                    if (ralsatixAdvanceSetting != null)
+                                    {
+                                        ComObjects.Release(ralsatixAdvanceSetting);
+                                        ralsatixAdvanceSetting = null;
                                     }
                                 }
                             }
                             catch (Exception e)
                             {
                                 _logger.Error("Error in updating personal meeting settings.", e);
-                                // Failures while saving personal room settings are logged but
-                                // reported as 200, so no error dialog follows.
-                                response = 200;
+                                // Failures while saving personal room settings are reported as
+                                // 0, so the caller does not take the settings as saved.
+                                response = 0;
                             }
                         }
                         else
@@ -467,8 +470,8 @@ namespace GalbeNex.MeetingRequestHandler
                     {
                         _logger.Error("Error in updating personal meeting settings.", exMid);
                         // This also catches failures of the scheduled-meeting update in the else
-                        // branch, which are likewise reported as 200.
-                        response = 200;
+                        // branch, which are likewise reported as 0.
+                        response = 0;
                     }
                 }
                 else
@@ -500,8 +503,8 @@ namespace GalbeNex.MeetingRequestHandler
                     ShowMessage(response);
                 }
 
-                // Skipped when an exception escapes to the outer catch, in which case
-                // userProperties is not released here.
+                // Skipped when an exception escapes to the outer catch, which releases
+                // userProperties instead.
                 if (userProperties != null)
                 {
                     ComObjects.Release(userProperties);
@@ -511,6 +514,10 @@ namespace GalbeNex.MeetingRequestHandler
             catch (Exception ex)
             {
                 _logger.Error("Failed to update meeting", ex);
+                if (userProperties != null)
+                {
+                    ComObjects.Release(userProperties);
+                }
             }
 
             return response;
