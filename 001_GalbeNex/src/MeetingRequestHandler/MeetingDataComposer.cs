@@ -308,7 +308,7 @@ namespace GalbeNex.MeetingRequestHandler
             try
             {
                 UserProperties props = apptItem.UserProperties;
-                 UserProperty advancOption = apptItem.UserProperties.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
+                 UserProperty advancOption = props.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
                 if (props != null)
                 {
                     bool bPersonalMeeting = false;
@@ -603,7 +603,7 @@ namespace GalbeNex.MeetingRequestHandler
             try
             {
                 UserProperties props = apptItem.UserProperties;
-                UserProperty advancOption = apptItem.UserProperties.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
+                UserProperty advancOption = props.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
                 if (advancOption != null)
                 {
                     // The property value must be text JSON. A value of another type makes the cast
@@ -1155,17 +1155,18 @@ namespace GalbeNex.MeetingRequestHandler
                         if (advancOption != null)
                         {
                             advOptionsContent = advancOption.Value;
-                            // Old-format option JSON is rewritten from the current scheduled
-                            // defaults. The true argument is passed even for personal meetings.
-                            // The rewritten JSON is saved only if the update succeeds.
+                            // Old-format option JSON is rewritten from the current defaults for
+                            // the meeting's type. The rewritten JSON is saved only if the update
+                            // succeeds.
                             if(UIHelper.IsOldUnupdatedItem(advOptionsContent, ref apptItem))
                             {
                                 bUpdatedMeeting = true;
-                                if(UpdateRALSATIXMeetingAdvancedOptions(request, true, ref advOptionsContent) == Constants.HTTP_SUCCESS_CODE)
+                                if(UpdateRALSATIXMeetingAdvancedOptions(request, scheduledMeeting, ref advOptionsContent) == Constants.HTTP_SUCCESS_CODE)
                                 {
                                     advancOption.Value = advOptionsContent;
                                 }
                             }
+                            ComObjects.Release(advancOption);
                         }
 
                         if (scheduledMeeting)
@@ -1242,6 +1243,14 @@ namespace GalbeNex.MeetingRequestHandler
                 responseCode = Constants.HTTP_BAD_REQUEST_CODE;
                 _logger.Error(ex.Message, ex);
             }
+            if (doc != null)
+            {
+                ComObjects.Release(doc);
+            }
+            if (inspector != null)
+            {
+                ComObjects.Release(inspector);
+            }
 
             return responseCode;
         }
@@ -1287,11 +1296,12 @@ namespace GalbeNex.MeetingRequestHandler
                             if (UIHelper.IsOldUnupdatedItem(advOptionsContent, ref apptItem))
                             {
                                 bUpdatedMeeting = true;
-                                if (UpdateRALSATIXMeetingAdvancedOptions(request, true, ref advOptionsContent) == Constants.HTTP_SUCCESS_CODE)
+                                if (UpdateRALSATIXMeetingAdvancedOptions(request, scheduledMeeting, ref advOptionsContent) == Constants.HTTP_SUCCESS_CODE)
                                 {
                                     advancOption.Value = advOptionsContent;
                                 }
                             }
+                            ComObjects.Release(advancOption);
                         }
 
                         if (scheduledMeeting)
@@ -1360,6 +1370,14 @@ namespace GalbeNex.MeetingRequestHandler
             {
                 responseCode = Constants.HTTP_BAD_REQUEST_CODE;
                 _logger.Error(ex.Message, ex);
+            }
+            if (doc != null)
+            {
+                ComObjects.Release(doc);
+            }
+            if (inspector != null)
+            {
+                ComObjects.Release(inspector);
             }
 
             return responseCode;
