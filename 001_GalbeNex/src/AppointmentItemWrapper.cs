@@ -370,6 +370,7 @@ namespace GalbeNex
                                 }
                                 int LARGE_MEETING_THRESHOLD = Globals.LARGE_MEETING_THRESHOLD;  // Large Meeting: Ignored for delegated meeting
                                 int recipientsCount = rcpts.Count;
+                                ComObjects.Release(rcpts);
                                 // The large-meeting prompt appears only outside delegated folders,
                                 // at or above the configured threshold, and when UIHelper reports
                                 // the option enabled. Declining it still sends the meeting.
@@ -492,6 +493,8 @@ namespace GalbeNex
                                         {
                                             ralsatixUpdated.Value = true;
                                         }
+                                        ComObjects.Release(ralsatixUpdated);
+                                        ComObjects.Release(userProps);
 
                                         // The moderator section and the participant ICS header are
                                         // removed from the body before it goes out, so recipients
@@ -949,6 +952,11 @@ namespace GalbeNex
                             {
                                 ComObjects.Release(userProps);
                                 userProps = null;
+                            }
+                            if (pa != null)
+                            {
+                                ComObjects.Release(pa);
+                                pa = null;
                             }
                             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
                             if (_isWordEditor && _doc != null)

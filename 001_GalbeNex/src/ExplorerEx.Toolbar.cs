@@ -38,8 +38,10 @@ namespace GalbeNex
             {
                 // The image is passed through an ImageList and read back from it before
                 // conversion; the converted picture comes from that copy.
-                ImageList imgList = new ImageList { Images = { image } };
-                imageDisp = ConvertImage.Convert(imgList.Images[0]);
+                using (ImageList imgList = new ImageList { Images = { image } })
+                {
+                    imageDisp = ConvertImage.Convert(imgList.Images[0]);
+                }
             }
             catch (Exception ex)
             {

@@ -44,6 +44,7 @@ namespace GalbeNex.Carmel
                     carmelProcess.StartInfo.Arguments = arguments;
                     carmelProcess.StartInfo.FileName = carmelPath;
                     carmelProcess.Start();
+                    carmelProcess.Dispose();
                 }
             }
             catch (Exception exp)
@@ -52,7 +53,7 @@ namespace GalbeNex.Carmel
                 //On failure in building or launching Carmel launch context, launch URL in a browser
                 Process.Start(
                           System.String.Format(Globals.RALSATIXSettings.RALSATIXUrl.Replace("api.", "") + "/{0}/{1}/",
-                          meetingId, moderatorPassode));
+                          meetingId, moderatorPassode))?.Dispose();
             }
         }
 

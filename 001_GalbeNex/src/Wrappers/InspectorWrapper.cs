@@ -68,13 +68,15 @@ namespace GalbeNex.Wrappers
         private void InspectorWrapper_Activate()
         {
             _logger.Info("Running event handler for Inspector Activate event.");
+            AppointmentItem currItem = null;
+            Folder currFolder = null;
             try
             {
                 // Non-appointment items and null items skip all calendar tracking.
-                AppointmentItem currItem = Inspector.CurrentItem as AppointmentItem;
+                currItem = Inspector.CurrentItem as AppointmentItem;
                 if (currItem != null)
                 {
-                    Folder currFolder = currItem.Parent as Folder;
+                    currFolder = currItem.Parent as Folder;
                     if (currFolder != null)
                     {
                         // if currentCalendarFolder data is empty the user has launched a meeting before Outlook could initialize
@@ -266,8 +268,8 @@ namespace GalbeNex.Wrappers
                                 Globals.ribbon.Invalidate();
                             }
                         }
-                        // The released folder and item are only released on the success path. An
-                        // exception skips these lines.
+                        // An exception skips these lines; the catch then releases the folder and
+                        // item.
                         ComObjects.Release(currFolder);
                         currFolder = null;
                     }
@@ -282,6 +284,14 @@ namespace GalbeNex.Wrappers
             catch (Exception ex)
             {
                 _logger.Error(ex.Message, ex);
+                if (currFolder != null)
+                {
+                    ComObjects.Release(currFolder);
+                }
+                if (currItem != null)
+                {
+                    ComObjects.Release(currItem);
+                }
             }
         }
 
@@ -306,6 +316,7 @@ namespace GalbeNex.Wrappers
                 AppointmentItem appt = inspector.CurrentItem as AppointmentItem;
                 if (appt != null)
                 {
+                    ComObjects.Release(appt);
                     return new AppointmentItemWrapper(inspector);
                 }
             }
