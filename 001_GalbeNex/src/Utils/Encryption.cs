@@ -105,9 +105,8 @@ namespace GalbeNex.Utils
             }
             catch (CryptographicException cryptographicException)
             {
-                // Failures go to the console, not the log, and the caller gets null.
-                Console.WriteLine("Data was not encrypted. An error occurred.");
-                Console.WriteLine(cryptographicException.ToString());
+                // Failures are logged, and the caller gets null.
+                logger.Error("Data was not encrypted. An error occurred.", cryptographicException);
                 return null;
             }
         }
@@ -129,8 +128,7 @@ namespace GalbeNex.Utils
             }
             catch (CryptographicException cryptographicException)
             {
-                Console.WriteLine("Data was not decrypted. An error occurred.");
-                Console.WriteLine(cryptographicException.ToString());
+                logger.Error("Data was not decrypted. An error occurred.", cryptographicException);
                 return null;
             }
         }
