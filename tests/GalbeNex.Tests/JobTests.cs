@@ -182,15 +182,31 @@ namespace GalbeNex.Tests
             {
                 AppointmentItem item = Schedule(outlook);
                 bool muted = (bool)OutlookSession.Meeting(MeetingId(item))["advancedMeetingOptions"]["muteParticipantsOnEntry"];
-                using (new DialogAnswerer().Press(Properties.Resources.edit_meeting, "Mute attendees on entry").Press(Properties.Resources.edit_meeting, "OK")
-                    .Press(Properties.Resources.saved_user_adv_settings, "OK"))
+                // An appointment without the personal-meeting mark is saved as a scheduled meeting.
+                item.UserProperties.Find(Properties.Resources.identifier_pm_tag).Delete();
+                var person = new DialogAnswerer().Press(Properties.Resources.edit_meeting, "Mute attendees on entry").Press(Properties.Resources.edit_meeting, "OK")
+                    .Press(Properties.Resources.saved_user_adv_settings, "OK");
+                using (person)
                 {
                     outlook.Click("InspSplitBtnDefaultButton");
                 }
+                Assert.Equal(3, person.Answered.Count);
                 item.Recipients.Add("bob@example.com");
                 item.MeetingStatus = Microsoft.Office.Interop.Outlook.OlMeetingStatus.olMeeting;
                 outlook.Host.Send();
                 Assert.Equal(!muted, (bool)OutlookSession.Meeting(MeetingId(item))["advancedMeetingOptions"]["muteParticipantsOnEntry"]);
+
+                // A meeting the service no longer has: its new options are said not to be saved.
+                item = Schedule(outlook);
+                Assert.Equal(200, Globals.MeetingScheduler.DeleteScheduledMeeting(long.Parse(MeetingId(item))));
+                string failed = string.Format(Properties.Resources.failed_save_user_adv_settings, 404);
+                person = new DialogAnswerer().Press(Properties.Resources.edit_meeting, Resources.InfoMsg.advmopt_ralsatix_add_pcode).Press(Properties.Resources.edit_meeting, "OK")
+                    .Press(Properties.Resources.saved_user_adv_settings, "OK").Press(failed, "OK");
+                using (person)
+                {
+                    outlook.Click("InspSplitBtnDefaultButton");
+                }
+                Assert.Equal(failed + " -> OK", person.Answered.Last());
             }
         }
 
