@@ -50,7 +50,8 @@ namespace GalbeNex
                     advncMtngOptProp.Value = JsonDataHelper.Serialize<GalbeNex.SecurePerimeter.Models.DelegatorMeetingAdvancedOptions>(advancedSettings);
                     bool isOldMeetingPersonalMeeting = false;
                     // A missing tag is read as "was a scheduled meeting". The tag is only created
-                    // when switching to personal, so that later saves can detect the type.
+                    // when switching to personal, so that later saves can detect the type; it
+                    // reads scheduled until the switch below succeeds.
                     pmTag = userProperties.Find(Properties.Resources.identifier_pm_tag, Type.Missing);
                     if (pmTag != null)
                     {
@@ -61,7 +62,7 @@ namespace GalbeNex
                         pmTag = userProperties.Add(Properties.Resources.identifier_pm_tag, OlUserPropertyType.olYesNo, false, Type.Missing);
                         if (pmTag != null)
                         {
-                            pmTag.Value = Convert.ToString(true);
+                            pmTag.Value = Convert.ToString(false);
                         }
                     }
                     meetingId = userProperties.Find(Properties.Resources.identifier_RALSATIX_Mid, Type.Missing);
@@ -232,6 +233,11 @@ namespace GalbeNex
                                     _logger.ErrorFormat("Problem in retrieving Meeting ICS. Status:{0}", httpCode);
                                     Show(Properties.Resources.launch_error, Properties.Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 }
+                            }
+                            else
+                            {
+                                _logger.ErrorFormat("Problem in saving delegator meeting advnaced options. Status:{0}", httpCode);
+                                Show(Properties.Resources.launch_error, Properties.Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                             }
                         }
                         else if (isAdvancedSettingsModified)

@@ -188,5 +188,48 @@ namespace GalbeNex.Tests
             Assert.NotEqual(refused, Globals.restApi.dOAuthToken.AccessToken);
             Assert.Equal("", item.Companies);
         }
+
+        [Fact]
+        public void DelegatorMeetingTheServiceNoLongerHasIsNotSavedNorMarkedPersonal()
+        {
+            Folder bobCalendar = SharedCalendar("Bob Baker", "bob@example.com");
+            DelegatedFolder bob = MappedByAlias(bobCalendar);
+            Globals.currentCalendarFolder.FolderID = bobCalendar.EntryID;
+            Globals.currentCalendarFolder.Owner = false;
+            Globals.currentContextDelegatorId = long.Parse(bob.DelegatorID);
+            Globals.restApi.dOAuthToken = bob.DelegatorToken;
+            Globals.restApi.delegatorTokenCreationTime = bob.TokenCreationTime;
+            DateTime start = DateTime.Now.Date.AddDays(2).AddHours(9);
+            UIHelper.CreateNewDelegateMeetingItem(Globals.DelegateRequestHandler, start, start.AddHours(1));
+            AppointmentItem item = bobCalendar.Items.Cast<AppointmentItem>().Single();
+            Assert.Equal(200, Globals.DelegateRequestHandler.MeetingDeleteRequestNoError(long.Parse(item.UserProperties.Find(Properties.Resources.identifier_RALSATIX_Mid).Value)));
+
+            // An attendee passcode: the update fails after the options were saved on the item.
+            var person = new DialogAnswerer()
+                .Press(Properties.Resources.edit_meeting, Resources.InfoMsg.advmopt_ralsatix_add_pcode)
+                .Press(Properties.Resources.edit_meeting, "OK")
+                .Press(Properties.Resources.saved_user_adv_settings, "OK")
+                .Press(Properties.Resources.launch_error, "OK");
+            using (person)
+            {
+                UIHelper.ShowDelegateAdvancedSettingsDialog(item, true);
+            }
+            Assert.Equal(4, person.Answered.Count);
+
+            // An appointment without the personal-meeting mark turned personal: the switch fails and it stays scheduled.
+            item.UserProperties.Find(Properties.Resources.identifier_pm_tag).Delete();
+            string failed = string.Format(Properties.Resources.failed_save_user_adv_settings, 400);
+            person = new DialogAnswerer()
+                .Press(Properties.Resources.edit_meeting, Resources.InfoMsg.advmopt_ralsatix_meet_now)
+                .Press(Properties.Resources.edit_meeting, "OK")
+                .Press(Properties.Resources.mtng_notfound, "OK")
+                .Press(failed, "OK");
+            using (person)
+            {
+                UIHelper.ShowDelegateAdvancedSettingsDialog(item, true);
+            }
+            Assert.Equal(failed + " -> OK", person.Answered.Last());
+            Assert.False(UIHelper.GetApptItemPropertyValue(item, Properties.Resources.identifier_pm_tag));
+        }
     }
 }
