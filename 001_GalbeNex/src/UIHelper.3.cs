@@ -247,11 +247,11 @@ namespace GalbeNex
             ICSstartpos = body.IndexOf(PATTERN_TO_COMPARE);
             if (ICSstartpos != -1)
             {
-                // The header goes one character past the marker, after the single line-break
-                // character CreateRALSATIXContentPT writes there. If the marker is absent, the body
-                // is saved unchanged.
-                bodyIndexToInsert = ICSstartpos + PATTERN_TO_COMPARE.Length + 1;
-                body = body.Insert(bodyIndexToInsert, participantHeader);
+                // The header goes on a line of its own right after the marker, ahead of the line
+                // break that ends the marker's line. If the marker is absent, the body is saved
+                // unchanged.
+                bodyIndexToInsert = ICSstartpos + PATTERN_TO_COMPARE.Length;
+                body = body.Insert(bodyIndexToInsert, Environment.NewLine + participantHeader);
             }
 
             apptItem.Body = body;
@@ -320,14 +320,13 @@ namespace GalbeNex
                 if (h != -1)
                 {
                     _logger.Info("Found email_body_moderator_content_divider in body");
-                    // This trims from the moderator header to the end of the body, but the line
-                    // below appends the untrimmed body. That duplicates the content instead of
-                    // replacing it.
+                    // This trims from the moderator header to the end of the body; the line below
+                    // appends the new moderator block in its place.
                     appt.Body = appt.Body.Remove(h);
                 }
                 else { _logger.Info("Couldn't find moderator content"); }
 
-                appt.Body += body + Properties.Resources.email_body_moderator_header + Environment.NewLine + modContent + Environment.NewLine;
+                appt.Body += Properties.Resources.email_body_moderator_header + Environment.NewLine + modContent + Environment.NewLine;
             }
             catch (Exception ex)
             {
@@ -347,9 +346,9 @@ namespace GalbeNex
                 if (ICSstartpos != -1)
                 {
                     _logger.Info("Tags found in range");
-                    // A marker at position 0 is left in place, so that body is kept whole and the
-                    // new content is appended after it.
-                    if (ICSstartpos > 0)
+                    // The body is cut at the marker, also when it begins with it, and the new
+                    // content is appended after what is left.
+                    if (ICSstartpos >= 0)
                         appt.Body = appt.Body.Remove(ICSstartpos);
                 }
                 else

@@ -94,6 +94,39 @@ namespace GalbeNex.Tests
             Assert.Null(appt.UserProperties.Find(Properties.Resources.identifier_RALSATIX_Mid));
         }
 
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void SentBlockGetsItsHeaderBackOnOpenAndABlockAtTheTopIsRefreshedInPlace(bool wordEditor)
+        {
+            AppointmentItem appt = NewAppointment("Kick-off " + wordEditor);
+            ((Inspector)appt.GetInspector).WordMail = wordEditor;
+            appt.Recipients.Add("bob@example.com");
+            Outlook.AppointmentItem item = appt;
+            UIHelper.AddMeeting(item, false, Globals.MeetingRequestHandler);
+
+            // Sent and opened again: the participant header is back on its own line.
+            new AppointmentItemWrapper(appt.GetInspector);
+            appt.Send();
+            new AppointmentItemWrapper(appt.GetInspector);
+            appt.Display();
+            Assert.Contains(Separator + "\r\n" + Properties.Resources.email_body_participant_header + "\r\nMeeting: " + appt.Subject + "\r\n", appt.Body);
+
+            // The body begins with the block: a refresh replaces it.
+            appt.Body = appt.Body.TrimStart();
+            UserAdvanceMeetingSettings settings = JsonDataHelper.Deserialize<UserAdvanceMeetingSettings>(
+                appt.UserProperties.Find(Properties.Resources.identifier_RALSATIX_AdvncMtngOpt).Value);
+            settings.AddAttendeePasscode = true;
+            var person = new DialogAnswerer().Press(Properties.Resources.saved_user_adv_settings, "OK");
+            using (person)
+            {
+                UIHelper.SaveAdvancedSettings(item, false, settings);
+            }
+            Assert.Single(person.Answered);
+            Assert.Equal(1, Count(appt.Body, Separator));
+            Assert.Equal(1, Count(appt.Body, Properties.Resources.email_body_moderator_header));
+        }
+
         [Fact]
         public void RecurringAppointmentIsComposedForTheServiceAndSentWithoutTheModeratorText()
         {
