@@ -185,13 +185,14 @@ namespace GalbeNex
                     // to be a line break pair, and the plain-text path assumes the same.
                     object head_end = ralsatixHeaderIndex + participantHeader.Length + 2;
 
+                    ComObjects.Release(toRange);
                     toRange = doc.Range(ref head_start, ref head_end);
                     toRange.Delete(System.Type.Missing, System.Type.Missing);
 
                     // This reassignment uses the collapsed range left after Delete, and toRange is
-                    // then replaced by doc.Content. The earlier toRange and Content objects are
-                    // not released.
+                    // then replaced by doc.Content; each range is released before it is replaced.
                     toRange.Text = "";
+                    ComObjects.Release(toRange);
                     toRange = doc.Content;
                 }
                 else
@@ -506,7 +507,7 @@ namespace GalbeNex
                             //clear existing text
                             var[i] = null;
                             //add new content
-                            var[i] = storageIdentifier + "=" + storageContent + System.Environment.NewLine;
+                            var[i] = storageIdentifier + "=" + storageContent;
                             isExist = true;
                             break;
                         }
@@ -941,14 +942,17 @@ namespace GalbeNex
                                 if (oAtts != null && oAtts.Count > 0)
                                 {
                                     Globals.eventData[22] = "true"; //Is Attachment - Index 23
-                                    // Attachments is released only when it holds items. An empty
-                                    // collection is left to the garbage collector.
                                     ComObjects.Release(oAtts);
                                     oAtts = null;
                                 }
                                 else
                                 {
                                     Globals.eventData[22] = null;
+                                    if (oAtts != null)
+                                    {
+                                        ComObjects.Release(oAtts);
+                                        oAtts = null;
+                                    }
                                 }
 
                                 EnqueueEvents(Globals.eventData);
