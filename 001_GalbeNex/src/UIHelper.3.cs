@@ -185,13 +185,14 @@ namespace GalbeNex
                     // to be a line break pair, and the plain-text path assumes the same.
                     object head_end = ralsatixHeaderIndex + participantHeader.Length + 2;
 
+                    ComObjects.Release(toRange);
                     toRange = doc.Range(ref head_start, ref head_end);
                     toRange.Delete(System.Type.Missing, System.Type.Missing);
 
                     // This reassignment uses the collapsed range left after Delete, and toRange is
-                    // then replaced by doc.Content. The earlier toRange and Content objects are
-                    // not released.
+                    // then replaced by doc.Content; each range is released before it is replaced.
                     toRange.Text = "";
+                    ComObjects.Release(toRange);
                     toRange = doc.Content;
                 }
                 else
@@ -247,11 +248,11 @@ namespace GalbeNex
             ICSstartpos = body.IndexOf(PATTERN_TO_COMPARE);
             if (ICSstartpos != -1)
             {
-                // The header goes one character past the marker, after the single line-break
-                // character CreateRALSATIXContentPT writes there. If the marker is absent, the body
-                // is saved unchanged.
-                bodyIndexToInsert = ICSstartpos + PATTERN_TO_COMPARE.Length + 1;
-                body = body.Insert(bodyIndexToInsert, participantHeader);
+                // The header goes on a line of its own right after the marker, ahead of the line
+                // break that ends the marker's line. If the marker is absent, the body is saved
+                // unchanged.
+                bodyIndexToInsert = ICSstartpos + PATTERN_TO_COMPARE.Length;
+                body = body.Insert(bodyIndexToInsert, Environment.NewLine + participantHeader);
             }
 
             apptItem.Body = body;
@@ -320,14 +321,13 @@ namespace GalbeNex
                 if (h != -1)
                 {
                     _logger.Info("Found email_body_moderator_content_divider in body");
-                    // This trims from the moderator header to the end of the body, but the line
-                    // below appends the untrimmed body. That duplicates the content instead of
-                    // replacing it.
+                    // This trims from the moderator header to the end of the body; the line below
+                    // appends the new moderator block in its place.
                     appt.Body = appt.Body.Remove(h);
                 }
                 else { _logger.Info("Couldn't find moderator content"); }
 
-                appt.Body += body + Properties.Resources.email_body_moderator_header + Environment.NewLine + modContent + Environment.NewLine;
+                appt.Body += Properties.Resources.email_body_moderator_header + Environment.NewLine + modContent + Environment.NewLine;
             }
             catch (Exception ex)
             {
@@ -347,9 +347,9 @@ namespace GalbeNex
                 if (ICSstartpos != -1)
                 {
                     _logger.Info("Tags found in range");
-                    // A marker at position 0 is left in place, so that body is kept whole and the
-                    // new content is appended after it.
-                    if (ICSstartpos > 0)
+                    // The body is cut at the marker, also when it begins with it, and the new
+                    // content is appended after what is left.
+                    if (ICSstartpos >= 0)
                         appt.Body = appt.Body.Remove(ICSstartpos);
                 }
                 else
@@ -507,7 +507,7 @@ namespace GalbeNex
                             //clear existing text
                             var[i] = null;
                             //add new content
-                            var[i] = storageIdentifier + "=" + storageContent + System.Environment.NewLine;
+                            var[i] = storageIdentifier + "=" + storageContent;
                             isExist = true;
                             break;
                         }
@@ -942,14 +942,17 @@ namespace GalbeNex
                                 if (oAtts != null && oAtts.Count > 0)
                                 {
                                     Globals.eventData[22] = "true"; //Is Attachment - Index 23
-                                    // Attachments is released only when it holds items. An empty
-                                    // collection is left to the garbage collector.
                                     ComObjects.Release(oAtts);
                                     oAtts = null;
                                 }
                                 else
                                 {
                                     Globals.eventData[22] = null;
+                                    if (oAtts != null)
+                                    {
+                                        ComObjects.Release(oAtts);
+                                        oAtts = null;
+                                    }
                                 }
 
                                 EnqueueEvents(Globals.eventData);
