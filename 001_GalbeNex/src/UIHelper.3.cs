@@ -714,8 +714,9 @@ namespace GalbeNex
         /// <returns></returns>
         public static string GetCurrentTimeStamp()
         {
-            // The time is UTC with a literal Z suffix, for example 2000-01-02T03:04:05Z.
-            return DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            // The time is UTC with a literal Z suffix, for example 2000-01-02T03:04:05Z, in the
+            // invariant culture's separators and calendar.
+            return DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
         }
 
         public static string GetCurrentTimeZone()
@@ -917,8 +918,8 @@ namespace GalbeNex
                             {
                                 Globals.eventData[0] = "EVT_DELEGATE_MEETING_SCHEDULING_SUCCESS"; //Event Name
                                 Globals.eventData[18] = apptItem.Subject; //Meeting Title - Index 19
-                                Globals.eventData[19] = apptItem.StartUTC.ToString("yyyy-MM-ddTHH:mm:ssZ"); //Start Time - Index 20
-                                Globals.eventData[20] = apptItem.EndUTC.ToString("yyyy-MM-ddTHH:mm:ssZ"); //End Time - Index 21
+                                Globals.eventData[19] = apptItem.StartUTC.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture); //Start Time - Index 20
+                                Globals.eventData[20] = apptItem.EndUTC.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture); //End Time - Index 21
                                 Globals.eventData[55] = "true"; //Is Shared Calendar - Index 56
 
                                 // eventData is cleared right after this enqueue. The recurrence

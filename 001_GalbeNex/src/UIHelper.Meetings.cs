@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Windows.Forms;
 using GalbeNex.Carmel;
 using GalbeNex.MeetingRequestHandler;
@@ -81,8 +82,8 @@ namespace GalbeNex
                         {
                             Globals.eventData[0] = "EVT_MEETING_SCHEDULING_SUCCESS";
                             Globals.eventData[18] = apptItem.Subject;
-                            Globals.eventData[19] = apptItem.StartUTC.ToString("yyyy-MM-ddTHH:mm:ssZ");
-                            Globals.eventData[20] = apptItem.EndUTC.ToString("yyyy-MM-ddTHH:mm:ssZ");
+                            Globals.eventData[19] = apptItem.StartUTC.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
+                            Globals.eventData[20] = apptItem.EndUTC.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
                             if (apptItem.IsRecurring)
                             {
                                 Outlook.RecurrencePattern rcp = apptItem.GetRecurrencePattern();
@@ -384,7 +385,7 @@ namespace GalbeNex
                 }
                 else
                 {
-                    Process.Start(JoinAddress(meetingId, moderatorPasscode));
+                    Process.Start(JoinAddress(meetingId, moderatorPasscode))?.Dispose();
                 }
             }
             catch (Exception ex)

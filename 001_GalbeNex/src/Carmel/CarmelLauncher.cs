@@ -140,9 +140,9 @@ namespace GalbeNex.Carmel
             {
                 release_channel = "live";
             }
-            // Takes the text between the first and second '=', e.g. "token=abc" gives "abc"; a
-            // token without '=' throws IndexOutOfRangeException.
-            user_token = Globals.RALSATIXSettings.LoadAccessToken().Split('=')[1];
+            // Takes the text after the first '=', e.g. "token=abc" gives "abc"; a token without
+            // '=' throws IndexOutOfRangeException.
+            user_token = Globals.RALSATIXSettings.LoadAccessToken().Split(new char[] { '=' }, 2)[1];
             user_email = Globals.userEmail;
             user_full_name = UIHelper.GetFromStorage("LOGIN_NAME", true);
             //Making this optional field as "true" as we don't have any accessibility option in Outlook add-in 

@@ -48,9 +48,9 @@ namespace GalbeNex.MeetingRequestHandler
             if (Globals.RALSATIXSettings.Profile == "SAML" || Globals.RALSATIXSettings.Profile == "PASSWORD")
             {
                 var accessTokenString = Globals.RALSATIXSettings.LoadAccessToken();
-                // The stored token string is read as key=value, and only the text after the first
+                // The stored token string is read as key=value, and all the text after the first
                 // '=' is parsed as OAuth JSON. A string with no '=' throws here.
-                var accessTokenStr = accessTokenString.Split('=')[1];
+                var accessTokenStr = accessTokenString.Split(new char[] { '=' }, 2)[1];
                 var accessToken = JsonDataHelper.Deserialize<OAuthResponse>(accessTokenStr);
 
                 _restApi.OAuthToken = accessToken;
@@ -114,6 +114,7 @@ namespace GalbeNex.MeetingRequestHandler
                                     if (user != null)
                                     {
                                         emailId = user.PrimarySmtpAddress;
+                                        ComObjects.Release(user);
                                     }
                                     break;
                                 }
@@ -124,6 +125,7 @@ namespace GalbeNex.MeetingRequestHandler
                                     if (exList != null)
                                     {
                                         emailId = exList.PrimarySmtpAddress;
+                                        ComObjects.Release(exList);
                                     }
                                     break;
                                 }
@@ -141,10 +143,13 @@ namespace GalbeNex.MeetingRequestHandler
                                 meetingData.attendees.Add(attendee);
                             }
                         }
+
+                        ComObjects.Release(addrEntry);
+                        addrEntry = null;
+                        ComObjects.Release(recip);
+                        recip = null;
                     }
                 }
-                // These releases only cover the references from the last loop pass. The earlier
-                // passes' references are left for the runtime to collect.
                 if (addrEntry != null)
                 {
                     ComObjects.Release(addrEntry);
@@ -168,7 +173,7 @@ namespace GalbeNex.MeetingRequestHandler
             }
             catch (Exception ex)
             {
-                _logger.Debug("Failed to read address list", ex);
+                _logger.Error("Failed to read address list", ex);
             }            
         }
         

@@ -24,8 +24,8 @@ namespace GalbeNex.Utils
             // shorter one throws ArgumentOutOfRangeException to the caller. Decrypt must cut the
             // same span.
             encryptionPassword = encryptionPassword.Substring(7, 47);
-            var algorithm = GetAlgorithm(encryptionPassword);
             byte[] encrypted;
+            using (var algorithm = GetAlgorithm(encryptionPassword))
             using (var encryptor = algorithm.CreateEncryptor(algorithm.Key, algorithm.IV))
             {
                 encrypted = InMemoryCrypt(Encoding.UTF8.GetBytes(textToEncrypt), encryptor);
@@ -42,8 +42,8 @@ namespace GalbeNex.Utils
             }
 
             encryptionPassword = encryptionPassword.Substring(7, 47);
-            var algorithm = GetAlgorithm(encryptionPassword);
             byte[] decrypted;
+            using (var algorithm = GetAlgorithm(encryptionPassword))
             using (var decryptor = algorithm.CreateDecryptor(algorithm.Key, algorithm.IV))
             {
                 // Text that is not Base64, or that came from a different key, throws to the
@@ -71,13 +71,15 @@ namespace GalbeNex.Utils
             // Key and IV come from one derived byte stream, key first. Swapping these calls or
             // changing the salt makes stored data undecryptable. With the default AES sizes, that
             // is 256/8 = 32 key bytes and then 128/8 = 16 IV bytes.
-            var rfc = new Rfc2898DeriveBytes(encryptionPassword, salt);
-            var algorithm = new AesCryptoServiceProvider();
-            var bytesForKey = algorithm.KeySize / 8;
-            var bytesForIV = algorithm.BlockSize / 8;
-            algorithm.Key = rfc.GetBytes(bytesForKey);
-            algorithm.IV = rfc.GetBytes(bytesForIV);
-            return algorithm;
+            using (var rfc = new Rfc2898DeriveBytes(encryptionPassword, salt))
+            {
+                var algorithm = new AesCryptoServiceProvider();
+                var bytesForKey = algorithm.KeySize / 8;
+                var bytesForIV = algorithm.BlockSize / 8;
+                algorithm.Key = rfc.GetBytes(bytesForKey);
+                algorithm.IV = rfc.GetBytes(bytesForIV);
+                return algorithm;
+            }
         }
 
         /*
