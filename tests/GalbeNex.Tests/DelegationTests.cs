@@ -57,6 +57,19 @@ namespace GalbeNex.Tests
             return folder;
         }
 
+        /// <summary>Bob's calendar, mapped by alias and made current as the ribbon does before the delegate jobs.</summary>
+        private Folder BobsCalendarInUse()
+        {
+            Folder bobCalendar = SharedCalendar("Bob Baker", "bob@example.com");
+            DelegatedFolder bob = MappedByAlias(bobCalendar);
+            Globals.currentCalendarFolder.FolderID = bobCalendar.EntryID;
+            Globals.currentCalendarFolder.Owner = false;
+            Globals.currentContextDelegatorId = long.Parse(bob.DelegatorID);
+            Globals.restApi.dOAuthToken = bob.DelegatorToken;
+            Globals.restApi.delegatorTokenCreationTime = bob.TokenCreationTime;
+            return bobCalendar;
+        }
+
         [Fact]
         public void SharedCalendarIsMappedToTheDelegatorWhoseAddressItHas()
         {
@@ -135,14 +148,7 @@ namespace GalbeNex.Tests
         [Fact]
         public void DelegatorMeetingIsScheduledEditedAndDeletedAfterItsRefusedTokenIsRenewed()
         {
-            Folder bobCalendar = SharedCalendar("Bob Baker", "bob@example.com");
-            DelegatedFolder bob = MappedByAlias(bobCalendar);
-            // What the ribbon does on the delegated calendar before the delegate jobs.
-            Globals.currentCalendarFolder.FolderID = bobCalendar.EntryID;
-            Globals.currentCalendarFolder.Owner = false;
-            Globals.currentContextDelegatorId = long.Parse(bob.DelegatorID);
-            Globals.restApi.dOAuthToken = bob.DelegatorToken;
-            Globals.restApi.delegatorTokenCreationTime = bob.TokenCreationTime;
+            Folder bobCalendar = BobsCalendarInUse();
 
             DateTime start = DateTime.Now.Date.AddDays(1).AddHours(9);
             using (var person = new DialogAnswerer())
@@ -201,13 +207,7 @@ namespace GalbeNex.Tests
         [Fact]
         public void DelegatorMeetingTheServiceNoLongerHasIsNotSavedNorMarkedPersonal()
         {
-            Folder bobCalendar = SharedCalendar("Bob Baker", "bob@example.com");
-            DelegatedFolder bob = MappedByAlias(bobCalendar);
-            Globals.currentCalendarFolder.FolderID = bobCalendar.EntryID;
-            Globals.currentCalendarFolder.Owner = false;
-            Globals.currentContextDelegatorId = long.Parse(bob.DelegatorID);
-            Globals.restApi.dOAuthToken = bob.DelegatorToken;
-            Globals.restApi.delegatorTokenCreationTime = bob.TokenCreationTime;
+            Folder bobCalendar = BobsCalendarInUse();
             DateTime start = DateTime.Now.Date.AddDays(2).AddHours(9);
             UIHelper.CreateNewDelegateMeetingItem(Globals.DelegateRequestHandler, start, start.AddHours(1));
             AppointmentItem item = bobCalendar.Items.Cast<AppointmentItem>().Single();
