@@ -700,14 +700,16 @@ namespace GalbeNex
                         UserProperties userProps = Item.UserProperties;
 
                         UserProperty ralsatix_mid_prop = userProps.Find(Properties.Resources.identifier_RALSATIX_Mid);
+                        UserProperty ralsatix_mod_content = null;
+                        UserProperty ralsatix_part_content = null;
                         try
                         {
                             // "000" is used as the meeting id whenever the id property is missing.
                             string mtgid = ralsatix_mid_prop != null ? ralsatix_mid_prop.Value : "000";
 
                             string content = "";
-                            UserProperty ralsatix_mod_content = userProps.Find(Properties.Resources.identifier_RALSATIX_moderator_content);
-                            UserProperty ralsatix_part_content = userProps.Find(Properties.Resources.identifier_RALSATIX_participant_content);
+                            ralsatix_mod_content = userProps.Find(Properties.Resources.identifier_RALSATIX_moderator_content);
+                            ralsatix_part_content = userProps.Find(Properties.Resources.identifier_RALSATIX_participant_content);
                             string p_attachment_content = null;
                             if (ralsatix_part_content != null)
                             {
@@ -827,6 +829,16 @@ namespace GalbeNex
                                     }
                                 }
                                 
+                                if (ralsatix_mod_content != null)
+                                {
+                                    ComObjects.Release(ralsatix_mod_content);
+                                    ralsatix_mod_content = null;
+                                }
+                                if (ralsatix_part_content != null)
+                                {
+                                    ComObjects.Release(ralsatix_part_content);
+                                    ralsatix_part_content = null;
+                                }
                                 ralsatix_mod_content = userProps.Find(Properties.Resources.identifier_RALSATIX_moderator_content);
                                 ralsatix_part_content = userProps.Find(Properties.Resources.identifier_RALSATIX_participant_content);
                             }
@@ -941,8 +953,16 @@ namespace GalbeNex
                         }
                         finally
                         {
-                            // The Find results for moderator and participant content are not
-                            // released here. Only the id property and the collection are.
+                            if (ralsatix_mod_content != null)
+                            {
+                                ComObjects.Release(ralsatix_mod_content);
+                                ralsatix_mod_content = null;
+                            }
+                            if (ralsatix_part_content != null)
+                            {
+                                ComObjects.Release(ralsatix_part_content);
+                                ralsatix_part_content = null;
+                            }
                             if (ralsatix_mid_prop != null)
                             {
                                 ComObjects.Release(ralsatix_mid_prop);

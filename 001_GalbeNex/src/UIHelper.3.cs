@@ -198,7 +198,7 @@ namespace GalbeNex
                 else
                 {
                     // The header was not found in the Word text, so the plain-text body is tried
-                    // as well. That path releases apptItem itself.
+                    // as well.
                     RemoveParticipantICSHeaderPT(apptItem);
                 }
             }
@@ -208,13 +208,7 @@ namespace GalbeNex
                 RemoveParticipantICSHeaderPT(apptItem);
             }
 
-            // apptItem is released here as well, even when a fallback above has already released
-            // it. The caller's reference is unusable after this call.
-            if (apptItem != null)
-            {
-                ComObjects.Release(apptItem);
-                apptItem = null;
-            }
+            // apptItem belongs to the caller, which releases it.
             if (toRange != null)
             {
                 ComObjects.Release(toRange);
@@ -257,13 +251,6 @@ namespace GalbeNex
 
             apptItem.Body = body;
             apptItem.Save();
-
-            // The appointment is released, so the caller must not use apptItem afterwards.
-            if (apptItem != null)
-            {
-                ComObjects.Release(apptItem);
-                apptItem = null;
-            }
         }
 
 
@@ -295,12 +282,6 @@ namespace GalbeNex
                 else
                 {
                     _logger.Info("Couldn't find participant header.");
-                }
-
-                if (apptItem != null)
-                {
-                    ComObjects.Release(apptItem);
-                    apptItem = null;
                 }
             }
             catch (Exception ex)
@@ -922,12 +903,8 @@ namespace GalbeNex
                                 Globals.eventData[20] = apptItem.EndUTC.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture); //End Time - Index 21
                                 Globals.eventData[55] = "true"; //Is Shared Calendar - Index 56
 
-                                // eventData is cleared right after this enqueue. The recurrence
-                                // and attachment values set below are then queued as a second
-                                // event that keeps only those fields, with no event name, so it is
-                                // dropped.
-                                EnqueueEvents(Globals.eventData);
-
+                                // The event is queued once, after the recurrence and attachment
+                                // values below, because each enqueue clears eventData.
                                 if (apptItem.IsRecurring)
                                 {
                                     Microsoft.Office.Interop.Outlook.RecurrencePattern rcp = null;

@@ -19,20 +19,20 @@ namespace GalbeNex
         /// </summary>
         public static void SaveDelegatorAdvancedSettings(AppointmentItem apptItem, bool personalMeeting, GalbeNex.SecurePerimeter.Models.DelegatorAdvancedOptions advancedSettings)
         {
+            UserProperties userProperties = null;
+            UserProperty advncMtngOptProp = null, pmTag = null, meetingId = null;
             try
             {
                 bool isMeetingTypeChanged = false;
                 bool isAdvancedSettingsModified = false;
                 int status = 200;
-                UserProperties userProperties = apptItem.UserProperties;
+                userProperties = apptItem.UserProperties;
                 ShowSpinner();
-                UserProperty advncMtngOptProp = userProperties.Find(Properties.Resources.identifier_RALSATIX_AdvncMtngOpt, Type.Missing);
+                advncMtngOptProp = userProperties.Find(Properties.Resources.identifier_RALSATIX_AdvncMtngOpt, Type.Missing);
                 if (advncMtngOptProp != null)
                 {
                     DelegatorAdvancedOptions options = JsonDataHelper.Deserialize<DelegatorAdvancedOptions>(advncMtngOptProp.Value);
-                    UserProperty pmTag;
                     string updatedAdvOpts;
-                    UserProperty meetingId;
                     bool currentMeetingPersonalMeeting;
                     DelegateRequestHandler delegateRqstHandler;
                     string id;
@@ -282,8 +282,7 @@ namespace GalbeNex
                         }
                     }
                 }
-                // userProperties is only released on the path without an exception. If an
-                // exception is thrown, the item itself is still released in finally.
+                // Skipped when an exception is thrown; the catch releases what is still held.
                 if (userProperties != null)
                 {
                     ComObjects.Release(userProperties);
@@ -293,6 +292,13 @@ namespace GalbeNex
             catch (System.Exception ex)
             {
                 _logger.Error("Failed to save advanced meeting options for a delegator meeting.", ex);
+                foreach (object held in new object[] { pmTag, meetingId, advncMtngOptProp, userProperties })
+                {
+                    if (held != null)
+                    {
+                        ComObjects.Release(held);
+                    }
+                }
             }
             finally
             {

@@ -94,6 +94,14 @@ namespace GalbeNex.Tests
                 Schedule(outlook);
                 outlook.Click("JoinMeeting");
                 Assert.StartsWith("meeting app opened: ralsatix://meeting/", outlook.Opened);
+
+                // Without the app the launcher falls back to the browser, which Mono's shell
+                // execute cannot open (README): the attempt shows as its error.
+                using (var key = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(@"ralsatix\shell\open\command"))
+                {
+                    key.SetValue(null, "\"/nonexistent/meeting-app\" \"%1\"");
+                }
+                Assert.Throws<System.ComponentModel.Win32Exception>(() => Carmel.CarmelLauncher.LaunchMeeting("1", "2", null));
             }
         }
 

@@ -19,9 +19,9 @@ namespace GalbeNex.Carmel
         /// <param name="participantPasscode">Participant Passcode</param>
         public static void LaunchMeeting(string meetingId, string moderatorPassode, string participantPasscode)
         {
-            // Any exception here, including one from the LaunchContext constructor, from encoding
-            // or from starting the process, falls to the catch and opens the meeting in the
-            // browser instead.
+            // Any exception here, including one from the LaunchContext constructor, from encoding,
+            // from a missing app or from starting the process, falls to the catch and opens the
+            // meeting in the browser instead.
             try
             {
                 LaunchContext context = new LaunchContext
@@ -31,8 +31,8 @@ namespace GalbeNex.Carmel
                     role_passcode = moderatorPassode,
                 };
                 var launchContext = GetLaunchContext(context);
-                // Null or empty means the app was not found; then nothing is started, because the
-                // browser fallback runs only when an exception is thrown.
+                // Null or empty means the app was not found; that is thrown as well, so the
+                // browser fallback opens the meeting.
                 var carmelPath = CheckForCarmelInstall();
                 Process carmelProcess = new Process();
                 //Launch Carmel URL only if Carmel is installed
@@ -45,6 +45,10 @@ namespace GalbeNex.Carmel
                     carmelProcess.StartInfo.FileName = carmelPath;
                     carmelProcess.Start();
                     carmelProcess.Dispose();
+                }
+                else
+                {
+                    throw new FileNotFoundException("SeldaNix App is not installed.");
                 }
             }
             catch (Exception exp)
