@@ -11,7 +11,6 @@ using System.Linq;
 using System.Net;
 using System.Runtime.Serialization.Json;
 using System.Text;
-using System.Web;
 using Microsoft.Win32;
 
 namespace AddinInstallerOverrideClass
@@ -76,9 +75,7 @@ namespace AddinInstallerOverrideClass
         public AddinInstaller()
         { 
             _logger = new Logger();
-            // This placeholder is replaced on the next line; if GetAppAccessToken returns null the
-            // field ends up null.
-            appAccessToken = new AppAccessTokenResponse();
+            // If GetAppAccessToken returns null the field ends up null.
             appAccessToken = GetAppAccessToken();
             existingVersion = CheckExistingVersion();
             // Context may not be populated yet at construction time; the exception this causes is
@@ -193,12 +190,12 @@ namespace AddinInstallerOverrideClass
                 // without an ASSEMBLYVERSION line is reported as a fresh-install failure.
                 if (!string.IsNullOrEmpty(existingVersion))
                 {
-                    var deployInstallUpgradeeFailureAnalyticsEvent = new Analytics();
-                    deployInstallUpgradeeFailureAnalyticsEvent.SessionId = this.sessionId;
-                    deployInstallUpgradeeFailureAnalyticsEvent.EventName = "EVT_DEPLOY_INSTALL_UPGRADE_FAILURE";
-                    deployInstallUpgradeeFailureAnalyticsEvent.EventData.Version = targetVersion;
-                    SetAnalyticsData(deployInstallUpgradeeFailureAnalyticsEvent);
-                    PostAnalyticsEvent(deployInstallUpgradeeFailureAnalyticsEvent);
+                    var deployInstallUpgradeFailureAnalyticsEvent = new Analytics();
+                    deployInstallUpgradeFailureAnalyticsEvent.SessionId = this.sessionId;
+                    deployInstallUpgradeFailureAnalyticsEvent.EventName = "EVT_DEPLOY_INSTALL_UPGRADE_FAILURE";
+                    deployInstallUpgradeFailureAnalyticsEvent.EventData.Version = targetVersion;
+                    SetAnalyticsData(deployInstallUpgradeFailureAnalyticsEvent);
+                    PostAnalyticsEvent(deployInstallUpgradeFailureAnalyticsEvent);
 
                 }
                 else
@@ -490,7 +487,7 @@ namespace AddinInstallerOverrideClass
                     var proxyEnableValue = key.GetValue("ProxyEnable");
                     // Only the registry value 1 counts as enabled; a missing value, 0 or any other
                     // value means disabled.
-                    isProxyEnable = proxyEnableValue != null && proxyEnableValue.ToString() == "1" ? true : false;
+                    isProxyEnable = proxyEnableValue != null && proxyEnableValue.ToString() == "1";
                 }
                 // Convert.ToString of a bool gives "True"/"False", unlike the lowercase strings
                 // used for the .NET and Word fields.
@@ -499,8 +496,8 @@ namespace AddinInstallerOverrideClass
                 dotnetInstalled = CheckDotNetv4Installed() ? "true" : "false";
                 // A program counts as installed when its App Paths entry points to an existing
                 // file whose major version is non-zero.
-                isWordInstalled = GetMajorVersion(GetOlVersion("winword.exe")) == 0 ? "false" : "true";
-                outlookInstalled = GetMajorVersion(GetOlVersion("outlook.exe")) == 0 ? "false" : "true";
+                isWordInstalled = GetMajorVersion(GetAppPath("winword.exe")) == 0 ? "false" : "true";
+                outlookInstalled = GetMajorVersion(GetAppPath("outlook.exe")) == 0 ? "false" : "true";
 
                 // An unrecognised non-empty PACKAGE value sets none of the three fields, leaving
                 // whatever a previous call stored.
@@ -546,20 +543,19 @@ namespace AddinInstallerOverrideClass
         /// the current user first and the local machine second. Yields an empty string when neither
         /// has it, and null only if an unexpected exception reaches the outer catch.
         /// </summary>
-        private string GetOlVersion(string key)
+        private string GetAppPath(string exeName)
         {
             try
             {
-                var olPath = String.Empty;
-                var subKeyPath = key;
+                var appPathValue = String.Empty;
 
                 RegistryKey appPath = Registry.CurrentUser;
                 try
                 {
-                    appPath = appPath.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\" + subKeyPath, false);
+                    appPath = appPath.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\" + exeName, false);
                     if (appPath != null)
                     {
-                        olPath = appPath.GetValue(String.Empty).ToString();
+                        appPathValue = appPath.GetValue(String.Empty).ToString();
                         appPath.Close();
                     }
                 }
@@ -568,13 +564,13 @@ namespace AddinInstallerOverrideClass
                 }
 
                 appPath = Registry.LocalMachine;
-                if (String.IsNullOrEmpty(olPath))
+                if (String.IsNullOrEmpty(appPathValue))
                 {
                     try
                     {
-                        appPath = appPath.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\" + subKeyPath, false);
+                        appPath = appPath.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\" + exeName, false);
                         if (appPath != null)
-                            olPath = appPath.GetValue(String.Empty).ToString();
+                            appPathValue = appPath.GetValue(String.Empty).ToString();
                     }
                     catch
                     {
@@ -584,7 +580,7 @@ namespace AddinInstallerOverrideClass
                 if (appPath != null)
                     appPath.Close();
 
-                return olPath;
+                return appPathValue;
             }
             catch (Exception ex)
             {
@@ -627,13 +623,13 @@ namespace AddinInstallerOverrideClass
             var outlookBitness = "x86";
             try
             {
-                var nMajorVersion = GetMajorVersion(this.GetOlVersion("outlook.exe"));
+                var nMajorVersion = GetMajorVersion(this.GetAppPath("outlook.exe"));
                 if (nMajorVersion >= 14)
                 {
                     var outlookKeyPath = String.Format(@"Software\Microsoft\Office\{0}.0\Outlook", nMajorVersion);
-                    var version = Registry.LocalMachine.OpenSubKey(outlookKeyPath);
-                    if (version != null)
-                        outlookBitness = version.GetValue("Bitness").ToString();
+                    var outlookKey = Registry.LocalMachine.OpenSubKey(outlookKeyPath);
+                    if (outlookKey != null)
+                        outlookBitness = outlookKey.GetValue("Bitness").ToString();
                 }
             }
             catch (Exception ex)
@@ -685,8 +681,7 @@ namespace AddinInstallerOverrideClass
                         request.Headers[HttpRequestHeader.Cookie] = cookies;
                     }
                 }
-                IWebProxy proxy = null;
-                proxy = WebRequest.GetSystemWebProxy();
+                IWebProxy proxy = WebRequest.GetSystemWebProxy();
                 if (proxy != null)
                 {
                     if (_logger != null)
@@ -790,7 +785,7 @@ namespace AddinInstallerOverrideClass
                 {
                     sw.Start();
                     _logger.writeLog("Request URL: " + request.RequestUri.GetLeftPart(UriPartial.Path));
-                    response = (HttpWebResponse)request.GetResponse();
+                    response = request.GetResponse();
                 }
                 catch (WebException webEx)
                 {
@@ -846,18 +841,14 @@ namespace AddinInstallerOverrideClass
         }
 
         /// <summary>
-        /// Posts to the API server. The parsed query and resourceUri are computed but not used, and
-        /// if TryCreate fails targetUri is null, the access throws, and null is returned.
+        /// Posts to the API server. An address that is not a valid URI makes WebRequest.Create
+        /// throw, and null is returned.
         /// </summary>
         private HttpWebResponse ResponsePost(string resourcePath, byte[] requestBody)
         {
             try
             {
-                Uri targetUri;
-                Uri.TryCreate(apiServerUri + resourcePath, UriKind.Absolute, out targetUri);
-                var queryString = HttpUtility.ParseQueryString(targetUri.Query);
-                var resourceUri = targetUri.AbsolutePath + "?" + queryString;
-                WebRequest request = WebRequest.Create(apiServerUri + resourcePath) as HttpWebRequest;
+                WebRequest request = WebRequest.Create(apiServerUri + resourcePath);
                 request.Method = HttpMethodType.POST.ToString();
                 return RawRequest(request, null, requestBody) as HttpWebResponse;
             }
@@ -909,11 +900,7 @@ namespace AddinInstallerOverrideClass
         {
             try
             {
-                Uri targetUri;
-                Uri.TryCreate(analyticsBaseURL + resourcePath, UriKind.Absolute, out targetUri);
-                var queryString = HttpUtility.ParseQueryString(targetUri.Query);
-                var resourceUri = targetUri.AbsolutePath + "?" + queryString;
-                WebRequest request = WebRequest.Create(analyticsBaseURL + resourcePath) as HttpWebRequest;
+                WebRequest request = WebRequest.Create(analyticsBaseURL + resourcePath);
                 request.Method = HttpMethodType.POST.ToString();
                 return RawRequest(request, null, requestBody) as HttpWebResponse;
             }
@@ -941,13 +928,13 @@ namespace AddinInstallerOverrideClass
                     requestBodyBytes = Encoding.UTF8.GetBytes(requestBody);
                 }
                 var response = AnalyticsResponsePost(resourcePath, requestBodyBytes);
-                var errorMsgResponse = new SecurePerimeterResponse();
-                errorMsgResponse.StatusCode = (int)response.StatusCode;
+                var statusResponse = new SecurePerimeterResponse();
+                statusResponse.StatusCode = (int)response.StatusCode;
                 response.Close();
-                _logger.writeLog("POST Response Status Code: " + errorMsgResponse.StatusCode);
+                _logger.writeLog("POST Response Status Code: " + statusResponse.StatusCode);
                 // This cast succeeds only when T is SecurePerimeterResponse itself; a derived T
                 // would throw and the method would return null.
-                return (T)errorMsgResponse;
+                return (T)statusResponse;
             }
             catch (Exception ex)
             {
@@ -990,8 +977,8 @@ namespace AddinInstallerOverrideClass
             try
             {
                 // A new token is requested for every event, but the URL below uses the field set
-                // in the constructor; this local result is not used.
-                var accessToken = GetAppAccessToken();
+                // in the constructor; this call's result is not used.
+                GetAppAccessToken();
                 var analyticsEventPostResponse = AnalyticsPost<SecurePerimeterResponse, Analytics>(string.Format(POST_ANALYTICS_DATA_URI, appAccessToken.AccessToken, analyticsEvent.SessionId), analyticsEvent);
                 // A null response from AnalyticsPost throws here and is logged by the catch,
                 // yielding null.
