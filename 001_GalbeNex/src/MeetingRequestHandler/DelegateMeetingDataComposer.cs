@@ -40,7 +40,7 @@ namespace GalbeNex.MeetingRequestHandler
 
                 meetingData.Description = "";
 
-                Outlook.Recipients oRecips = (Outlook.Recipients)apptItem.Recipients;
+                Outlook.Recipients oRecips = apptItem.Recipients;
                 Outlook.Recipient oRecip = null;
                 Outlook.AddressEntry oAE = null;
 
@@ -295,29 +295,29 @@ namespace GalbeNex.MeetingRequestHandler
                     }
                     // Stores the service's meeting ID as text. The access checks and GetMeetingICS
                     // later parse it back with long.Parse, so it must stay numeric.
-                    Outlook.UserProperty eventId = userProperties.Add(Properties.Resources.identifier_RALSATIX_Mid, Outlook.OlUserPropertyType.olText, false, Type.Missing);
-                    if (eventId != null)
+                    Outlook.UserProperty meetingIdProperty = userProperties.Add(Properties.Resources.identifier_RALSATIX_Mid, Outlook.OlUserPropertyType.olText, false, Type.Missing);
+                    if (meetingIdProperty != null)
                     {
-                        eventId.Value = Convert.ToString(delegateMeeting.Id);
-                        ComObjects.Release(eventId);
-                        eventId = null;
+                        meetingIdProperty.Value = Convert.ToString(delegateMeeting.Id);
+                        ComObjects.Release(meetingIdProperty);
+                        meetingIdProperty = null;
                     }
 
                     // The pm_tag property stores true for a personal meeting and false for a
                     // scheduled one. Readers below turn it back with Convert.ToBoolean, and
                     // GetMeetingICS inverts it again.
-                    Outlook.UserProperty meetingIDPropMeeting = userProperties.Add(Properties.Resources.identifier_pm_tag, Outlook.OlUserPropertyType.olYesNo, false, Type.Missing);
-                    if (meetingIDPropMeeting != null)
+                    Outlook.UserProperty personalMeetingTag = userProperties.Add(Properties.Resources.identifier_pm_tag, Outlook.OlUserPropertyType.olYesNo, false, Type.Missing);
+                    if (personalMeetingTag != null)
                     {
                         if (scheduledMeeting)
                         {
                             // Convert.ToString(false) yields "False", which Convert.ToBoolean
                             // reads back correctly when the property is later found.
-                            meetingIDPropMeeting.Value = Convert.ToString(false);
+                            personalMeetingTag.Value = Convert.ToString(false);
                         }
                         else
                         {
-                            meetingIDPropMeeting.Value = Convert.ToString(true);
+                            personalMeetingTag.Value = Convert.ToString(true);
                         }
                         // Saving is attempted only when the delegate may modify the item. The
                         // unconditional Save further down then writes the remaining properties.
@@ -325,8 +325,8 @@ namespace GalbeNex.MeetingRequestHandler
                         {
                             apptItem.Save();
                         }
-                        ComObjects.Release(meetingIDPropMeeting);
-                        meetingIDPropMeeting = null;
+                        ComObjects.Release(personalMeetingTag);
+                        personalMeetingTag = null;
                     }
 
                     Outlook.UserProperty meetingVersion = userProperties.Add(Properties.Resources.identifier_meeting_version, Outlook.OlUserPropertyType.olText, false, Type.Missing);
@@ -409,31 +409,31 @@ namespace GalbeNex.MeetingRequestHandler
                         apptItem.Start = start;
                         apptItem.Duration = apptItem.Duration;
                     }
-                    Outlook.UserProperty eventId = userProperties.Add(Properties.Resources.identifier_RALSATIX_Mid, Outlook.OlUserPropertyType.olText, false, Type.Missing);
-                    if (eventId != null)
+                    Outlook.UserProperty meetingIdProperty = userProperties.Add(Properties.Resources.identifier_RALSATIX_Mid, Outlook.OlUserPropertyType.olText, false, Type.Missing);
+                    if (meetingIdProperty != null)
                     {
-                        eventId.Value = Convert.ToString(delegateMeeting.Id);
-                        ComObjects.Release(eventId);
-                        eventId = null;
+                        meetingIdProperty.Value = Convert.ToString(delegateMeeting.Id);
+                        ComObjects.Release(meetingIdProperty);
+                        meetingIdProperty = null;
                     }
 
-                    Outlook.UserProperty meetingIDPropMeeting = userProperties.Add(Properties.Resources.identifier_pm_tag, Outlook.OlUserPropertyType.olYesNo, false, Type.Missing);
-                    if (meetingIDPropMeeting != null)
+                    Outlook.UserProperty personalMeetingTag = userProperties.Add(Properties.Resources.identifier_pm_tag, Outlook.OlUserPropertyType.olYesNo, false, Type.Missing);
+                    if (personalMeetingTag != null)
                     {
                         if (scheduledMeeting)
                         {
-                            meetingIDPropMeeting.Value = Convert.ToString(false);
+                            personalMeetingTag.Value = Convert.ToString(false);
                         }
                         else
                         {
-                            meetingIDPropMeeting.Value = Convert.ToString(true);
+                            personalMeetingTag.Value = Convert.ToString(true);
                         }
                         if (Delegation.CanModifyAppointment(apptItem))
                         {
                             apptItem.Save();
                         }
-                        ComObjects.Release(meetingIDPropMeeting);
-                        meetingIDPropMeeting = null;
+                        ComObjects.Release(personalMeetingTag);
+                        personalMeetingTag = null;
                     }
 
                     Outlook.UserProperty meetingVersion = userProperties.Add(Properties.Resources.identifier_meeting_version, Outlook.OlUserPropertyType.olText, false, Type.Missing);
@@ -514,27 +514,27 @@ namespace GalbeNex.MeetingRequestHandler
         {
             _logger.Info("Checking the access permission for this delegate meeting item.");
             int status = 0;
-            bool scheduledMeeting = false;
+            bool personalMeeting = false;
             DelegateScheduledMeeting data = null;
             // This placeholder is only replaced by the stored ID. long.Parse throws on non-numeric
             // text, and that ends in the catch with status 400.
-            string delegatorId = "000";
+            string meetingId = "000";
 
             try
             {
                 Outlook.UserProperties userProperties = apptItem.UserProperties;
                 if (userProperties != null)
                 {
-                    Outlook.UserProperty propp_tag = userProperties.Find(Properties.Resources.identifier_pm_tag, true);
-                    if (propp_tag != null)
+                    Outlook.UserProperty personalMeetingTag = userProperties.Find(Properties.Resources.identifier_pm_tag, true);
+                    if (personalMeetingTag != null)
                     {
-                        scheduledMeeting = Convert.ToBoolean(propp_tag.Value);
-                        ComObjects.Release(propp_tag);
-                        propp_tag = null;
+                        personalMeeting = Convert.ToBoolean(personalMeetingTag.Value);
+                        ComObjects.Release(personalMeetingTag);
+                        personalMeetingTag = null;
                     }
                     else
                     {
-                        // A missing tag sets 400 but does not stop the method. scheduledMeeting
+                        // A missing tag sets 400 but does not stop the method. personalMeeting
                         // stays false, and the lookup below can overwrite this status.
                         status = 400;
                         _logger.ErrorFormat("Error reading mail content while creating:{0}", status);
@@ -542,21 +542,21 @@ namespace GalbeNex.MeetingRequestHandler
 
                     // Both branches look up the same stored ID the same way, so the tag does not
                     // change the service call here.
-                    if (!scheduledMeeting)
+                    if (!personalMeeting)
                     {
-                        Outlook.UserProperty eventIdPersonal = userProperties.Find(Properties.Resources.identifier_RALSATIX_Mid, true);
+                        Outlook.UserProperty meetingIdProperty = userProperties.Find(Properties.Resources.identifier_RALSATIX_Mid, true);
 
-                        if (eventIdPersonal != null)
+                        if (meetingIdProperty != null)
                         {
-                            delegatorId = eventIdPersonal.Value;
-                            data = Globals.restApi.GetDelegateScheduledMeeting(long.Parse(delegatorId));
+                            meetingId = meetingIdProperty.Value;
+                            data = Globals.restApi.GetDelegateScheduledMeeting(long.Parse(meetingId));
                             if (data != null)
                             {
                                 status = data.StatusCode;
                             }
 
-                            ComObjects.Release(eventIdPersonal);
-                            eventIdPersonal = null;
+                            ComObjects.Release(meetingIdProperty);
+                            meetingIdProperty = null;
                         }
                         else
                         {
@@ -566,19 +566,19 @@ namespace GalbeNex.MeetingRequestHandler
                     }
                     else
                     {
-                        Outlook.UserProperty eventId = userProperties.Find(Properties.Resources.identifier_RALSATIX_Mid, true);
+                        Outlook.UserProperty meetingIdProperty = userProperties.Find(Properties.Resources.identifier_RALSATIX_Mid, true);
 
-                        if (eventId != null)
+                        if (meetingIdProperty != null)
                         {
-                            delegatorId = eventId.Value;
-                            data = Globals.restApi.GetDelegateScheduledMeeting(long.Parse(delegatorId));
+                            meetingId = meetingIdProperty.Value;
+                            data = Globals.restApi.GetDelegateScheduledMeeting(long.Parse(meetingId));
                             if (data != null)
                             {
                                 status = data.StatusCode;
                             }
 
-                            ComObjects.Release(eventId);
-                            eventId = null;
+                            ComObjects.Release(meetingIdProperty);
+                            meetingIdProperty = null;
                         }
                         else
                         {
@@ -615,37 +615,37 @@ namespace GalbeNex.MeetingRequestHandler
                 Outlook.UserProperties userProperties = apptItem.UserProperties;
                 if (userProperties != null)
                 {
-                    string delegatorId = "000";
+                    string meetingId = "000";
                     string participantContent = "participant";
                     string moderatorContent = "moderator";
-                    bool scheduledMeeting = false;
+                    bool personalMeeting = false;
 
-                    Outlook.UserProperty props = userProperties.Find(Properties.Resources.identifier_RALSATIX_Mid, true);
+                    Outlook.UserProperty meetingIdProperty = userProperties.Find(Properties.Resources.identifier_RALSATIX_Mid, true);
 
-                    if (props != null)
+                    if (meetingIdProperty != null)
                     {
-                        delegatorId = props.Value;
+                        meetingId = meetingIdProperty.Value;
                         // The tag is searched here with the default custom-field flag, while the
                         // other lookups pass true.
-                        Outlook.UserProperty propp_tag = userProperties.Find(Properties.Resources.identifier_pm_tag, Type.Missing);
-                        if (propp_tag != null)
+                        Outlook.UserProperty personalMeetingTag = userProperties.Find(Properties.Resources.identifier_pm_tag, Type.Missing);
+                        if (personalMeetingTag != null)
                         {
-                            scheduledMeeting = Convert.ToBoolean(propp_tag.Value);
-                            ComObjects.Release(propp_tag);
-                            propp_tag = null;
+                            personalMeeting = Convert.ToBoolean(personalMeetingTag.Value);
+                            ComObjects.Release(personalMeetingTag);
+                            personalMeetingTag = null;
                         }
 
-                        if (!scheduledMeeting)
+                        if (!personalMeeting)
                         {
-                            status = request.GetMailContentDelegatorScheduledMeeting(long.Parse(delegatorId), ref participantContent, ref moderatorContent, false);
+                            status = request.GetMailContentDelegatorScheduledMeeting(long.Parse(meetingId), ref participantContent, ref moderatorContent, false);
                         }
                         else
                         {
                             status = request.GetMailContentDelegatorPersonalMeeting(ref participantContent, ref moderatorContent, false);
                         }
 
-                        ComObjects.Release(props);
-                        props = null;
+                        ComObjects.Release(meetingIdProperty);
+                        meetingIdProperty = null;
                     }
                     else
                     {
@@ -672,7 +672,7 @@ namespace GalbeNex.MeetingRequestHandler
         {
             _logger.Info("Fetching ICS Content.");
             int status = 200;
-            string delegatorId = "000";
+            string meetingId = "000";
             Outlook.Inspector oInspector = null;
             Microsoft.Office.Interop.Word.Document oWDoc = null;
             try
@@ -682,12 +682,12 @@ namespace GalbeNex.MeetingRequestHandler
                 Outlook.UserProperties userProperties = apptItem.UserProperties;
                 if (userProperties != null)
                 {
-                    Outlook.UserProperty props = userProperties.Find(Properties.Resources.identifier_RALSATIX_Mid, true);
+                    Outlook.UserProperty meetingIdProperty = userProperties.Find(Properties.Resources.identifier_RALSATIX_Mid, true);
 
-                    if (props != null)
+                    if (meetingIdProperty != null)
                     {
-                        _logger.InfoFormat("Meeting ID: {0}", props.Value);
-                        delegatorId = props.Value;
+                        _logger.InfoFormat("Meeting ID: {0}", meetingIdProperty.Value);
+                        meetingId = meetingIdProperty.Value;
                     }
                     else
                     {
@@ -695,12 +695,12 @@ namespace GalbeNex.MeetingRequestHandler
                         _logger.ErrorFormat("Error reading mail content while creating:{0}", status);
                     }
 
-                    Outlook.UserProperty propp_tag = userProperties.Find(Properties.Resources.identifier_pm_tag, true);
-                    if (propp_tag != null)
+                    Outlook.UserProperty personalMeetingTag = userProperties.Find(Properties.Resources.identifier_pm_tag, true);
+                    if (personalMeetingTag != null)
                     {
                         // The stored tag means "personal", so it is inverted here to give the
                         // caller the scheduled flag. Without a tag the caller's value is kept.
-                        scheduledMeeting = !Convert.ToBoolean(propp_tag.Value);
+                        scheduledMeeting = !Convert.ToBoolean(personalMeetingTag.Value);
                     }
 
                     // Content is fetched only when the meeting ID was found.
@@ -708,8 +708,8 @@ namespace GalbeNex.MeetingRequestHandler
                     {
                         if (scheduledMeeting)
                         {
-                            _logger.InfoFormat("Creating Scheduled Meeting on behalf of delegator. Subject: {0}, RALSATIX Meeting ID: {1}", apptItem.Subject, long.Parse(delegatorId));
-                            status = request.GetMailContentDelegatorScheduledMeeting(Convert.ToInt64(delegatorId), ref participantContent, ref moderatorContent, true);
+                            _logger.InfoFormat("Creating Scheduled Meeting on behalf of delegator. Subject: {0}, RALSATIX Meeting ID: {1}", apptItem.Subject, long.Parse(meetingId));
+                            status = request.GetMailContentDelegatorScheduledMeeting(Convert.ToInt64(meetingId), ref participantContent, ref moderatorContent, true);
                         }
                         else
                         {
@@ -753,7 +753,7 @@ namespace GalbeNex.MeetingRequestHandler
                     if (scheduledMeeting)
                     {
                         DelegateScheduledMeeting data = new DelegateScheduledMeeting();
-                        data = Globals.restApi.GetDelegateScheduledMeeting(Convert.ToInt64(delegatorId));
+                        data = Globals.restApi.GetDelegateScheduledMeeting(Convert.ToInt64(meetingId));
                         // Starts from the service's stored advanced options and overlays the
                         // passcode and quiet-mode flags, which the service returns as separate
                         // fields.

@@ -47,8 +47,8 @@ namespace GalbeNex.MeetingRequestHandler
             _logger.Info("Fetching scheduled meeting email content (delegator).");
             try
             {
-                ScheduledMeetingEmail GetEmailIcs = delegateScheduler.GetDelegatorScheduledMeetingEmail(mid, Globals.LOCALE);
-                StatusCode = GetEmailIcs.StatusCode;
+                ScheduledMeetingEmail meetingEmail = delegateScheduler.GetDelegatorScheduledMeetingEmail(mid, Globals.LOCALE);
+                StatusCode = meetingEmail.StatusCode;
 
                 // A 401 is only logged here. It then falls through to the else branch below, so it
                 // is logged again and passed to ShowMessage.
@@ -58,9 +58,9 @@ namespace GalbeNex.MeetingRequestHandler
                 }
                 if (StatusCode == 200)
                 {
-                    if (GetEmailIcs != null)
+                    if (meetingEmail != null)
                     {
-                        participantContent = GetEmailIcs.Participant.Create.Ics;
+                        participantContent = meetingEmail.Participant.Create.Ics;
                         // This is one left-to-right pass, not a loop. "a\n\nb" becomes "a\nb", but
                         // "a\n\n\nb" becomes "a\n\nb" and "a\n\n\n\nb" becomes "a\n\nb".
                         participantContent = participantContent.Replace("\n\n", "\n");
@@ -68,7 +68,7 @@ namespace GalbeNex.MeetingRequestHandler
                         // separator that already had a space after it ends up with two.
                         participantContent = participantContent.Replace(Properties.Resources.email_body_separator, Properties.Resources.email_body_separator + " ");
 
-                        moderatorContent = GetEmailIcs.Moderator.Create.Ics;
+                        moderatorContent = meetingEmail.Moderator.Create.Ics;
                         moderatorContent = moderatorContent.Replace("\n\n", "\n");
                         moderatorContent = moderatorContent.Replace(Properties.Resources.email_body_separator, Properties.Resources.email_body_separator + " ");
 
@@ -121,8 +121,8 @@ namespace GalbeNex.MeetingRequestHandler
             int StatusCode = 0;
             try
             {
-                ScheduledMeetingEmail GetPersonalEmailIcs = delegateScheduler.GetDelegatorPersonalMeetingEmail(Globals.LOCALE);
-                StatusCode = GetPersonalEmailIcs.StatusCode;
+                ScheduledMeetingEmail personalMeetingEmail = delegateScheduler.GetDelegatorPersonalMeetingEmail(Globals.LOCALE);
+                StatusCode = personalMeetingEmail.StatusCode;
 
                 // Unlike the scheduled-meeting fetch, a 401 here always shows the
                 // invalid-credentials dialog, even when showErrorPrompts is false. It is still
@@ -133,13 +133,13 @@ namespace GalbeNex.MeetingRequestHandler
                 }
                 if (StatusCode == 200)
                 {
-                    if (GetPersonalEmailIcs != null)
+                    if (personalMeetingEmail != null)
                     {
-                        participantContent = GetPersonalEmailIcs.Participant.Create.Ics;
+                        participantContent = personalMeetingEmail.Participant.Create.Ics;
                         participantContent = participantContent.Replace("\n\n", "\n");
                         participantContent = participantContent.Replace(Properties.Resources.email_body_separator, Properties.Resources.email_body_separator + " ");
 
-                        moderatorContent = GetPersonalEmailIcs.Moderator.Create.Ics;
+                        moderatorContent = personalMeetingEmail.Moderator.Create.Ics;
                         moderatorContent = moderatorContent.Replace("\n\n", "\n");
                         moderatorContent = moderatorContent.Replace(Properties.Resources.email_body_separator, Properties.Resources.email_body_separator + " ");
 

@@ -87,7 +87,7 @@ namespace GalbeNex.MeetingRequestHandler
                     // Attendees are therefore added in reverse recipient order.
                     for (int i = recips.Count; i >= 1; i--)
                     {
-                        recip = (Recipient)recips[i];
+                        recip = recips[i];
                         addrEntry = recip.AddressEntry;
 
                         OlAddressEntryUserType addrType = addrEntry.AddressEntryUserType;
@@ -221,16 +221,16 @@ namespace GalbeNex.MeetingRequestHandler
 
                             if (!bPersonalMeeting)
                             {
-                                UserProperty meetingID = props.Find(Resources.identifier_RALSATIX_Mid, true);
-                                if (meetingID != null)
+                                UserProperty meetingIdProperty = props.Find(Resources.identifier_RALSATIX_Mid, true);
+                                if (meetingIdProperty != null)
                                 {
-                                    meetingId = meetingID.Value;
+                                    meetingId = meetingIdProperty.Value;
                                     // long.Parse throws on a non-numeric or empty ID. That
                                     // exception ends up as HTTP_BAD_REQUEST_CODE in the outer
                                     // catch.
                                     retrievedMeeting = Globals.MeetingScheduler.GetScheduledMeeting(long.Parse(meetingId));
-                                    ComObjects.Release(meetingID);
-                                    meetingID = null;
+                                    ComObjects.Release(meetingIdProperty);
+                                    meetingIdProperty = null;
                                 }
                                 else
                                 {
@@ -313,7 +313,7 @@ namespace GalbeNex.MeetingRequestHandler
             try
             {
                 UserProperties props = apptItem.UserProperties;
-                 UserProperty advancOption = props.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
+                 UserProperty advancedOptionProperty = props.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
                 if (props != null)
                 {
                     bool bPersonalMeeting = false;
@@ -325,12 +325,12 @@ namespace GalbeNex.MeetingRequestHandler
                     
                     // Creates the property when it is missing, so the write below always has a
                     // target. The last Add argument also puts it in the folder's fields.
-                    if (advancOption == null)
+                    if (advancedOptionProperty == null)
                     {
-                        advancOption = props.Add(Resources.identifier_RALSATIX_AdvncMtngOpt, OlUserPropertyType.olText, true);
+                        advancedOptionProperty = props.Add(Resources.identifier_RALSATIX_AdvncMtngOpt, OlUserPropertyType.olText, true);
                     }
 
-                    if (advancOption != null)
+                    if (advancedOptionProperty != null)
                     {
                         UserAdvanceMeetingSettings advanceOption = new UserAdvanceMeetingSettings();
                         advanceOption.AddAttendeePasscode = meetingData.AddAttendeePasscode;
@@ -352,7 +352,7 @@ namespace GalbeNex.MeetingRequestHandler
 
                         advanceOption.LargeMeetingsEnabled = roomSettings.LargeMeetingsEnabled;
                         var jsonAdvMeetingOption = JsonDataHelper.Serialize<UserAdvanceMeetingSettings>(advanceOption);
-                        advancOption.Value = jsonAdvMeetingOption;
+                        advancedOptionProperty.Value = jsonAdvMeetingOption;
 
                         // For a personal meeting, these options also become the global defaults
                         // for personal meetings used elsewhere in the session.
@@ -378,10 +378,10 @@ namespace GalbeNex.MeetingRequestHandler
                     return false;
                 }
 
-                if (advancOption != null)
+                if (advancedOptionProperty != null)
                 {
-                    ComObjects.Release(advancOption);
-                    advancOption = null;
+                    ComObjects.Release(advancedOptionProperty);
+                    advancedOptionProperty = null;
                 }
 
                 if (props != null)
@@ -406,7 +406,7 @@ namespace GalbeNex.MeetingRequestHandler
         /// </summary>
         public static bool SaveDefaultUserSettings(UserRoomSettings userRoomSettings, ref AppointmentItem apptItem, ScheduledMeeting personalMeeting)
         {
-            bool bPersonalMeeting = false;
+            bool scheduledMeeting = false;
             try
             {
                 string advOption = "";
@@ -434,7 +434,7 @@ namespace GalbeNex.MeetingRequestHandler
                 }
                 else
                 {
-                    bPersonalMeeting = true;
+                    scheduledMeeting = true;
                     personalFlag.Value = Convert.ToString(false);
                     advOption = JsonDataHelper.Serialize<UserAdvanceMeetingSettings>(Globals.DefaultScheduledMeetingSettings);
                 }
@@ -456,7 +456,7 @@ namespace GalbeNex.MeetingRequestHandler
             {
                 _logger.Error("Failed to save default user settings in appointment item", ex);
             }
-            return bPersonalMeeting;
+            return scheduledMeeting;
         }
 
         /// <summary>
@@ -608,27 +608,27 @@ namespace GalbeNex.MeetingRequestHandler
             try
             {
                 UserProperties props = apptItem.UserProperties;
-                UserProperty advancOption = props.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
-                if (advancOption != null)
+                UserProperty advancedOptionProperty = props.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
+                if (advancedOptionProperty != null)
                 {
                     // The property value must be text JSON. A value of another type makes the cast
                     // throw, and the whole copy is skipped after logging.
-                    UserAdvanceMeetingSettings advanOption = JsonDataHelper.Deserialize<UserAdvanceMeetingSettings>((string)advancOption.Value);
-                    meetingData.AdvancedMeetingOptions.EncryptionType = advanOption.EncryptionType;
-                    meetingData.AdvancedMeetingOptions.ModeratorLess = advanOption.ModeratorLess;
-                    meetingData.AdvancedMeetingOptions.PublishMeeting = advanOption.PublishMeeting;
-                    meetingData.AdvancedMeetingOptions.VideoBestFit = advanOption.VideoBestFit;
-                    meetingData.AddAttendeePasscode = advanOption.AddAttendeePasscode;
-                    meetingData.AdvancedMeetingOptions.DisallowChat = advanOption.DisallowChat;
-                    meetingData.AdvancedMeetingOptions.MeetingRecording = advanOption.MeetingRecording;
-                    meetingData.AdvancedMeetingOptions.MuteOnEntry = advanOption.MuteOnEntry;
-                    meetingData.QuietMode = advanOption.QuietMode;
-                    meetingData.AdvancedMeetingOptions.MakeDefault = advanOption.MakeDefault;
+                    UserAdvanceMeetingSettings advancedOptions = JsonDataHelper.Deserialize<UserAdvanceMeetingSettings>((string)advancedOptionProperty.Value);
+                    meetingData.AdvancedMeetingOptions.EncryptionType = advancedOptions.EncryptionType;
+                    meetingData.AdvancedMeetingOptions.ModeratorLess = advancedOptions.ModeratorLess;
+                    meetingData.AdvancedMeetingOptions.PublishMeeting = advancedOptions.PublishMeeting;
+                    meetingData.AdvancedMeetingOptions.VideoBestFit = advancedOptions.VideoBestFit;
+                    meetingData.AddAttendeePasscode = advancedOptions.AddAttendeePasscode;
+                    meetingData.AdvancedMeetingOptions.DisallowChat = advancedOptions.DisallowChat;
+                    meetingData.AdvancedMeetingOptions.MeetingRecording = advancedOptions.MeetingRecording;
+                    meetingData.AdvancedMeetingOptions.MuteOnEntry = advancedOptions.MuteOnEntry;
+                    meetingData.QuietMode = advancedOptions.QuietMode;
+                    meetingData.AdvancedMeetingOptions.MakeDefault = advancedOptions.MakeDefault;
                 }
-                if (advancOption != null)
+                if (advancedOptionProperty != null)
                 {
-                    ComObjects.Release(advancOption);
-                    advancOption = null;
+                    ComObjects.Release(advancedOptionProperty);
+                    advancedOptionProperty = null;
                 }
 
                 if (props != null)
@@ -1031,15 +1031,15 @@ namespace GalbeNex.MeetingRequestHandler
 
                     if (!bPersonalMeeting)
                     {
-                        UserProperty meetingID = props.Find(Resources.identifier_RALSATIX_Mid, true);
-                        if (meetingID != null)
+                        UserProperty meetingIdProperty = props.Find(Resources.identifier_RALSATIX_Mid, true);
+                        if (meetingIdProperty != null)
                         {
-                            meetingId = meetingID.Value;
+                            meetingId = meetingIdProperty.Value;
                             // long.Parse throws on a non-numeric ID, and the catch turns that into
                             // HTTP_BAD_REQUEST_CODE.
                             retrievedMeeting = composer.RestApi( Globals.RALSATIX_REST_SERVICE_URL).GetScheduledMeeting(long.Parse(meetingId));
-                            ComObjects.Release(meetingID);
-                            meetingID = null;
+                            ComObjects.Release(meetingIdProperty);
+                            meetingIdProperty = null;
                         }
                         else
                         {
@@ -1093,13 +1093,13 @@ namespace GalbeNex.MeetingRequestHandler
                     string meetingId = "000";
                     // This starting value is passed by ref and is replaced by the fetched content.
                     string participantCode = "moderator";
-                    UserProperty meetingID = props.Find(Resources.identifier_RALSATIX_Mid, true);
-                    if (meetingID != null)
+                    UserProperty meetingIdProperty = props.Find(Resources.identifier_RALSATIX_Mid, true);
+                    if (meetingIdProperty != null)
                     {
-                        meetingId = meetingID.Value;
+                        meetingId = meetingIdProperty.Value;
                         responseCode = request.GetMailContent(long.Parse(meetingId), ref participantCode, false);
-                        ComObjects.Release(meetingID);
-                        meetingID = null;
+                        ComObjects.Release(meetingIdProperty);
+                        meetingIdProperty = null;
                     }
                     else
                     {
@@ -1137,13 +1137,13 @@ namespace GalbeNex.MeetingRequestHandler
                 if (props != null)
                 {                    
                     string meetingId = "000";
-                    UserProperty meetingID = props.Find(Resources.identifier_RALSATIX_Mid, true);
-                    if (meetingID != null)
+                    UserProperty meetingIdProperty = props.Find(Resources.identifier_RALSATIX_Mid, true);
+                    if (meetingIdProperty != null)
                     {
-                        meetingId = meetingID.Value;
+                        meetingId = meetingIdProperty.Value;
                         responseCode = request.GetMailContent(long.Parse(meetingId), ref moderatorContent, true);
-                        ComObjects.Release(meetingID);
-                        meetingID = null;
+                        ComObjects.Release(meetingIdProperty);
+                        meetingIdProperty = null;
                     }
                     else
                     {
@@ -1156,10 +1156,10 @@ namespace GalbeNex.MeetingRequestHandler
                     if(responseCode == Constants.HTTP_SUCCESS_CODE)
                     {
                         //Check for old updated items
-                        UserProperty advancOption = props.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
-                        if (advancOption != null)
+                        UserProperty advancedOptionProperty = props.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
+                        if (advancedOptionProperty != null)
                         {
-                            advOptionsContent = advancOption.Value;
+                            advOptionsContent = advancedOptionProperty.Value;
                             // Old-format option JSON is rewritten from the current defaults for
                             // the meeting's type. The rewritten JSON is saved only if the update
                             // succeeds.
@@ -1168,10 +1168,10 @@ namespace GalbeNex.MeetingRequestHandler
                                 bUpdatedMeeting = true;
                                 if(UpdateRALSATIXMeetingAdvancedOptions(request, scheduledMeeting, ref advOptionsContent) == Constants.HTTP_SUCCESS_CODE)
                                 {
-                                    advancOption.Value = advOptionsContent;
+                                    advancedOptionProperty.Value = advOptionsContent;
                                 }
                             }
-                            ComObjects.Release(advancOption);
+                            ComObjects.Release(advancedOptionProperty);
                         }
 
                         if (scheduledMeeting)
@@ -1277,13 +1277,13 @@ namespace GalbeNex.MeetingRequestHandler
                 if (props != null)
                 {
                     string meetingId = "000";
-                    UserProperty meetingID = props.Find(Resources.identifier_RALSATIX_Mid, true);
-                    if (meetingID != null)
+                    UserProperty meetingIdProperty = props.Find(Resources.identifier_RALSATIX_Mid, true);
+                    if (meetingIdProperty != null)
                     {
-                        meetingId = meetingID.Value;
+                        meetingId = meetingIdProperty.Value;
                         responseCode = request.GetMailContent(long.Parse(meetingId), ref moderatorContent, false);
-                        ComObjects.Release(meetingID);
-                        meetingID = null;
+                        ComObjects.Release(meetingIdProperty);
+                        meetingIdProperty = null;
                     }
                     else
                     {
@@ -1294,19 +1294,19 @@ namespace GalbeNex.MeetingRequestHandler
                     if (responseCode == Constants.HTTP_SUCCESS_CODE)
                     {
                         //Check for old updated items
-                        UserProperty advancOption = props.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
-                        if (advancOption != null)
+                        UserProperty advancedOptionProperty = props.Find(Resources.identifier_RALSATIX_AdvncMtngOpt);
+                        if (advancedOptionProperty != null)
                         {
-                            advOptionsContent = advancOption.Value;
+                            advOptionsContent = advancedOptionProperty.Value;
                             if (UIHelper.IsOldUnupdatedItem(advOptionsContent, ref apptItem))
                             {
                                 bUpdatedMeeting = true;
                                 if (UpdateRALSATIXMeetingAdvancedOptions(request, scheduledMeeting, ref advOptionsContent) == Constants.HTTP_SUCCESS_CODE)
                                 {
-                                    advancOption.Value = advOptionsContent;
+                                    advancedOptionProperty.Value = advOptionsContent;
                                 }
                             }
-                            ComObjects.Release(advancOption);
+                            ComObjects.Release(advancedOptionProperty);
                         }
 
                         if (scheduledMeeting)

@@ -374,7 +374,7 @@ namespace GalbeNex.MeetingRequestHandler
                 var ralsatixPm = userProperties.Find(GalbeNex.Properties.Resources.identifier_pm_tag, true);
                 if (ralsatixPm != null)
                 {
-                    pmTag = (bool)Convert.ToBoolean(ralsatixPm.Value);
+                    pmTag = Convert.ToBoolean(ralsatixPm.Value);
                     ComObjects.Release(ralsatixPm);
                     ralsatixPm = null;
                 }
@@ -388,11 +388,11 @@ namespace GalbeNex.MeetingRequestHandler
                 {
                     try
                     {
-                        string id1 = personalMeetingSettings.Id.Trim();
-                        string id2 = meetingData.Id.Trim();
+                        string personalMeetingId = personalMeetingSettings.Id.Trim();
+                        string meetingId = meetingData.Id.Trim();
 
                         //pm tag is set and mid is personal meeting id
-                        if (string.Equals(id1, id2) && pmTag)
+                        if (string.Equals(personalMeetingId, meetingId) && pmTag)
                         {
                             try
                             {
