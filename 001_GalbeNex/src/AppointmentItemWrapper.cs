@@ -368,13 +368,12 @@ namespace GalbeNex
                                 {
                                     Item.Save();
                                 }
-                                int LARGE_MEETING_THRESHOLD = Globals.LARGE_MEETING_THRESHOLD;  // Large Meeting: Ignored for delegated meeting
                                 int recipientsCount = rcpts.Count;
                                 ComObjects.Release(rcpts);
                                 // The large-meeting prompt appears only outside delegated folders,
                                 // at or above the configured threshold, and when UIHelper reports
                                 // the option enabled. Declining it still sends the meeting.
-                                if (!Delegation.IsDelegatedFolder() && recipientsCount >= LARGE_MEETING_THRESHOLD && UIHelper.AreLargeMeetingsEnabled(Item))
+                                if (!Delegation.IsDelegatedFolder() && recipientsCount >= Globals.LARGE_MEETING_THRESHOLD && UIHelper.AreLargeMeetingsEnabled(Item))
                                 {
                                     _logger.Info("Extended capacity enabled for this user.");
                                     if (UIHelper.Show(Properties.Resources.enabled_large_meeting_warning, Properties.Resources.caption_defaultbjn, MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
@@ -533,16 +532,16 @@ namespace GalbeNex
                                             _logger.Error("Error in setting Item.Companies to null.", ex);
                                         }
                                         UserProperties uprops = null;
-                                        UserProperty u_prop = null;
+                                        UserProperty globalIdProperty = null;
                                         UserProperty ralsatix_mod_content = null;
                                         try {
                                             uprops = Item.UserProperties;
                                             if (uprops != null)
                                             {
-                                                u_prop = uprops.Add(Properties.Resources.identifier_ralsatix_globalID, Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, true);
-                                                if (u_prop != null)
+                                                globalIdProperty = uprops.Add(Properties.Resources.identifier_ralsatix_globalID, Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, true);
+                                                if (globalIdProperty != null)
                                                 {
-                                                    u_prop.Value = Item.GlobalAppointmentID;
+                                                    globalIdProperty.Value = Item.GlobalAppointmentID;
                                                 }
                                                 ralsatix_mod_content = uprops.Find(Properties.Resources.identifier_RALSATIX_moderator_content);
                                                 // If the moderator-content property is absent, Find
@@ -554,10 +553,10 @@ namespace GalbeNex
                                         }catch(System.Exception ex) {
                                             _logger.Error("Exception in saving the global appointment ID in UserProperty.", ex);
                                         }
-                                        if (u_prop != null)
+                                        if (globalIdProperty != null)
                                         {
-                                            ComObjects.Release(u_prop);
-                                            u_prop = null;
+                                            ComObjects.Release(globalIdProperty);
+                                            globalIdProperty = null;
                                         }
                                         if (uprops != null)
                                         {
@@ -645,7 +644,7 @@ namespace GalbeNex
             PropertyAccessor pa = Item.PropertyAccessor;
             // The result of this property read later decides whether the item is saved and its
             // advanced options cached.
-            bool delegate_src = pa.GetProperty("http://schemas.microsoft.com/mapi/id/{00062002-0000-0000-C000-000000000046}/8229000B");
+            bool invited = pa.GetProperty("http://schemas.microsoft.com/mapi/id/{00062002-0000-0000-C000-000000000046}/8229000B");
             #region "Editing RALSATIX Appointment"
             // invoked when an item is opened
             //open the item
@@ -710,10 +709,10 @@ namespace GalbeNex
                             string content = "";
                             ralsatix_mod_content = userProps.Find(Properties.Resources.identifier_RALSATIX_moderator_content);
                             ralsatix_part_content = userProps.Find(Properties.Resources.identifier_RALSATIX_participant_content);
-                            string p_attachment_content = null;
+                            string previousParticipantContent = null;
                             if (ralsatix_part_content != null)
                             {
-                                p_attachment_content = ralsatix_part_content.Value;
+                                previousParticipantContent = ralsatix_part_content.Value;
                             }
 
                             int res = 200;
@@ -721,16 +720,16 @@ namespace GalbeNex
                             MeetingRequestHandler.MeetingRequestHandler mreq = _meetingRequestHandler;
                             string moderatorICSKey = "moderator";
                             string participantICSKey = "participant";
-                            bool enpoint;
+                            bool scheduledMeeting;
                             // Meetings flagged as personal meetings take the false branch. The
                             // flag is passed by ref to the ICS calls, which may change it.
                             if(GetApptItemPropertyValue(Properties.Resources.identifier_pm_tag))
                             {
-                                enpoint = false;
+                                scheduledMeeting = false;
                             }
                             else
                             {
-                                enpoint = true;
+                                scheduledMeeting = true;
                             }
                             AppointmentItem ai = Item;
                             if (String.IsNullOrEmpty(Globals.RALSATIXSettings.EmailId))
@@ -761,35 +760,35 @@ namespace GalbeNex
                             {
                                 if(Delegation.IsDelegatedFolder() && Globals.currentCalendarFolder.DelegatorMapped)
                                 {
-                                    res = DelegateMeetingDataComposer.GetMeetingICS(ref ai, ref participantICSKey, ref moderatorICSKey, ref enpoint, Globals.DelegateRequestHandler);
+                                    res = DelegateMeetingDataComposer.GetMeetingICS(ref ai, ref participantICSKey, ref moderatorICSKey, ref scheduledMeeting, Globals.DelegateRequestHandler);
                                     // A 400 from one handler is retried with the other. This
                                     // covers meetings owned by either the user or the delegator.
                                     if (res == 400)
                                     {
-                                        res = MeetingDataComposer.GetMeetingICSNoError(ref ai, ref moderatorICSKey, ref participantICSKey, ref enpoint, mreq);
+                                        res = MeetingDataComposer.GetMeetingICSNoError(ref ai, ref moderatorICSKey, ref participantICSKey, ref scheduledMeeting, mreq);
                                     }
                                 }
                                 else
                                 {
-                                    res = MeetingDataComposer.GetMeetingICSNoError(ref ai, ref moderatorICSKey, ref participantICSKey, ref enpoint, mreq);
+                                    res = MeetingDataComposer.GetMeetingICSNoError(ref ai, ref moderatorICSKey, ref participantICSKey, ref scheduledMeeting, mreq);
                                     if(res == 400)
                                     {
-                                        res = DelegateMeetingDataComposer.GetMeetingICS(ref ai, ref participantICSKey, ref moderatorICSKey, ref enpoint, Globals.DelegateRequestHandler);
+                                        res = DelegateMeetingDataComposer.GetMeetingICS(ref ai, ref participantICSKey, ref moderatorICSKey, ref scheduledMeeting, Globals.DelegateRequestHandler);
                                     }
                                 }
                             }
                             else
                             {
                                 // If doesn't have permission but is a shared calendar see it as a shared calendar
-                                AddressEntry se = Delegation.GetStoreOwnerAsAddressEntry(ai);
-                                if (se != null)
+                                AddressEntry storeOwner = Delegation.GetStoreOwnerAsAddressEntry(ai);
+                                if (storeOwner != null)
                                 {
-                                    if (Delegation.DoesCurrentUserOwnFolder(se) == true)
+                                    if (Delegation.DoesCurrentUserOwnFolder(storeOwner) == true)
                                     {
                                         apptAccess = true;
                                     }
-                                    ComObjects.Release(se);
-                                    se = null;
+                                    ComObjects.Release(storeOwner);
+                                    storeOwner = null;
                                 }
                                 if (!apptAccess) //If has access do not go into the else branch
                                 {
@@ -809,12 +808,12 @@ namespace GalbeNex
 
                                 if (!Delegation.IsDelegatedFolder())
                                 {
-                                    if (delegate_src)
+                                    if (invited)
                                     {
                                         Item.Save();
                                         
                                         // Save the user advanced meeting options (it will be used to compare when sending information to server)
-                                        if (enpoint)
+                                        if (scheduledMeeting)
                                         {
                                             _logger.Info("Saving advanced meeting options of this Appointment Item.");
                                             UserProperty prop = userProps.Find(Properties.Resources.identifier_RALSATIX_AdvncMtngOpt);
@@ -865,11 +864,11 @@ namespace GalbeNex
                             ai = null;
 
                             string moderatorContent = ralsatix_mod_content != null ? ralsatix_mod_content.Value : "";
-                            string p_attachment_string = ralsatix_part_content != null ? ralsatix_part_content.Value : "";
+                            string participantContent = ralsatix_part_content != null ? ralsatix_part_content.Value : "";
                             // Participant block layout: the separator line, the participant
                             // header, then the participant content, then a blank line. The
                             // separator marks where clearing starts later.
-                            content = PATTERN_TO_COMPARE + "\n" + Properties.Resources.email_body_participant_header + "\n" + p_attachment_string + "\n\n";
+                            content = PATTERN_TO_COMPARE + "\n" + Properties.Resources.email_body_participant_header + "\n" + participantContent + "\n\n";
                             //check for empty body - write
                             if (string.IsNullOrWhiteSpace(Item.Body))
                             {
@@ -893,7 +892,7 @@ namespace GalbeNex
                                     // the meeting was edited elsewhere. The whole inserted block
                                     // is then rebuilt. Otherwise only the moderator section is
                                     // refreshed.
-                                    if (enpoint == false && participantICSKey.Equals(p_attachment_content) == false)
+                                    if (scheduledMeeting == false && participantICSKey.Equals(previousParticipantContent) == false)
                                     {
                                         _logger.Info("Meeting changes from the Web App detected - Updating the RALSATIX Content.");
                                         UIHelper.ClearRALSATIXContent(_doc);
@@ -914,7 +913,7 @@ namespace GalbeNex
                                 }
                                 else //plain text
                                 {
-                                    if (enpoint == false && participantICSKey.Equals(p_attachment_content) == false)
+                                    if (scheduledMeeting == false && participantICSKey.Equals(previousParticipantContent) == false)
                                     {
                                         _logger.Info("Meeting changes from the Web App detected - Updating the RALSATIX Content.");
                                         ClearRALSATIXContentPT();
@@ -1410,9 +1409,9 @@ namespace GalbeNex
             {
                 string outlook_part_content = MailContentStringReplacer(content) + Environment.NewLine;
                 string outlook_mod_content = MailContentStringReplacer(Properties.Resources.email_body_moderator_header + System.Environment.NewLine + moderatorContent);
-                string b_msg = Item.Body;
-                b_msg = b_msg + outlook_part_content + "\n" + outlook_mod_content;
-                Item.Body = b_msg;
+                string body = Item.Body;
+                body = body + outlook_part_content + "\n" + outlook_mod_content;
+                Item.Body = body;
                 ContentFormatterPT();
             }
             catch (System.Exception e)
@@ -1665,19 +1664,19 @@ namespace GalbeNex
         /// </summary>
         private string DumpVersionInfo()
         {
-            string metaver = "not tagged";
+            string meetingVersion = "not tagged";
             string dumpinfo = "Empty";
             try
             {
                 // The UserProperties collection fetched here is never released, unlike the other
                 // Find calls in this class.
-                UserProperty ai = Item.UserProperties.Find(Properties.Resources.identifier_meeting_version);
-                if (ai != null)
+                UserProperty versionProperty = Item.UserProperties.Find(Properties.Resources.identifier_meeting_version);
+                if (versionProperty != null)
                 {
-                    metaver = ai.Value;
+                    meetingVersion = versionProperty.Value;
                 }
-                dumpinfo = string.Format(Properties.Resources.version_info_dump, metaver, Globals.APPOINTMENT_VERSION);
-                ai = null;
+                dumpinfo = string.Format(Properties.Resources.version_info_dump, meetingVersion, Globals.APPOINTMENT_VERSION);
+                versionProperty = null;
             }
             catch (System.Exception ex)
             {

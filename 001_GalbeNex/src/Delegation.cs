@@ -2264,7 +2264,7 @@ namespace GalbeNex
 
         private static String GetMailboxDNFromStoreID(Microsoft.Office.Interop.Outlook.PropertyAccessor pa)
         {
-            String exChangeUser = "";
+            String mailboxDN = "";
 
             try
             {
@@ -2297,7 +2297,7 @@ namespace GalbeNex
                         x++;
                     }
                     // The DN is decoded as ASCII, so any byte above 0x7F turns into '?'.
-                    exChangeUser = System.Text.Encoding.ASCII.GetString(exDN, 0, x);
+                    mailboxDN = System.Text.Encoding.ASCII.GetString(exDN, 0, x);
                 }
             }
             catch (System.Exception se)
@@ -2305,7 +2305,7 @@ namespace GalbeNex
                 _logger.Error(se.Message, se);
             }
 
-            return exChangeUser;
+            return mailboxDN;
         }
 
         private static String LDAPQueryFromLegacyExchangeDN(String LegacyExchDN)

@@ -36,8 +36,8 @@ namespace GalbeNex
         {
           // The spinner is stopped in finally, so it never stays visible after an exception.
           ShowSpinner();
-          DelegateRequestHandler drh = Globals.DelegateRequestHandler;
-          bool rtkeyPresent = true;
+          DelegateRequestHandler delegateRequestHandler = Globals.DelegateRequestHandler;
+          bool scheduledMeeting = true;
           _logger.Info("Scheduling a meeting.");
           // The appointment is passed by ref so the composer can replace or update the item that
           // later steps write to.
@@ -45,15 +45,15 @@ namespace GalbeNex
           if (status == 200)
           {
             status = 200;
-            string moderatorurl = "moderator";
-            string participanturl = "participant";
-            // Both URL variables hold placeholder text that is overwritten only when this call
+            string moderatorContent = "moderator";
+            string participantContent = "participant";
+            // Both content variables hold placeholder text that is overwritten only when this call
             // succeeds; on failure they are never written to the item.
-            status = DelegateMeetingDataComposer.GetMeetingICS(ref apptItem, ref participanturl, ref moderatorurl, ref rtkeyPresent, drh);
+            status = DelegateMeetingDataComposer.GetMeetingICS(ref apptItem, ref participantContent, ref moderatorContent, ref scheduledMeeting, delegateRequestHandler);
             if (status == 200)
             {
-              AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_moderator_content, moderatorurl);
-              AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_participant_content, participanturl);
+              AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_moderator_content, moderatorContent);
+              AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_participant_content, participantContent);
               // Add a category as a tag that the meeting was indeed scheduled by BJ
               apptItem.Companies = Properties.Resources.identifier_tag;
             }

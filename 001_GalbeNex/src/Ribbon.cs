@@ -1,5 +1,4 @@
 using System;
-using System.Net;
 using System.Windows.Forms;
 using System.Linq;
 using Office = Microsoft.Office.Core;
@@ -136,7 +135,7 @@ namespace GalbeNex
         /// </summary>
         private Boolean RepurposeWorker(Outlook.AppointmentItem appt)
         {
-            Boolean _deleteAppointment = false;
+            Boolean cancelDefault = false;
             try
             {
                 DelegateRequestHandler delegateRequestHandler = Globals.DelegateRequestHandler;
@@ -149,14 +148,14 @@ namespace GalbeNex
                 {
                     if (Delegation.CanDeleteAppointment(appt))
                     {
-                        bool isAppointmentRALSATIXPending = false;
+                        bool invited = false;
                         PropertyAccessor pa = appt.PropertyAccessor;
                         if (pa != null)
                         {
                             // The named property is read as a boolean. When it is true, no
                             // back-end removal or Delete call happens here and the flag stays
                             // false, so the client's default delete still removes the item.
-                            isAppointmentRALSATIXPending = pa.GetProperty("http://schemas.microsoft.com/mapi/id/{00062002-0000-0000-C000-000000000046}/8229000B");
+                            invited = pa.GetProperty("http://schemas.microsoft.com/mapi/id/{00062002-0000-0000-C000-000000000046}/8229000B");
                             ComObjects.Release(pa);
                             pa = null;
                         }
@@ -169,41 +168,40 @@ namespace GalbeNex
                                 {
                                     int result = 0;
                                     result = DelegateMeetingDataComposer.GetAccessPermission(ref appt, delegateRequestHandler);
-                                    // The enum's hash code is its numeric status value, so this
-                                    // compares the result with 400. A bad request from the
-                                    // delegate check falls back to checking the signed-in user's
-                                    // own access to the meeting; if that is refused too, the
-                                    // delete is cancelled and the appointment is kept.
-                                    if (result == HttpStatusCode.BadRequest.GetHashCode())
+                                    // A bad request from the delegate check falls back to
+                                    // checking the signed-in user's own access to the meeting; if
+                                    // that is refused too, the delete is cancelled and the
+                                    // appointment is kept.
+                                    if (result == Constants.HTTP_BAD_REQUEST_CODE)
                                     {
                                         result = MeetingDataComposer.GetAccessPermission(ref appt, _meetingRequestHandler);
-                                        if (result == HttpStatusCode.OK.GetHashCode())
+                                        if (result == Constants.HTTP_SUCCESS_CODE)
                                         {
                                             _logger.Info("Deleting meeting scheduled using personal meeting ID.");
-                                            if (!isAppointmentRALSATIXPending)
+                                            if (!invited)
                                             {
                                                 UIHelper.RemoveMeeting(appt, true);
                                                 // The flag is set before Delete. If Delete throws,
                                                 // the inner catch logs it, and the default delete
                                                 // stays cancelled rather than running a second
                                                 // time.
-                                                _deleteAppointment = true;
+                                                cancelDefault = true;
                                                 appt.Delete();
                                             }
                                             _logger.Info("Meeting removed from back end");
                                         }
                                         else
                                         {
-                                            _deleteAppointment = true;
+                                            cancelDefault = true;
                                         }
                                     }
-                                    else if (result == HttpStatusCode.OK.GetHashCode())
+                                    else if (result == Constants.HTTP_SUCCESS_CODE)
                                     {
                                         _logger.Info("Deleting meeting scheduled using personal meeting ID.");
-                                        if (!isAppointmentRALSATIXPending)
+                                        if (!invited)
                                         {
                                             UIHelper.RemoveDelegateMeeting(appt);
-                                            _deleteAppointment = true;
+                                            cancelDefault = true;
                                             appt.Delete();
                                         }
                                         _logger.Info("Meeting removed from back end");
@@ -212,7 +210,7 @@ namespace GalbeNex
                                     {
                                         // Any status other than OK or bad request cancels the
                                         // delete, and the appointment is kept.
-                                        _deleteAppointment = true;
+                                        cancelDefault = true;
                                     }
                                 }
                             }
@@ -220,10 +218,10 @@ namespace GalbeNex
                             {
                                 // Items without the personal-meeting property skip the permission
                                 // check and are always removed through the delegate path.
-                                if (!isAppointmentRALSATIXPending)
+                                if (!invited)
                                 {
                                     UIHelper.RemoveDelegateMeeting(appt);
-                                    _deleteAppointment = true;
+                                    cancelDefault = true;
                                     appt.Delete();
                                 }
                                 _logger.Info("Meeting removed from back end");
@@ -235,7 +233,7 @@ namespace GalbeNex
                             _logger.Error(exception.Message, exception);
                             // The back end may still hold the meeting, so the default delete is
                             // cancelled.
-                            _deleteAppointment = true;
+                            cancelDefault = true;
                         }
                     }
                     else
@@ -247,7 +245,7 @@ namespace GalbeNex
                         MessageBoxIcon.Information);
                         // There is no permission to delete, so the default delete is cancelled as
                         // well and the item stays.
-                        _deleteAppointment = true;
+                        cancelDefault = true;
                     }
                 }
             }
@@ -260,10 +258,10 @@ namespace GalbeNex
                               MessageBoxIcon.Error);
                 // On any failure the delete is cancelled, so the calendar item is not lost while
                 // the back end may still hold the meeting.
-                _deleteAppointment = true;
+                cancelDefault = true;
             }
 
-            return _deleteAppointment;
+            return cancelDefault;
         }
 
         #region code to handle button events
@@ -275,7 +273,7 @@ namespace GalbeNex
         /// </summary>
         public void Ribbon_onAction(Office.IRibbonControl control)
         {
-            bool bAddingMeetingFromNotification = false;
+            bool isMeetingRALSATIXTagged = false;
             _meetingRequestHandler = Globals.MeetingRequestHandler;
 
             object context = control.Context;
@@ -292,34 +290,34 @@ namespace GalbeNex
 
                         int ralsatixParentAppt = UIHelper.IsRALSATIXParentAppt(appt);
                         // A value of 2 marks an appointment that already carries a meeting. It is
-                        // passed on to the dialogs as the "from notification" flag.
+                        // passed on to the dialogs as the tagged flag.
                         if (ralsatixParentAppt == 2)
-                            bAddingMeetingFromNotification = true;
+                            isMeetingRALSATIXTagged = true;
                        
                         switch (control.Id)
                         {
                             case "ribbonInspSplitBtnDefaultButton": // Advanced Settings- Content button.
                                 // Advanced settings only apply when the appointment already has a
                                 // meeting.
-                                if (bAddingMeetingFromNotification)
+                                if (isMeetingRALSATIXTagged)
                                 {
                                     Globals.eventData[0] = "EVT_UA_ADVANCED_OPTIONS_CLICK";
                                     UIHelper.EnqueueEvents(Globals.eventData);
                                     if (!Delegation.IsDelegatedFolder())
                                     {
-                                        UIHelper.ShowAdvancedSettingsDialog(appt, bAddingMeetingFromNotification, Globals.MeetingRequestHandler);
+                                        UIHelper.ShowAdvancedSettingsDialog(appt, isMeetingRALSATIXTagged, Globals.MeetingRequestHandler);
                                     }
                                     else if (Delegation.GetDelegatorsCount() <= 0 && !String.IsNullOrEmpty(Globals.currentCalendarFolder.FolderID) && !Globals.currentCalendarFolder.Owner)
                                     {
-                                        UIHelper.ShowAdvancedSettingsDialog(appt, bAddingMeetingFromNotification, Globals.MeetingRequestHandler);
+                                        UIHelper.ShowAdvancedSettingsDialog(appt, isMeetingRALSATIXTagged, Globals.MeetingRequestHandler);
                                     }
                                     else if (Delegation.GetDelegatorsCount() > 0 && !Globals.currentCalendarFolder.DelegatorMapped)
                                     {
-                                        UIHelper.ShowAdvancedSettingsDialog(appt, bAddingMeetingFromNotification, Globals.MeetingRequestHandler);
+                                        UIHelper.ShowAdvancedSettingsDialog(appt, isMeetingRALSATIXTagged, Globals.MeetingRequestHandler);
                                     }
                                     else
                                     {
-                                        UIHelper.ShowDelegateAdvancedSettingsDialog(appt, bAddingMeetingFromNotification);
+                                        UIHelper.ShowDelegateAdvancedSettingsDialog(appt, isMeetingRALSATIXTagged);
                                     }
                                 }
                                 break;
@@ -367,7 +365,7 @@ namespace GalbeNex
 
                                         if (!Delegation.IsDelegatedFolder())
                                         {
-                                            UIHelper.AddMeeting(appt, bAddingMeetingFromNotification, Globals.MeetingRequestHandler);
+                                            UIHelper.AddMeeting(appt, isMeetingRALSATIXTagged, Globals.MeetingRequestHandler);
                                         }
                                         else
                                         {
@@ -384,7 +382,7 @@ namespace GalbeNex
                                                 Globals.delegatorName = delegatedFolder.DelegatorFirstName + " " + delegatedFolder.DelegatorLastName;
                                                 Globals.restApi.dOAuthToken = delegatedFolder.DelegatorToken;
                                                 Globals.restApi.delegatorTokenCreationTime = delegatedFolder.TokenCreationTime;
-                                                UIHelper.AddDelegatorMeeting(appt, bAddingMeetingFromNotification, Globals.DelegateRequestHandler);
+                                                UIHelper.AddDelegatorMeeting(appt, isMeetingRALSATIXTagged, Globals.DelegateRequestHandler);
                                             }
                                             else
                                             {
@@ -402,7 +400,7 @@ namespace GalbeNex
                                                         dialog.Dispose();
                                                     }
 
-                                                    UIHelper.AddMeeting(appt, bAddingMeetingFromNotification, Globals.MeetingRequestHandler);
+                                                    UIHelper.AddMeeting(appt, isMeetingRALSATIXTagged, Globals.MeetingRequestHandler);
                                                 }
                                             }
                                         }
@@ -450,17 +448,17 @@ namespace GalbeNex
 
                                     if (!(Delegation.IsDelegatedFolder()))
                                     {
-                                        UIHelper.RemoveMeeting(appt, bAddingMeetingFromNotification);
+                                        UIHelper.RemoveMeeting(appt, isMeetingRALSATIXTagged);
                                     }
                                     else
                                     {
                                         if(isDelegateMapped)
                                         {
-                                            UIHelper.RemoveMeeting(appt, bAddingMeetingFromNotification);
+                                            UIHelper.RemoveMeeting(appt, isMeetingRALSATIXTagged);
                                         }
                                         else
                                         {
-                                            UIHelper.RemoveMeeting(appt, bAddingMeetingFromNotification);
+                                            UIHelper.RemoveMeeting(appt, isMeetingRALSATIXTagged);
                                         }
                                     }
                                 }
@@ -790,7 +788,7 @@ namespace GalbeNex
 
                                                         // The flag is still false here because this context
                                                         // never sets it.
-                                                        UIHelper.AddDelegatorMeeting(appt, bAddingMeetingFromNotification, Globals.DelegateRequestHandler);
+                                                        UIHelper.AddDelegatorMeeting(appt, isMeetingRALSATIXTagged, Globals.DelegateRequestHandler);
                                                     }
                                                     else
                                                     {
@@ -888,11 +886,11 @@ namespace GalbeNex
                                     }
                                 }
                             }
-                            // A context-menu add never counts as coming from a notification.
-                            bAddingMeetingFromNotification = false;
+                            // A context-menu add is only offered for an untagged appointment.
+                            isMeetingRALSATIXTagged = false;
                             if (!Delegation.IsDelegatedFolder())
                             {
-                                UIHelper.AddMeeting(appt, bAddingMeetingFromNotification, Globals.MeetingRequestHandler);
+                                UIHelper.AddMeeting(appt, isMeetingRALSATIXTagged, Globals.MeetingRequestHandler);
                             }
                             else
                             {
@@ -904,7 +902,7 @@ namespace GalbeNex
                                     Globals.delegatorName = delegatedFolder.DelegatorFirstName + " " + delegatedFolder.DelegatorLastName;
                                     Globals.restApi.dOAuthToken = delegatedFolder.DelegatorToken;
                                     Globals.restApi.delegatorTokenCreationTime = delegatedFolder.TokenCreationTime;
-                                    UIHelper.AddDelegatorMeeting(appt, bAddingMeetingFromNotification, Globals.DelegateRequestHandler);
+                                    UIHelper.AddDelegatorMeeting(appt, isMeetingRALSATIXTagged, Globals.DelegateRequestHandler);
                                 }
                                 else
                                 {
@@ -918,7 +916,7 @@ namespace GalbeNex
                                             dialog.ShowDialog();
                                             dialog.Dispose();
                                         }
-                                        UIHelper.AddMeeting(appt, bAddingMeetingFromNotification, Globals.MeetingRequestHandler);
+                                        UIHelper.AddMeeting(appt, isMeetingRALSATIXTagged, Globals.MeetingRequestHandler);
                                     }
                                 }
                             }
@@ -1154,8 +1152,8 @@ namespace GalbeNex
                                 if (UIHelper.IsRALSATIXParentAppt(inspector.CurrentItem as Outlook.AppointmentItem) == 2)
                                 {
                                     label = GalbeNex.Properties.Resources.edit_meeting;
-                                    String[] spearator = { " " };
-                                    String[] strlist = label.Split(spearator, System.StringSplitOptions.None);
+                                    String[] separator = { " " };
+                                    String[] strlist = label.Split(separator, System.StringSplitOptions.None);
                                     // The edit label is broken at its first space into two lines.
                                     // The resource must contain at least one space, or the index
                                     // throws and the catch returns an empty label.
@@ -1593,7 +1591,7 @@ namespace GalbeNex
                                         result = MeetingDataComposer.GetAccessPermissionNoError(ref appt, _meetingRequestHandler);
                                     }
 
-                                    if (result == HttpStatusCode.OK.GetHashCode() || Globals.currentCalendarFolder.DelegatorMapped == false)
+                                    if (result == Constants.HTTP_SUCCESS_CODE || Globals.currentCalendarFolder.DelegatorMapped == false)
                                     {
                                         visible = true;
                                     }

@@ -35,9 +35,9 @@ namespace GalbeNex
                     string updatedAdvOpts;
                     bool currentMeetingPersonalMeeting;
                     DelegateRequestHandler delegateRqstHandler;
-                    string id;
-                    string participant;
-                    bool isPersonalMeeting;
+                    string moderatorContent;
+                    string participantContent;
+                    bool scheduledMeeting;
                     Inspector inspector;
                     // These flags must be computed before the stored JSON is overwritten below,
                     // because they compare the stored options with the new ones. Security changes
@@ -78,7 +78,7 @@ namespace GalbeNex
                             // A scheduled-to-personal switch deletes the old meeting first. The
                             // personal meeting is only created if that delete returns 200,
                             // otherwise the save reports 400.
-                            if ((int)Globals.DelegateRequestHandler.MeetingDeleteRequest(long.Parse(meetingId.Value)) == 200)
+                            if (Globals.DelegateRequestHandler.MeetingDeleteRequest(long.Parse(meetingId.Value)) == 200)
                             {
                                 _logger.InfoFormat("Deleted Meeting - {0}", long.Parse(meetingId.Value));
                                 _logger.InfoFormat("Subject: {0}", apptItem.Subject);
@@ -109,7 +109,7 @@ namespace GalbeNex
                             if (currentMeetingPersonalMeeting)
                             {
                                 _logger.Info("Personal Meeting changed into Scheduled Meeting.");
-                                if ((int)Globals.DelegateRequestHandler.MeetingDeleteRequest(long.Parse(meetingId.Value)) == 200)
+                                if (Globals.DelegateRequestHandler.MeetingDeleteRequest(long.Parse(meetingId.Value)) == 200)
                                 {
                                     _logger.InfoFormat("Deleted delegator personal meeting instance - {0}", long.Parse(meetingId.Value));
                                 }
@@ -190,27 +190,27 @@ namespace GalbeNex
                             }
                             if (httpCode == 200)
                             {
-                                id = "moderator";
-                                participant = "participant";
+                                moderatorContent = "moderator";
+                                participantContent = "participant";
                                 // This flag is the inverse of personalMeeting before it is passed
                                 // by ref to GetMeetingICS.
-                                isPersonalMeeting = !personalMeeting;
+                                scheduledMeeting = !personalMeeting;
                                 if (httpCode == 200)
                                 {
                                     _logger.Info("Fetching meeting ICS content.");
-                                    // id and participant go in as role labels and are overwritten
+                                    // Both contents go in as role labels and are overwritten
                                     // by ref with the moderator and participant invitation text
                                     // when the result is 200.
-                                    httpCode = DelegateMeetingDataComposer.GetMeetingICS(ref apptItem, ref participant, ref id, ref isPersonalMeeting, delegateRqstHandler);
+                                    httpCode = DelegateMeetingDataComposer.GetMeetingICS(ref apptItem, ref participantContent, ref moderatorContent, ref scheduledMeeting, delegateRqstHandler);
                                 }
                                 if (httpCode == 200)
                                 {
                                     // Both contents are stored on the item before the body is
                                     // refreshed, so the body and the stored properties match.
-                                    AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_moderator_content, id);
-                                    AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_participant_content, participant);
+                                    AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_moderator_content, moderatorContent);
+                                    AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_participant_content, participantContent);
                                     _logger.Info("Refreshing the Appointment Item body.");
-                                    RefreshRALSATIXContent(ref apptItem, id, participant);
+                                    RefreshRALSATIXContent(ref apptItem, moderatorContent, participantContent);
                                     inspector = apptItem.GetInspector;
                                     // Activating the inspector can throw on some hosts. This is
                                     // only logged, and the user has to focus the window by hand.

@@ -17,13 +17,13 @@ namespace GalbeNex
                 {
                     ShowSpinner();
 
-                    bool isTimedMeeting = true;
+                    bool scheduledMeeting = true;
 
                     //Store current composing meeting invitation.
                     apptItem.Save();
 
                     //Create New RALSATIX Meeting.
-                    int status = DelegateMeetingDataComposer.CreateNewDelegateRALSATIXMeeting(ref apptItem, meetingRequestHandler, ref isTimedMeeting, apptItem.Start);
+                    int status = DelegateMeetingDataComposer.CreateNewDelegateRALSATIXMeeting(ref apptItem, meetingRequestHandler, ref scheduledMeeting, apptItem.Start);
                     // Both 200 and 201 count as a created meeting. Any other status is reported as
                     // an error event and a message box.
                     if (status == 200 || status == 201)
@@ -33,7 +33,7 @@ namespace GalbeNex
                         string participantDetails = "participant";
 
                         //Get Meeting ICS.
-                        icsStatus = DelegateMeetingDataComposer.GetMeetingICS(ref apptItem, ref participantDetails, ref moderatorDetails, ref isTimedMeeting, meetingRequestHandler);
+                        icsStatus = DelegateMeetingDataComposer.GetMeetingICS(ref apptItem, ref participantDetails, ref moderatorDetails, ref scheduledMeeting, meetingRequestHandler);
                         if (icsStatus == 200)
                         {
                             // The Companies field is set to the identifier tag. This tag is what

@@ -32,7 +32,7 @@ namespace GalbeNex
 
                   // Passed by ref into GetMeetingICS, so the call can overwrite this starting
                   // value.
-                  bool isUSA = true;
+                  bool scheduledMeeting = true;
 
                   var scheduleResult = MeetingRequestHandler.MeetingDataComposer.ScheduleRALSATIXMeeting(ref apptItem);
                   if (scheduleResult == 200)
@@ -40,16 +40,16 @@ namespace GalbeNex
                       var result = 200;
                       // The moderator and participant values are passed by ref and are replaced by
                       // GetMeetingICS. They are stored only when that call returns 200.
-                      var moderatorRsvpLink = "moderator";
-                      var participantRsvpLink = "participant";
+                      var moderatorContent = "moderator";
+                      var participantContent = "participant";
                       // The invite fetch runs only after scheduling has returned 200, so it never
                       // runs for a meeting that failed to schedule.
-                      result = MeetingRequestHandler.MeetingDataComposer.GetMeetingICS(ref apptItem, ref moderatorRsvpLink, ref participantRsvpLink, ref isUSA, handler);
+                      result = MeetingRequestHandler.MeetingDataComposer.GetMeetingICS(ref apptItem, ref moderatorContent, ref participantContent, ref scheduledMeeting, handler);
 
                       if (result == 200)
                       {
-                          AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_moderator_content, moderatorRsvpLink);
-                          AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_participant_content, participantRsvpLink);
+                          AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_moderator_content, moderatorContent);
+                          AddUserProperty(ref apptItem, Properties.Resources.identifier_RALSATIX_participant_content, participantContent);
                           apptItem.Companies = Properties.Resources.identifier_tag; // Tag
                       }
                       else

@@ -15,9 +15,9 @@ namespace GalbeNex.Carmel
         /// Method to build and launch Carmel launch context if Carmel is installed; on failure launch URL in a web browser 
         /// </summary>
         /// <param name="meetingId">Meeting Id</param>
-        /// <param name="moderatorPassode">Moderator Passcode</param>
+        /// <param name="moderatorPasscode">Moderator Passcode</param>
         /// <param name="participantPasscode">Participant Passcode</param>
-        public static void LaunchMeeting(string meetingId, string moderatorPassode, string participantPasscode)
+        public static void LaunchMeeting(string meetingId, string moderatorPasscode, string participantPasscode)
         {
             // Any exception here, including one from the LaunchContext constructor, from encoding,
             // from a missing app or from starting the process, falls to the catch and opens the
@@ -28,7 +28,7 @@ namespace GalbeNex.Carmel
                 {
                     meeting_id = meetingId,
                     participant_passcode = participantPasscode,
-                    role_passcode = moderatorPassode,
+                    role_passcode = moderatorPasscode,
                 };
                 var launchContext = GetLaunchContext(context);
                 // Null or empty means the app was not found; that is thrown as well, so the
@@ -57,7 +57,7 @@ namespace GalbeNex.Carmel
                 //On failure in building or launching Carmel launch context, launch URL in a browser
                 Process.Start(
                           System.String.Format(Globals.RALSATIXSettings.RALSATIXUrl.Replace("api.", "") + "/{0}/{1}/",
-                          meetingId, moderatorPassode))?.Dispose();
+                          meetingId, moderatorPasscode))?.Dispose();
             }
         }
 
@@ -75,12 +75,12 @@ namespace GalbeNex.Carmel
                 string keyPath = @"ralsatix\shell\open\command";
                 // The default value of this HKCR key is the command line Windows runs for the
                 // ralsatix: scheme.
-                RegistryKey Key = Registry.ClassesRoot.OpenSubKey(keyPath);
-                if (Key != null)
+                RegistryKey key = Registry.ClassesRoot.OpenSubKey(keyPath);
+                if (key != null)
                 {
                     // A key with no default value makes GetValue return null, so ToString throws
                     // and the catch leaves the path null.
-                    carmelPath = Key.GetValue(null).ToString();
+                    carmelPath = key.GetValue(null).ToString();
                     // Order matters: the quoted "%1" is removed before the remaining quotes, e.g.
                     // "\"C:\\App\\a.exe\" \"%1\"" becomes C:\App\a.exe.
                     carmelPath = carmelPath.Replace("\"%1\"", "");

@@ -105,7 +105,7 @@ namespace GalbeNex.Wrappers
                         // the same folder. Nothing is updated while the folder is unchanged, or
                         // while the ribbon does not exist yet.
                         if (!string.IsNullOrEmpty(Globals.currentCalendarFolder.FolderID) &&
-                        !Globals.ThisAddIn._ns.CompareEntryIDs(currFolder.EntryID, (string)Globals.currentCalendarFolder.FolderID))
+                        !Globals.ThisAddIn._ns.CompareEntryIDs(currFolder.EntryID, Globals.currentCalendarFolder.FolderID))
                         {
                             _logger.Info("Updating current calendar folder.");
                             if (Globals.ribbon != null)
