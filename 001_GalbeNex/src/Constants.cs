@@ -10,7 +10,7 @@ namespace GalbeNex
     }
 
     /// <summary>
-    /// Slots of Globals.eventData that the explorer menu fills (see UIHelper.EnqueueEvents).
+    /// Named slots of Globals.eventData (see UIHelper.EnqueueEvents).
     /// </summary>
     internal static class HeartBeat
     {

@@ -341,7 +341,7 @@ namespace GalbeNex
         // the event and slot 57 carries the count as text, for example "3".
         if (delegatorsActiveList.Count > 0)
         {
-          Globals.eventData[0] = "EVT_USER_DELEGATORS_COUNT";
+          Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_USER_DELEGATORS_COUNT";
           Globals.eventData[57] = System.Convert.ToString(delegatorsActiveList.Count);
           EnqueueEvents(Globals.eventData);
           return delegatorsActiveList;

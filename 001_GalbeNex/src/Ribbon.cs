@@ -301,7 +301,7 @@ namespace GalbeNex
                                 // meeting.
                                 if (isMeetingRALSATIXTagged)
                                 {
-                                    Globals.eventData[0] = "EVT_UA_ADVANCED_OPTIONS_CLICK";
+                                    Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_ADVANCED_OPTIONS_CLICK";
                                     UIHelper.EnqueueEvents(Globals.eventData);
                                     if (!Delegation.IsDelegatedFolder())
                                     {
@@ -326,10 +326,10 @@ namespace GalbeNex
                                 // A value of 0 or 2 does nothing.
                                 if (ralsatixParentAppt == 1)
                                 {
-                                    Globals.eventData[0] = "EVT_UA_ADD_MEETING_CLICK";
+                                    Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_ADD_MEETING_CLICK";
                                     // The slot is filled just before the event data is queued, so
                                     // the queued event carries the current setting.
-                                    Globals.eventData[36] = Globals.RALSATIXSettings.UseMyMeetingId.ToString();
+                                    Globals.eventData[HeartBeat.ReasonCode.useMyMeetingId] = Globals.RALSATIXSettings.UseMyMeetingId.ToString();
                                     UIHelper.EnqueueEvents(Globals.eventData);
 
                                     if (Globals.currentCalendarFolder.CanCreate)
@@ -410,7 +410,7 @@ namespace GalbeNex
                                 break;
 
                             case "buttonInspHelp":
-                                Globals.eventData[0] = "EVT_UA_ABOUT_CLICK";
+                                Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_ABOUT_CLICK";
                                 UIHelper.EnqueueEvents(Globals.eventData);
                                 UIHelper.ShowHelp();
                                 break;
@@ -419,7 +419,7 @@ namespace GalbeNex
                                 // Removal is only offered for an appointment whose value is 2.
                                 if (ralsatixParentAppt == 2)
                                 {
-                                    Globals.eventData[0] = "EVT_UA_REMOVE_MEETING_CLICK";
+                                    Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_REMOVE_MEETING_CLICK";
                                     UIHelper.EnqueueEvents(Globals.eventData);
                                     Boolean isDelegateMapped = false;
                                     DelegatedFolder delegatedFolder = null;
@@ -465,7 +465,7 @@ namespace GalbeNex
                                 break;
 
                             case "buttonInspJoinMeeting":
-                                Globals.eventData[0] = "EVT_UA_JOIN_MEETING_CLICK";
+                                Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_JOIN_MEETING_CLICK";
                                 UIHelper.EnqueueEvents(Globals.eventData);
                                 if (!(Delegation.IsDelegatedFolder()))
                                 {
@@ -496,39 +496,39 @@ namespace GalbeNex
                     switch (control.Id)
                     {
                         case "ribbonMailExplSplitBtnDefaultButton":
-                            Globals.eventData[0] = "EVT_UA_SCHEDULE_MEETING_CLICK";
-                            Globals.eventData[36] = Globals.RALSATIXSettings.UseMyMeetingId.ToString();
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_SCHEDULE_MEETING_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.useMyMeetingId] = Globals.RALSATIXSettings.UseMyMeetingId.ToString();
                             UIHelper.EnqueueEvents(Globals.eventData);
                             UIHelper.ScheduleMeeting(Globals.MeetingRequestHandler);
                             break;
                         case "buttonMailExplSchedulingDefaults":
-                            Globals.eventData[0] = "EVT_UA_DEFAULT_SETTINGS_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_DEFAULT_SETTINGS_CLICK";
                             UIHelper.EnqueueEvents(Globals.eventData);
                             UIHelper.ShowSchedulingDefaultsDialog(_meetingRequestHandler);
                             break;
 
                         case "buttonMailExplAccountCredentials":
-                            Globals.eventData[0] = "EVT_UA_EDIT_ACCOUNT_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_EDIT_ACCOUNT_CLICK";
                             UIHelper.EnqueueEvents(Globals.eventData);
                             UIHelper.ShowSettingsDialog(_meetingRequestHandler);
 
                             break;
 
                         case "buttonMailExplHelp":
-                            Globals.eventData[0] = "EVT_UA_HELP_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_HELP_CLICK";
                             UIHelper.EnqueueEvents(Globals.eventData);
                             UIHelper.ShowHelp();
                             break;
 
                         case "buttonMailExplAbout":
-                            Globals.eventData[0] = "EVT_UA_ABOUT_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_ABOUT_CLICK";
                             UIHelper.EnqueueEvents(Globals.eventData);
                             UIHelper.ShowAboutDialog();
                             break;
 
                         case "ribbonCalExplSplitBtnDefaultButton":
-                            Globals.eventData[0] = "EVT_UA_SCHEDULE_MEETING_CLICK";
-                            Globals.eventData[36] = Globals.RALSATIXSettings.UseMyMeetingId.ToString();
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_SCHEDULE_MEETING_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.useMyMeetingId] = Globals.RALSATIXSettings.UseMyMeetingId.ToString();
                             UIHelper.EnqueueEvents(Globals.eventData);
 
                             // Scheduling needs create rights on the current calendar folder.
@@ -630,13 +630,13 @@ namespace GalbeNex
                             }
                             break;
                         case "buttonCalExplSchedulingDefaults":
-                            Globals.eventData[0] = "EVT_UA_DEFAULT_SETTINGS_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_DEFAULT_SETTINGS_CLICK";
                             UIHelper.EnqueueEvents(Globals.eventData);
                             UIHelper.ShowSchedulingDefaultsDialog(_meetingRequestHandler);
                             break;
 
                         case "buttonCalExplAccountCredentials":
-                            Globals.eventData[0] = "EVT_UA_EDIT_ACCOUNT_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_EDIT_ACCOUNT_CLICK";
                             UIHelper.EnqueueEvents(Globals.eventData);
 
                             if (Delegation.IsDelegatedFolder() == false)
@@ -664,19 +664,19 @@ namespace GalbeNex
                             break;
 
                         case "buttonCalExplHelp":
-                            Globals.eventData[0] = "EVT_UA_HELP_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_HELP_CLICK";
                             UIHelper.EnqueueEvents(Globals.eventData);
                             UIHelper.ShowHelp();
                             break;
 
                         case "buttonCalExplAbout":
-                            Globals.eventData[0] = "EVT_UA_ABOUT_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_ABOUT_CLICK";
                             UIHelper.EnqueueEvents(Globals.eventData);
                             UIHelper.ShowAboutDialog();
                             break;
 
                         case "buttonMailExplStartMeeting":
-                            Globals.eventData[0] = "EVT_UA_START_INSTANT_MEETING_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_START_INSTANT_MEETING_CLICK";
                             UIHelper.EnqueueEvents(Globals.eventData);
                             // The UI thread blocks for one second before the instant meeting
                             // starts.
@@ -685,7 +685,7 @@ namespace GalbeNex
                             break;
 
                         case "buttonCalExplStartMeeting":
-                            Globals.eventData[0] = "EVT_UA_START_INSTANT_MEETING_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_START_INSTANT_MEETING_CLICK";
                             UIHelper.EnqueueEvents(Globals.eventData);
                             System.Threading.Thread.Sleep(1000);
                             UIHelper.MeetNow();
@@ -700,8 +700,8 @@ namespace GalbeNex
                     switch (control.Id)
                     {
                         case "buttonCalContextNewRALSATIXMeeting":
-                            Globals.eventData[0] = "EVT_UA_CONTEXT_MENU_SCHEDULE_MEETING_CLICK";
-                            Globals.eventData[36] = Globals.RALSATIXSettings.UseMyMeetingId.ToString();
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_CONTEXT_MENU_SCHEDULE_MEETING_CLICK";
+                            Globals.eventData[HeartBeat.ReasonCode.useMyMeetingId] = Globals.RALSATIXSettings.UseMyMeetingId.ToString();
                             UIHelper.EnqueueEvents(Globals.eventData);
                             if (Globals.currentCalendarFolder.CanCreate)
                             {
@@ -855,8 +855,8 @@ namespace GalbeNex
                 }
                 else if (control.Context is Outlook.Selection)
                 {
-                    Globals.eventData[0] = "EVT_UA_CONTEXT_MENU_SCHEDULE_MEETING_CLICK";
-                    Globals.eventData[36] = Globals.RALSATIXSettings.UseMyMeetingId.ToString();
+                    Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_UA_CONTEXT_MENU_SCHEDULE_MEETING_CLICK";
+                    Globals.eventData[HeartBeat.ReasonCode.useMyMeetingId] = Globals.RALSATIXSettings.UseMyMeetingId.ToString();
                     UIHelper.EnqueueEvents(Globals.eventData);
                     if (Globals.currentCalendarFolder.CanCreate)
                     {

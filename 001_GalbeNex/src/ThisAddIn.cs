@@ -110,7 +110,7 @@ namespace GalbeNex
                 {
                     Globals.analyticsTimer.Stop();
                 }
-                Globals.eventData[0] = "EVT_SESSION_END";
+                Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_SESSION_END";
                 UIHelper.EnqueueEvents(Globals.eventData);
                 int queued = Globals.eventsQueue.Count;
                 while (!Globals.eventsQueue.IsEmpty && queued-- > 0)

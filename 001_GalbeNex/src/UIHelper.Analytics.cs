@@ -21,7 +21,7 @@ namespace GalbeNex
             if (!String.IsNullOrEmpty(prevSessionId))
             {
                 Globals.sessionId = prevSessionId;
-                Globals.eventData[0] = "EVT_SESSION_END"; //Event Name
+                Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_SESSION_END"; //Event Name
                 EnqueueEvents(Globals.eventData);
             }
             
@@ -39,7 +39,7 @@ namespace GalbeNex
             // alive up to this point.
             GC.KeepAlive(Globals.analyticsTimer);
 
-            Globals.eventData[0] = "EVT_SESSION_START"; //Event Name
+            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_SESSION_START"; //Event Name
             EnqueueEvents(Globals.eventData);
         }
 

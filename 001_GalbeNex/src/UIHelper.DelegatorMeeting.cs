@@ -56,7 +56,7 @@ namespace GalbeNex
                             //Analytics
                             try
                             {
-                                Globals.eventData[0] = "EVT_DELEGATE_MEETING_SCHEDULING_SUCCESS"; //Event Name
+                                Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_DELEGATE_MEETING_SCHEDULING_SUCCESS"; //Event Name
                                 Globals.eventData[18] = apptItem.Subject; //Meeting Title - Index 19
                                 Globals.eventData[19] = apptItem.StartUTC.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture); //Start Time - Index 20
                                 Globals.eventData[20] = apptItem.EndUTC.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture); //End Time - Index 21
@@ -104,7 +104,7 @@ namespace GalbeNex
                             _logger.ErrorFormat("Problem in retrieving RALSATIX Meeting ICS. Status:{0}", icsStatus);
                             
                             //Analytics
-                            Globals.eventData[0] = "EVT_DELEGATE_MEETING_SCHEDULING_ERROR"; //Event Name
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_DELEGATE_MEETING_SCHEDULING_ERROR"; //Event Name
                             Globals.eventData[16] = icsStatus.ToString(); //Error Status - Index 17
                             Globals.eventData[55] = "true"; //Is Shared Calendar - Index 56
                             EnqueueEvents(Globals.eventData);
@@ -116,7 +116,7 @@ namespace GalbeNex
                     {
                         _logger.ErrorFormat("RALSATIX Meeting cannot be created. Status:{0}", status);
                         //Analytics
-                        Globals.eventData[0] = "EVT_DELEGATE_MEETING_SCHEDULING_ERROR"; //Event Name
+                        Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_DELEGATE_MEETING_SCHEDULING_ERROR"; //Event Name
                         Globals.eventData[16] = status.ToString(); //Error Status - Index 17
                         Globals.eventData[55] = "true"; //Is Shared Calendar - Index 56
                         EnqueueEvents(Globals.eventData);
@@ -128,7 +128,7 @@ namespace GalbeNex
                     _logger.Error("Failed to add delegator RALSATIX Meeting.", ex);
 
                     //Analytics
-                    Globals.eventData[0] = "EVT_DELEGATE_MEETING_SCHEDULING_ERROR"; //Event Name
+                    Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_DELEGATE_MEETING_SCHEDULING_ERROR"; //Event Name
                     // The exception message is used as the error status, in the slot where the
                     // other paths store a numeric HTTP status.
                     Globals.eventData[16] = ex.Message; //Error Status - Index 17

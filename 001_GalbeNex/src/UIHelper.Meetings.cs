@@ -80,7 +80,7 @@ namespace GalbeNex
 
                         try
                         {
-                            Globals.eventData[0] = "EVT_MEETING_SCHEDULING_SUCCESS";
+                            Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_MEETING_SCHEDULING_SUCCESS";
                             Globals.eventData[18] = apptItem.Subject;
                             Globals.eventData[19] = apptItem.StartUTC.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
                             Globals.eventData[20] = apptItem.EndUTC.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
@@ -91,7 +91,7 @@ namespace GalbeNex
                                 ComObjects.Release(rcp);
                             }
                             Globals.eventData[22] = apptItem.Attachments.Count > 0 ? "true" : null;
-                            Globals.eventData[36] = isScheduledMeeting ? null : "true";
+                            Globals.eventData[HeartBeat.ReasonCode.useMyMeetingId] = isScheduledMeeting ? null : "true";
                             EnqueueEvents(Globals.eventData);
                         }
                         catch (Exception ex)
@@ -106,7 +106,7 @@ namespace GalbeNex
                 {
                     _logger.ErrorFormat("RALSATIX Meeting cannot be created. Status:{0}", status);
                 }
-                Globals.eventData[0] = "EVT_MEETING_SCHEDULING_ERROR";
+                Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_MEETING_SCHEDULING_ERROR";
                 Globals.eventData[16] = status.ToString();
                 EnqueueEvents(Globals.eventData);
                 Show(Properties.Resources.launch_error, Properties.Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -114,7 +114,7 @@ namespace GalbeNex
             catch (Exception ex)
             {
                 _logger.Error("Failed to add RALSATIX Meeting.", ex);
-                Globals.eventData[0] = "EVT_MEETING_SCHEDULING_ERROR";
+                Globals.eventData[HeartBeat.ReasonCode.event_name] = "EVT_MEETING_SCHEDULING_ERROR";
                 Globals.eventData[16] = ex.Message;
                 EnqueueEvents(Globals.eventData);
             }
