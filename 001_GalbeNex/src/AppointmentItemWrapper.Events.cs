@@ -121,11 +121,11 @@ namespace GalbeNex
             try
             {
                 docContent = doc.Content;
-                int mi = docContent.Text.IndexOf(Properties.Resources.email_body_moderator_header);
-                if (mi != -1)
+                int moderatorIndex = docContent.Text.IndexOf(Properties.Resources.email_body_moderator_header);
+                if (moderatorIndex != -1)
                 {
                     _logger.Info("Found email_body_moderator_content_divider in word document");
-                    object start = mi;
+                    object start = moderatorIndex;
                     object end = docContent.End;
                     doc.Range(ref start, ref end).Text = "";
                 }

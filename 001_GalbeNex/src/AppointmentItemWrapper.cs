@@ -1516,11 +1516,11 @@ namespace GalbeNex
             try
             {
                 string body = Item.Body;
-                int mi = body.IndexOf(Properties.Resources.email_body_moderator_header);
-                if (mi != -1)
+                int moderatorIndex = body.IndexOf(Properties.Resources.email_body_moderator_header);
+                if (moderatorIndex != -1)
                 {
                     _logger.Info("Found email_body_moderator_content_divider in plain text body");
-                    body = body.Remove(mi);
+                    body = body.Remove(moderatorIndex);
                 }
                 else
                 {
@@ -1546,11 +1546,11 @@ namespace GalbeNex
             try
             {
                 string body = Item.Body;
-                int mi = body.IndexOf(Properties.Resources.email_body_moderator_header);
-                if (mi != -1)
+                int moderatorIndex = body.IndexOf(Properties.Resources.email_body_moderator_header);
+                if (moderatorIndex != -1)
                 {
                     _logger.Info("Found email_body_moderator_content_divider in plain text body");
-                    Item.Body = body.Remove(mi);
+                    Item.Body = body.Remove(moderatorIndex);
                 }
                 else
                 {

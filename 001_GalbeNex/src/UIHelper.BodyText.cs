@@ -115,10 +115,10 @@ namespace GalbeNex
             {
                 // Start and end are both 0, so this gives an empty range at the document start.
                 // Selecting it moves the cursor there.
-                object Unit = 0;
-                object Extend = 0;
+                object start = 0;
+                object end = 0;
 
-                toRange = doc.Range(ref Unit, ref Extend);
+                toRange = doc.Range(ref start, ref end);
                 toRange.Select();
                 toRange.Collapse(WdCollapseDirection.wdCollapseStart);
             }
@@ -282,13 +282,13 @@ namespace GalbeNex
             try
             {
                 string body = appt.Body;
-                int h = body.IndexOf(Properties.Resources.email_body_moderator_header);
-                if (h != -1)
+                int moderatorIndex = body.IndexOf(Properties.Resources.email_body_moderator_header);
+                if (moderatorIndex != -1)
                 {
                     _logger.Info("Found email_body_moderator_content_divider in body");
                     // This trims from the moderator header to the end of the body; the line below
                     // appends the new moderator block in its place.
-                    appt.Body = appt.Body.Remove(h);
+                    appt.Body = appt.Body.Remove(moderatorIndex);
                 }
                 else { _logger.Info("Couldn't find moderator content"); }
 

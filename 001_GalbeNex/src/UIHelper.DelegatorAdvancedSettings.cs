@@ -242,28 +242,28 @@ namespace GalbeNex
                         }
                         else if (isAdvancedSettingsModified)
                         {
-                            UserProperty _advncMtngOptProp = userProperties.Find(Properties.Resources.identifier_RALSATIX_AdvncMtngOpt, Type.Missing);
-                            if (_advncMtngOptProp != null)
+                            UserProperty storedOptionsProperty = userProperties.Find(Properties.Resources.identifier_RALSATIX_AdvncMtngOpt, Type.Missing);
+                            if (storedOptionsProperty != null)
                             {
-                                DelegatorAdvancedOptions _previousOptions = JsonDataHelper.Deserialize<DelegatorAdvancedOptions>(_advncMtngOptProp.Value);
+                                DelegatorAdvancedOptions previousOptions = JsonDataHelper.Deserialize<DelegatorAdvancedOptions>(storedOptionsProperty.Value);
 
-                                _previousOptions.PublishMeeting = advancedSettings.PublishMeeting;
-                                _previousOptions.QuietMode = advancedSettings.QuietMode;
-                                _previousOptions.MuteOnEntry = advancedSettings.MuteOnEntry;
-                                _previousOptions.VideoBestFit = advancedSettings.VideoBestFit;
+                                previousOptions.PublishMeeting = advancedSettings.PublishMeeting;
+                                previousOptions.QuietMode = advancedSettings.QuietMode;
+                                previousOptions.MuteOnEntry = advancedSettings.MuteOnEntry;
+                                previousOptions.VideoBestFit = advancedSettings.VideoBestFit;
 
-                                _previousOptions.AddAttendeePasscode = advancedSettings.AddAttendeePasscode;
-                                _previousOptions.ChatAvailable = advancedSettings.ChatAvailable;
-                                _previousOptions.DisallowChat = advancedSettings.DisallowChat;
-                                _previousOptions.EncryptionType = advancedSettings.EncryptionType;
-                                _previousOptions.LargeMeetingsEnabled = advancedSettings.LargeMeetingsEnabled;
-                                _previousOptions.MakeDefault = advancedSettings.MakeDefault;
-                                _previousOptions.MeetingRecording = advancedSettings.MeetingRecording;
-                                _previousOptions.ModeratorLess = advancedSettings.ModeratorLess;
-                                _previousOptions.RecordingAvailable = advancedSettings.RecordingAvailable;
+                                previousOptions.AddAttendeePasscode = advancedSettings.AddAttendeePasscode;
+                                previousOptions.ChatAvailable = advancedSettings.ChatAvailable;
+                                previousOptions.DisallowChat = advancedSettings.DisallowChat;
+                                previousOptions.EncryptionType = advancedSettings.EncryptionType;
+                                previousOptions.LargeMeetingsEnabled = advancedSettings.LargeMeetingsEnabled;
+                                previousOptions.MakeDefault = advancedSettings.MakeDefault;
+                                previousOptions.MeetingRecording = advancedSettings.MeetingRecording;
+                                previousOptions.ModeratorLess = advancedSettings.ModeratorLess;
+                                previousOptions.RecordingAvailable = advancedSettings.RecordingAvailable;
 
-                                updatedAdvOpts = JsonDataHelper.Serialize<DelegatorAdvancedOptions>(_previousOptions);
-                                _advncMtngOptProp.Value = updatedAdvOpts;
+                                updatedAdvOpts = JsonDataHelper.Serialize<DelegatorAdvancedOptions>(previousOptions);
+                                storedOptionsProperty.Value = updatedAdvOpts;
                                 int httpCode = 200;
                                 httpCode = Globals.DelegateRequestHandler.MeetingUpdateRequest(apptItem);
 
@@ -276,8 +276,8 @@ namespace GalbeNex
                                     _logger.ErrorFormat("Problem in saving delegator meeting advnaced options. Status:{0}", httpCode);
                                     Show(Properties.Resources.launch_error, Properties.Resources.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 }
-                                ComObjects.Release(_advncMtngOptProp);
-                                _advncMtngOptProp = null;
+                                ComObjects.Release(storedOptionsProperty);
+                                storedOptionsProperty = null;
                             }
                         }
                     }

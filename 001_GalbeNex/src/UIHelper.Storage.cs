@@ -11,28 +11,28 @@ namespace GalbeNex
             // fetched from the server only when it is not already cached in storage.
             if (!string.Equals(Globals.RALSATIXSettings.Profile, "SAML", StringComparison.CurrentCultureIgnoreCase) && !string.IsNullOrEmpty(Globals.RALSATIXSettings.Password))
             {
-                var pName = GetFromStorage("LOGIN_NAME", true);
-                if (string.IsNullOrEmpty(pName))
+                var loginName = GetFromStorage("LOGIN_NAME", true);
+                if (string.IsNullOrEmpty(loginName))
                 {
                     Globals.MeetingScheduler.SetUsernamePassword(Globals.RALSATIXSettings.DecryptedEmail, Globals.RALSATIXSettings.DecryptedPassword);
                     if (Globals.MeetingScheduler.GetOAuthToken().StatusCode == 200)
                     {
-                        pName = GetJoinName();
-                        if (!string.IsNullOrEmpty(pName))
+                        loginName = GetJoinName();
+                        if (!string.IsNullOrEmpty(loginName))
                         {
-                            string[] displayName = pName.Split(new String[] { " " }, StringSplitOptions.None);
+                            string[] displayName = loginName.Split(new String[] { " " }, StringSplitOptions.None);
                             // With three or more words, the first and third are kept, so "A B C D"
                             // becomes "A C". With one or two words, only the first is kept.
                             if (displayName.Length > 2)
                             {
-                                pName = displayName[0] + " " + displayName[2];
+                                loginName = displayName[0] + " " + displayName[2];
                             }
                             else
                             {
-                                pName = displayName[0];
+                                loginName = displayName[0];
                             }
                             
-                            AddToStorage("LOGIN_NAME", pName, true);
+                            AddToStorage("LOGIN_NAME", loginName, true);
                         }
                     }
                 }
@@ -79,18 +79,18 @@ namespace GalbeNex
                     }
 
                     //Used to replace key-value pair, in case if data has been changed.
-                    String[] var = File.ReadAllLines(Globals.CONFIG_FOLDER + @"\UserLoginInfo.txt");
+                    String[] lines = File.ReadAllLines(Globals.CONFIG_FOLDER + @"\UserLoginInfo.txt");
                     // The key test is a substring match, not an exact match on the text before
                     // '='. A key that appears inside another line's key or value will match that
                     // line, and only the first match is replaced.
-                    for (int i = 0; i < var.Length; i++)
+                    for (int i = 0; i < lines.Length; i++)
                     {
-                        if (var[i].Contains(storageIdentifier))
+                        if (lines[i].Contains(storageIdentifier))
                         {
                             //clear existing text
-                            var[i] = null;
+                            lines[i] = null;
                             //add new content
-                            var[i] = storageIdentifier + "=" + storageContent;
+                            lines[i] = storageIdentifier + "=" + storageContent;
                             isExist = true;
                             break;
                         }
@@ -98,7 +98,7 @@ namespace GalbeNex
 
                     if (isExist)
                     {
-                        File.WriteAllLines(Globals.CONFIG_FOLDER + @"\UserLoginInfo.txt", var);
+                        File.WriteAllLines(Globals.CONFIG_FOLDER + @"\UserLoginInfo.txt", lines);
                     }
                     else
                     {
