@@ -1764,7 +1764,7 @@ namespace GalbeNex
                 // The binary provider UID is turned into hex text and upper-cased so it can be
                 // compared directly with the upper-case GUID constants above. On any failure the
                 // result is "", which matches no provider branch.
-                provider = ((String)pa.BinaryToString(mdb)).ToUpper();
+                provider = pa.BinaryToString(mdb).ToUpper();
             }
             catch (System.Exception se)
             {
